@@ -1,0 +1,28 @@
+using DalriLin.Modbus;
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using DalriLin.Common;
+
+namespace DalriLin.Common.Convertors
+{
+    public class MaskNS_outToString : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Shows the low 10 bits, most significant first, e.g. 5 → "0000000101".
+            uint aa = (uint)value;
+
+            return BConverter.GetbitList(aa, 10);
+
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string stringvalue = (string)value;
+            uint temp = 0;
+            // The text is parsed as a decimal number; text that does not parse gives 0.
+            uint.TryParse(stringvalue, out temp);
+            return ((uint)(temp));
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Microsoft.Windows.Controls;
+using DalriLin.ViewModel.Sections;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using TheArtOfDev.HtmlRenderer.WPF;
+using Termostat.References;
+using Termostat.units;
+using DataModels.Calc.UnitsTemperatures;
+using DalriLin.ViewModel;
+using System.Timers;
+using DalriLin.Win;
+using System.Windows.Threading;
+using OxyPlot;
+using OxyPlot.Wpf;
+using OxyPlot.Series;
+using OxyPlot.Axes;
+using OxyPlot.Annotations;
+using Unversal.Interfaces;
+using Unversal;
+using Image = System.Windows.Controls.Image;
+using UserControl = System.Windows.Controls.UserControl;
+
+namespace DalriLin.Views
+{
+    /// <summary>
+    /// Логика взаимодействия для Settings_TV_View.xaml
+    /// </summary>
+    public partial class Settings_TV_View : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML. Unlike the views with a help icon, this panel defines no handlers
+        /// in code, so nothing here opens a help window.
+        /// </summary>
+        public Settings_TV_View()
+        {
+            InitializeComponent();
+        }
+    }
+}
