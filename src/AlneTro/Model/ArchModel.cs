@@ -1,6 +1,4 @@
-using AlneTro.Pages;
 using DalriLin.Common;
-using DalriLin.Pages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Unversal.SectionSettings.XmlWork;
 using Unversal.SectionSettings;
-using Termostat.Common.ExtensionMethods;
 using Termostat.Common.Interfaces;
 
 
@@ -233,6 +232,14 @@ namespace Common.SettingsXML
             }
             catch { }
         }
+
+        // Разделы хранятся в одном файле: раздел читается и пишется вместе со всем файлом.
+        public IUniversalSettings Loadsection(string Key) => LoadSection(Key) ? Base : null;
+        public bool LoadSection(string Key) => LoadAll() && !Base.IsNullSection(Key);
+        public IUniversalSettings Loadsection(string Key, object param) => Loadsection(Key);
+        public bool LoadSection(string Key, object param) => LoadSection(Key);
+        public bool SaveSection(IUniversalSettings _BaseDictionary, string Key, object param) => Save(_BaseDictionary);
+        public bool SaveSection(string Key, object param) => Save();
 
         protected XmlLoad loadobj;
         protected XmlSave saveobj;

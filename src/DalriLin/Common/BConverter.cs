@@ -1,4 +1,3 @@
-using DalriLin.Modbus;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
@@ -325,7 +324,7 @@ namespace DalriLin.Common
         /// </summary>
         /// <param name="hdate">The hdate.</param>
         /// <returns>The <see cref="bool"/>.</returns>
-        public static bool HasFF(byte[] hdate)
+        public static bool HasFF(this byte[] hdate)
         {
             // Checks the whole array, so an empty array gives true (0 matches out of 0).
             int count = 0;
@@ -549,7 +548,7 @@ namespace DalriLin.Common
         /// <param name="enumerable">The enumerable.</param>
         /// <typeparam name="T"></typeparam>
         /// <returns>The <see cref="ObservableCollection{T}"/>.</returns>
-        public static ObservableCollection<T> ToObservableCollection<T>(IEnumerable<T> enumerable)
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> enumerable)
         {
             var observable = new ObservableCollection<T>();
             foreach (var item in enumerable)

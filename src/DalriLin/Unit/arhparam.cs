@@ -1,4 +1,3 @@
-using Termostat.Core.TXEControllers;
 using Termostat.units;
 
 namespace DalriLin.Unit

@@ -4,13 +4,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using IxneTra.Wpf.Common.ComboboxCheckBoxCommon;
 using DalriLin.Win;
-using Termostat.DeviceModule.TC100;
 using SelbeMex.units;
 using EventPoolEnum;
 using Unversal.Interfaces;
 using Termostat.units;
+using AppContext = Termostat.units.AppContext;
 
 namespace DalriLin.Views
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using IxneTra.Wpf.Common.ComboboxCheckBoxCommon;
 using DalriLin.ViewModel;
 using System.Windows.Threading;
 using Unversal.Interfaces;

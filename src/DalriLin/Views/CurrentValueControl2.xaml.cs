@@ -1,7 +1,6 @@
 using SelbeMex.Model;
 using SelbeMex.units;
 using DalriLin.Win;
-using IxneTra.Wpf.Common.ComboboxCheckBoxCommon;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -10,6 +9,7 @@ using Termostat.units;
 using Unversal.Interfaces;
 using UEventPools;
 using System;
+using AppContext = Termostat.units.AppContext;
 
 namespace DalriLin.Views
 {

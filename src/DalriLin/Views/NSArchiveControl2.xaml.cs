@@ -1,7 +1,6 @@
 using SelbeMex.Model;
 using SelbeMex.units;
 using DalriLin.Win;
-using IxneTra.Wpf.Common.ComboboxCheckBoxCommon;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -9,6 +8,7 @@ using System.Windows.Input;
 using Termostat.units;
 using Unversal.Interfaces;
 using UEventPools;
+using AppContext = Termostat.units.AppContext;
 
 namespace DalriLin.Views
 {

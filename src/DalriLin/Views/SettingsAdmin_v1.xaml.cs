@@ -1,12 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using DalriLin.ViewModels;
 using DalriLin.Views;
 using Microsoft.Win32;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using DalriLin.ClassesIxdevel;
 
 namespace DalriLin.Views
 {

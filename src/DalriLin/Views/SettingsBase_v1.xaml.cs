@@ -1,4 +1,3 @@
-using Microsoft.Windows.Controls.Ribbon;
 using DalriLin.ViewModel;
 using DalriLin.ViewModel.Sections;
 using DalriLin.Win;
@@ -7,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Termostat.units;
-using Termostat.References;
 using Unversal;
 using Unversal.Interfaces;
 using static System.Net.Mime.MediaTypeNames;

@@ -1,12 +1,7 @@
-using CommandHistory;
-using DataModels.Redactors;
-using Microsoft.Windows.Controls;
 using DalriLin.ViewModel;
 using DalriLin.ViewModel.Sections;
 using System.Windows;
 using System.Windows.Controls;
-using Unversal.Enums;
-using Unversal.Redactors;
 namespace DalriLin.Views
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using Microsoft.Windows.Controls;
 using DalriLin.ViewModel;
 using DalriLin.ViewModel.Sections;
 using DalriLin.Win;

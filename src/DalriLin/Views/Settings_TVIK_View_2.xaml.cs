@@ -6,8 +6,6 @@ using Termostat.units;
 using Unversal;
 using static System.Net.Mime.MediaTypeNames;
 using Image = System.Windows.Controls.Image;
-using HtmlRenderer.Core.Core.Entities;
-using Termostat.References;
 using DalriLin.ViewModel;
 
 namespace DalriLin.Views

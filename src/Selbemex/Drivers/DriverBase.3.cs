@@ -11,10 +11,10 @@ using UEventPools;
 using DalriLin.Unit;
 using DalriLin.Common;
 using System.IO;
-using IntelliCharts.model;
 using DalriLin;
 using System.Collections.Generic;
 using System.Text;
+using AppContext = Termostat.units.AppContext;
 
 namespace SelbeMex.Drivers
 {

@@ -17,6 +17,7 @@ using SelbeMex.units;
 
 
 using r = Termostat.Common.Resources.Resources;
+using AppContext = Termostat.units.AppContext;
 namespace SelbeMex.Drivers
 {
     public partial class DriverBase   : BaseModel , IDriver 

@@ -1,8 +1,6 @@
 #region
 
-using Selbemex.units;
-using IxdevelTC100Collection.TC100.DEV;
-using IxdevelTC100Collection.TC100.units;
+using SelbeMex.units;
 using DalriLin;
 using DalriLin.Common;
 using DalriLin.Properties;
@@ -21,7 +19,7 @@ using Device = IxdevelTC100Collection.TC100.DEV.Device;
 
 #endregion
 
-namespace Selbemex.Drivers
+namespace SelbeMex.Drivers
 {
     public partial class DriverBase : BaseModel, IDriver
     {

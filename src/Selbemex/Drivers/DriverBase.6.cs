@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using Selbemex.units;
+using SelbeMex.units;
 using DalriLin.Common;
 using Termostat.Drivers.FDEV;
 using Termostat.Interfaces;
@@ -11,7 +11,7 @@ using Termostat.units;
 using Unit = DalriLin.Unit;
 
 
-namespace Selbemex.Drivers
+namespace SelbeMex.Drivers
 {
     public partial class DriverBase:DalriLin.Common.BaseModel, IDriver
     {
@@ -231,7 +231,7 @@ namespace Selbemex.Drivers
         /// block for which HasFF is true counts as empty. The scan runs in up to three passes and
         /// returns the records in write order.
         /// </summary>
-        public List<Selbemex.units.ResultArhive> CreateRBuffer()
+        public List<SelbeMex.units.ResultArhive> CreateRBuffer()
         {
 
             work_haserro = false;
@@ -753,7 +753,7 @@ namespace Selbemex.Drivers
         /// length and archive type supplied by the caller. For 667648 to 688127 with Len 256,
         /// realcount = 20479 / 256 = 79.
         /// </summary>
-        public List<Selbemex.units.Archive> CreateBuffer(int beginborder, int endborder, int Len, int ArhType)
+        public List<SelbeMex.units.Archive> CreateBuffer(int beginborder, int endborder, int Len, int ArhType)
         {
             List<Archive> local = new List<Archive>();
             List<Archive> localpro = new List<Archive>();

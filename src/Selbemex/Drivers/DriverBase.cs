@@ -11,17 +11,9 @@ using DalriLin.Common;
 using DalriLin.Drivers;
 using DalriLin.Properties;
 using DalriLin.Unit;
-using SelbeMex.Common.Interfaces;
-using SelbeMex.CommonEnums;
-using SelbeMex.DataBases;
-using SelbeMex.DataBases.Archive;
-using SelbeMex.DataBases.Current;
-using SelbeMex.DataBases.Settings;
 using SelbeMex.Protocol.MDEV;
 using SelbeMex.units;
 using SelbeMex.units.Current;
-using SelbeMex.units.CurrentExt;
-using SelbeMex.units.SettingsExt;
 
 using Termostat.Common.Interfaces;
 using Termostat.Drivers.FDEV;

@@ -1,5 +1,4 @@
-using Principal;
-using Selbemex.units;
+using SelbeMex.units;
 using DalriLin.Common;
 using DalriLin.Unit;
 using System;
@@ -14,17 +13,15 @@ using Termostat.TreeBuilder;
 using Termostat.units;
 using Unversal.Interfaces;
 using UEventPools;
-using Unversal.ReportLib;
-using Unversal.Tunnel.MDD.Interfaces;
-using Selbemex.Drivers;
+using SelbeMex.Drivers;
 using System.IO;
 using DalriLin;
-using Selbemex.units;
+using SelbeMex.units;
 using System.Collections.Generic;
 using DalriLin.Common;
-using Unversal.ReportLib.UserDoc;
+using AppContext = Termostat.units.AppContext;
 
-namespace Selbemex.Model
+namespace SelbeMex.Model
 {
     public class ArchAdmEventsModel : BaseModel
     {

@@ -1,7 +1,7 @@
 using System.Windows;
-using Selbemex.Model;
+using SelbeMex.Model;
 
-namespace Selbemex.Win
+namespace SelbeMex.Win
 {
     public partial class ShemChangedWin3 : Window
     {
@@ -41,21 +41,21 @@ namespace Selbemex.Win
             InitializeComponent();
 
             // The count is handed to the model as is.
-            Model = new Selbemex.Model.ShemChangedWinModel(count);
+            Model = new SelbeMex.Model.ShemChangedWinModel(count);
         }
 
-        public ShemChangedWin3(System.Collections.ObjectModel.ObservableCollection<Selbemex.units.Shemch> Shems, System.Collections.Generic.List<int> keys)
+        public ShemChangedWin3(System.Collections.ObjectModel.ObservableCollection<SelbeMex.units.Shemch> Shems, System.Collections.Generic.List<int> keys)
         {
             InitializeComponent();
             // The schemes and keys go straight to the model. The base constructor is called
             // implicitly.
-            Model = new Selbemex.Model.ShemChangedWinModel(Shems, keys);
+            Model = new SelbeMex.Model.ShemChangedWinModel(Shems, keys);
         }
 
         public ShemChangedWin3(System.Collections.Generic.List<int> keys)
         {
             InitializeComponent();
-            Model = new Selbemex.Model.ShemChangedWinModel(keys);
+            Model = new SelbeMex.Model.ShemChangedWinModel(keys);
         }
 
         #endregion //Constructors

@@ -1,11 +1,11 @@
 using System;
 using System.Windows;
-using Selbemex.Model;
-using Selbemex.units;
+using SelbeMex.Model;
+using SelbeMex.units;
 using System.Windows.Controls;
 using Microsoft.Win32;
 
-namespace Selbemex.Win
+namespace SelbeMex.Win
 {
     public partial class TVDoutWin_2 : Window
     {

@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using Selbemex.Model;
-using Selbemex.units;
+using SelbeMex.Model;
+using SelbeMex.units;
 using Microsoft.Win32;
 
-namespace Selbemex.Win
+namespace SelbeMex.Win
 {
     public partial class UnitIDWindow : Window
     {

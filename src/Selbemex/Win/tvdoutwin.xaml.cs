@@ -1,8 +1,8 @@
 using System;
 using System.Windows;
-using Selbemex.Model;
+using SelbeMex.Model;
 
-namespace Selbemex.Win
+namespace SelbeMex.Win
 {
     public partial class TVDoutWin : Window
     {

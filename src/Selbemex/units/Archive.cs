@@ -2,7 +2,7 @@ using DalriLin.Common;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Selbemex.units
+namespace SelbeMex.units
 {
     /// <summary>
     /// собственный формат хранения архива

@@ -1,4 +1,4 @@
-using Selbemex.units;
+using SelbeMex.units;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,7 @@ using Termostat.units;
 using System.Linq.Expressions;
 using AppContext = Termostat.units.AppContext;
 
-namespace Selbemex.units
+namespace SelbeMex.units
 {
     /// <summary>
     /// класс описывающий все страницы

@@ -1,9 +1,5 @@
-using ModelsTableDB;
 using SelbeMex.Common;
-using SelbeMex.ViewModels;
 using DalriLin.Common;
-using DalriLin.DataModels;
-using DalriLin.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using SelbeMex.Common.Shem_TREE;
-using SelbeMex.Driver.Driver_serviceTool.Common.Shem_Etalon_TV_TC100;
 using DalriLin.Common;
 using Unversal.Interfaces;
 using System;
@@ -7,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Termostat.units;
+using AppContext = Termostat.units.AppContext;
 
 namespace SelbeMex.units
 {

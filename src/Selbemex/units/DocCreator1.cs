@@ -2,14 +2,9 @@ using System;
 using DalriLin.Unit;
 using DalriLin.Common;
 using System.Linq;
-using Termostat.InOut;
-using Termostat.General;
-using DalriLin.Unit.TCPLib;
-using DalriLin.Unit.ModbusLib;
 using System.Linq;
 using SelbeMex.Common.Shem_TREE;
 using Unversal.Interfaces;
-using Termostat.InOut;
 using Termostat.units;
 
 
@@ -563,7 +558,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(DB2Buffer.lTVs[2].SI == 0 ? "НЕТ" : DB2Buffer.lTVs[2].SI.ToString(), 1, 1, 0, 1)          
         )) +
 	    CreateTable2body0_value("<br>",1,1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         /// <summary>
         /// A formula number of 0 prints as "НЕТ".
@@ -591,7 +586,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(DB2Buffer.lTVs[2].frt == 0 ? "НЕТ" : DB2Buffer.lTVs[2].frt.ToString(), 0, 1, 0, 1) 
         )) +
 	    CreateTable2body0_value("<br>", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_dt_min()
         { return 
@@ -616,7 +611,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(DB2Buffer.lTVs[2].dt_min.ToString(), 0, 1, 0, 1)
         )) +
 	    CreateTable2body0_value("°C", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_cntdt()
         { return 
@@ -641,7 +636,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(convertdt(DB2Buffer.lTVs[2].cnt_dt), 0, 1, 0, 1)
         )) +
         CreateTable2body0_value("<br>", 0, 1, 0, 2)+
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_cntt()
         { return 
@@ -666,7 +661,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(convertt(DB2Buffer.lTVs[2].cnt_t), 0, 1, 0, 1)
         )) +
         CreateTable2body0_value("<br>", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_cntQ()
         { return 
@@ -691,7 +686,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(convertq(DB2Buffer.lTVs[2].cnt_Q), 0, 1, 0, 1)
         )) +
         CreateTable2body0_value("<br>", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_cntdM()
         { return 
@@ -717,7 +712,7 @@ namespace SelbeMex.units
         )) +
 	    
 	    CreateTable2body0_value("<br>", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_dMmax()
         { return 
@@ -742,7 +737,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(DB2Buffer.lTVs[2].dMmax.ToString(), 0, 1, 0, 1) 
         )) +
         CreateTable2body0_value("%", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         private string CreateTable2body0_t()
         { return 
@@ -767,7 +762,7 @@ namespace SelbeMex.units
         CreateTable2body0_value(DB2Buffer.lTVs[2].t_dogh.ToString(), 0, 1, 0, 1)
         )) +
         CreateTable2body0_value("°C", 0, 1, 0, 2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         /// <summary>
         /// Last row of the heat-system table, so every cell has bottom width 2. The unit is kgf/cm²
@@ -800,7 +795,7 @@ namespace SelbeMex.units
         (DevSystemSettingsBuffer.UnitOfMeasure != 0 ? "кгс/см&sup2" : "МПа")
         : 
         (DevSystemSettingsBuffer.UnitOfMeasure != 0 ? "кгс/см&sup2" : "МПа")), 0, 2, 0,2) +
-        "	<tr>\n";
+        "	</tr>\n";
         }
         /// <summary>
         /// Assembles the heat-system table and closes it. Row order matters because the first and

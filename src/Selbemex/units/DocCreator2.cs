@@ -6,13 +6,10 @@ using System.Windows;
 using System.IO;
 
 using DalriLin.Unit;
-using Termostat.Common.Utils;
-using Termostat.Common.Shem_TREE;
 using Termostat.Common.Interfaces;
 using SelbeMex.Common.Shem_TREE;
 using Unversal.Interfaces;
 using Termostat.units;
-using DalriLin.Classes;
 
 namespace SelbeMex.units
 {

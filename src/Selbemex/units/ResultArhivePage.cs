@@ -4,7 +4,7 @@ using System.Linq;
 using DalriLin.Common;
 using Termostat.Common.Interfaces;
 
-namespace Selbemex.units
+namespace SelbeMex.units
 {
     
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DalriLin.Common;
 using Termostat.Common.Interfaces;
 
-namespace Selbemex.units
+namespace SelbeMex.units
 {
     
     /// <summary>

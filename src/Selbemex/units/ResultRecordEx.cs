@@ -1,6 +1,5 @@
 using DalriLin.Common;
 using Termostat.units;
-using Unversal.Models;
 
 namespace SelbeMex.units
 {

@@ -4,7 +4,7 @@ using SelbeMex.Common.Shem_TREE;
 using DalriLin.Common;
 using Termostat.units;
 using Unversal.Interfaces;
-using Unversal.Models;
+using AppContext = Termostat.units.AppContext;
 
 namespace SelbeMex.units
 {

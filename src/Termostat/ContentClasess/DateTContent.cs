@@ -326,6 +326,8 @@ namespace Termostat.ContentClasess
             SetValue(Val);
             SetPrevValue(Prev);
             _Name = name;
+            _Min = DateTime.MinValue;
+            _Max = DateTime.MaxValue;
             Format = "dd.MM.yyyy HH.mm.ss";
             indexarray = __indexarray;
             _StrValue = StrGetVal();

@@ -1,4 +1,3 @@
-using DalriLin.Modbus;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -1,10 +1,10 @@
 using Common;
-using Common.Interface.MDEV;
 using DalriLin.Drivers.MDEV;
 using System;
 using Termostat.Interfaces;
 using Termostat.units;
 using Unversal.Interfaces;
+using AppContext = Termostat.units.AppContext;
 
 namespace DalriLin.Drivers.Test
 {

@@ -1,5 +1,4 @@
 using Common;
-using Common.Interface.MDEV;
 using DalriLin.Drivers.MDEV;
 using System;
 using Termostat.Drivers.FDEV;
@@ -7,6 +6,7 @@ using Termostat.Interfaces;
 using Termostat.units;
 using Unversal.Interfaces;
 using Termostat.Common.Interfaces;
+using AppContext = Termostat.units.AppContext;
 
 namespace DalriLin.Drivers.Test
 {

@@ -1,4 +1,3 @@
-using Common.Base;
 using DalriLin.Common;
 using DalriLin.Drivers.MDEV;
 using System;

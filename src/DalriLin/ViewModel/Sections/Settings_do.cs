@@ -5,13 +5,7 @@ using System.Windows.Threading;
 using Termostat.ContentClasess;
 using Unversal.Interfaces;
 using UEventPools;
-using Termostat.attributes;
-using Unversal.staticData;
-using Termostat.Protocols.modbus.models;
-using unvup.security;
-using Termostat.ViewModel;
 using Termostat.units;
-using Termostat.ImageClasess;
 
 
 namespace DalriLin.ViewModel.Sections

@@ -1,7 +1,5 @@
 using Termostat.ContentClasess;
 using UFileLog;
-using UIClassLibrary.Win;
-using UPSTools;
 
 namespace Termostat.Common.FlatTextBOX
 {

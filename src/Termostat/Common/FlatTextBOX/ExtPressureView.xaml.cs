@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Termostat.ContentClasess;
 using UFileLog;
-using UIClassLibrary.Classes;
-using UIClassLibrary.Win;
 
 namespace Termostat.Common.FlatTextBOX
 {

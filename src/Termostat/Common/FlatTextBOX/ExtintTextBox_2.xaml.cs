@@ -5,10 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Termostat.ContentClasess;
 using UFileLog;
-using UIClassLibrary.Classes;
-using UIClassLibrary.Win;
-using UPSTools;
-using UserWindows;
 
 namespace Termostat.Common.FlatTextBOX
 {
