@@ -3,6 +3,7 @@ using System.Windows;
 using AlneTro.Model;
 using DalriLin.Drivers.Test;
 using DalriLin.Tree;
+using DalriLin.Unit;
 using DalriLin.ViewModel;
 using DalriLin.ViewModel.Sections;
 using DalriLin.Views;
@@ -59,6 +60,7 @@ namespace DalriLin
         {
             switch (id)
             {
+                case 0xA0B0C0:
                 case 0xA0B0C0D0: return new SettingsBase_v1 { model = tb.ASettings };
                 case 0xA0B0C0D1: return new SettingsAdmin_v1 { DataContext = tb.settingsAdmin_V1 };
                 case 0xA0B0C0D2: return new SettingsDB_v1 { DataContext = tb.settingsdb };
@@ -73,7 +75,9 @@ namespace DalriLin
                 case 0xA0B2C0: return new CurrentValueControl2 { DataContext = new CurrentModel() };
                 case 0xA0B2C1: return new CurrentResultView { DataContext = new CurrentResult_Model() };
             }
-            // Тепловводы: 0x00A0B0C{1,2}D{0..2}E{0,1}
+            // Тепловводы: 0x00A0B0C{1,2}D{0..2}E{0,1}; сам тепловвод открывает свои параметры (E0).
+            if ((id >> 16) == 0xA0B0)
+                id = (id << 8) | 0xE0;
             long db = (id >> 16) & 0xFF, tv = (id >> 8) & 0xFF, page = id & 0xFF;
             if ((id >> 24) == 0xA0B0 && (db == 0xC1 || db == 0xC2) && tv >= 0xD0 && tv <= 0xD2)
             {
@@ -81,6 +85,8 @@ namespace DalriLin
                 object tvModel = model.TVs[(int)(tv - 0xD0)];
                 if (page == 0xE0)
                     return new Settings_TV_View { DataContext = tvModel };
+                if (page == 0xE1 && ((tvparams)tvModel).TV_IKs[0] is IkParams_2)
+                    return new Settings_TVIK_View_2 { DataContext = tvModel };
                 if (page == 0xE1)
                     return new Settings_TVIK_View { DataContext = tvModel };
             }

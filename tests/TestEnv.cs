@@ -21,7 +21,8 @@ namespace DalriLin.Tests
         internal static void Init()
         {
             Home = Path.Combine(Path.GetTempPath(), "dalrilin-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Home);
+            // The Personal folder is $HOME/Documents; .NET gives "" when it does not exist.
+            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Home);
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         }

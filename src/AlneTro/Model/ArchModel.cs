@@ -1449,9 +1449,9 @@ namespace AlneTro.Model
             creator.DevSystemSettingsBuffer = DalriLin.Unit.ConvertToSettings.ConvertBack_2(
                 creator.DevSystemSettingsBuffer,
                 tb.ASettings, tb.settingsAdmin_V1, tb.settingsdb, tb.settingsDI, tb.settings_Do
-                ) as DalriLin.Unit.TC100SettingsBufferMirror_new;
-            creator.DB1Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB1Buffer, tb.DB1) as DalriLin.Unit.DB;
-            creator.DB2Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB2Buffer, tb.DB2) as DalriLin.Unit.DB;
+                );
+            creator.DB1Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB1Buffer, tb.DB1);
+            creator.DB2Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB2Buffer, tb.DB2);
             creator.DBnum = DBnum-1;
             creator.TVNum = curenttv;
 
@@ -1538,7 +1538,7 @@ namespace AlneTro.Model
 
             try
             {
-                System.Diagnostics.Process.Start(t1Path);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(t1Path) { UseShellExecute = true });
 
             }
             catch
@@ -1879,12 +1879,12 @@ namespace AlneTro.Model
                 ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).settingsdb,
                 ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).settingsDI,
                 ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).settings_Do
-                ) as
-                DalriLin.Unit.TC100SettingsBufferMirror_new; 
+                )
+                ; 
 
 
-            creator.DB1Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB1Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB1) as DalriLin.Unit.DB;
-            creator.DB2Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB2Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB2) as DalriLin.Unit.DB;
+            creator.DB1Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB1Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB1);
+            creator.DB2Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(creator.DB2Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB2);
 
             iteamCreator.DevSystemSettingsBuffer = DalriLin.Unit.ConvertToSettings.ConvertBack_2(                
                 iteamCreator.DevSystemSettingsBuffer,
@@ -1893,11 +1893,11 @@ namespace AlneTro.Model
                 ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).settingsdb,
                 ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).settingsDI,
                 ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).settings_Do
-                ) as
-                DalriLin.Unit.TC100SettingsBufferMirror_new;
+                )
+                ;
 
-            iteamCreator.DB1Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(iteamCreator.DB1Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB1) as DalriLin.Unit.DB;
-            iteamCreator.DB2Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(iteamCreator.DB2Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB2) as DalriLin.Unit.DB;
+            iteamCreator.DB1Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(iteamCreator.DB1Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB1);
+            iteamCreator.DB2Buffer = DalriLin.Unit.ConvertToSettings.ConvertBack(iteamCreator.DB2Buffer, ((Termostat.TreeBuilder.Tree_Builder)AppContext.Instance.TBuilder).DB2);
 
             var firstValue = values.FirstOrDefault();
 
@@ -2000,7 +2000,7 @@ namespace AlneTro.Model
             if (!System.IO.File.Exists(t1Path)) return false; 
             try
             {
-                System.Diagnostics.Process.Start(t1Path);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(t1Path) { UseShellExecute = true });
 
             }
             catch

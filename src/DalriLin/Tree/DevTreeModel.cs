@@ -644,11 +644,11 @@ namespace DalriLin.Tree
         }
 
         /// <summary>
-        /// Assumes node 0xA0A0 exists and is a Node2.
+        /// Assumes node 0xA0B0 exists and is a Node2.
         /// </summary>
         public object SET_canSave(bool value)
         {
-            object findNode = Find_1(0xA0A0);
+            object findNode = Find_1(0xA0B0);
             ((Node2)findNode).canSave = value;
             return null;
         }

@@ -285,7 +285,7 @@ namespace DalriLin.Unit
                 // Any exception during decoding returns whatever was decoded so far, or an empty
                 // string if decoding itself failed.
                 date = Encoding.UTF8.GetString(array);
-                date = date.Remove(date.IndexOf("\0"));
+                date = date.Remove(date.IndexOf('\0'));
             }
             catch
             {
@@ -303,7 +303,7 @@ namespace DalriLin.Unit
             try
             {
                 date = Encoding.UTF8.GetString(array);
-                date = date.Remove(date.IndexOf("\0"));
+                date = date.Remove(date.IndexOf('\0'));
             }
             catch
             {
@@ -1378,7 +1378,7 @@ namespace DalriLin.Unit
         /// </summary>
         public static lDBSettings ConvertTolDBsettings(byte[] value, int num)
         {
-            lDBSettings Value = new lDBSettings();
+            lDBSettings Value = new lDBSettings(num);
             int offset;
             for (int i = 0; i < 3; i++)
             {

@@ -12,8 +12,8 @@ namespace DalriLin.Unit
         {
             // Both constructors size the arrays at 3 and 5 but leave every element null; callers
             // must fill each slot before reading it.
-            lTVs = new DalriLin.lTVSetttings[3];
-            lIKs = new DalriLin.lIKSettings[5];
+            lTVs = new DalriLin.Unit.lTVSetttings[3];
+            lIKs = new DalriLin.Unit.lIKSettings[5];
         }
         /// <summary>
         /// Same as the parameterless constructor but also sets num; the parameterless one leaves
@@ -22,8 +22,8 @@ namespace DalriLin.Unit
         public lDBSettings(int _num)
         {
             num = _num;
-            lTVs = new DalriLin.lTVSetttings[3];
-            lIKs = new DalriLin.lIKSettings[5];
+            lTVs = new DalriLin.Unit.lTVSetttings[3];
+            lIKs = new DalriLin.Unit.lIKSettings[5];
         }
         public lTVSetttings[] lTVs { get; set; }
         public lIKSettings[] lIKs { get; set; }

@@ -465,8 +465,8 @@ namespace DalriLin.Unit
             Contens[_pwr_pp_] = new UIntContent(_copy.pwr_pp);
             Contens[_cnt_rev_] = new BoolContent(_copy.cnt_rev);
             Contens[_activ_p_] = new BoolContent(_copy.Activ_p);
-            __Gmax = __Gmax;
-            __Gmin = __Gmin;
+            __Gmax = _copy.__Gmax;
+            __Gmin = _copy.__Gmin;
             Contens[2] = new FloatContent(_copy.ves);
             Contens[6] = new FloatContent(_copy.Vmax);
             Contens[7] = new FloatContent(_copy.Vmin);
@@ -916,11 +916,11 @@ namespace DalriLin.Unit
             set
             {
                 _HasChanged = value;
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                DalriLin.Common.UiDispatcher.BeginInvoke(new Action(() =>
                 {
                     eHAS_Changed?.Invoke(this, new UEventPools.ElementEventArgs(_HasChanged));
                     OnPropertyChanged(() => HasChanged);
-                }), System.Windows.Threading.DispatcherPriority.ContextIdle);
+                }), true);
             }
         }
         /// <summary>
@@ -1045,8 +1045,8 @@ namespace DalriLin.Unit
             Contens[_pwr_pp_] = new UIntContent(_copy.pwr_pp);
             Contens[_cnt_rev_] = new BoolContent(_copy.cnt_rev);
             Contens[_activ_p_] = new BoolContent(_copy.Activ_p);
-            __Gmax = __Gmax;
-            __Gmin = __Gmin;
+            __Gmax = _copy.__Gmax;
+            __Gmin = _copy.__Gmin;
             Contens[2] = new FloatContent(_copy.ves);
             Contens[6] = new FloatContent(_copy.Vmax);
             Contens[7] = new FloatContent(_copy.Vmin);
@@ -1354,7 +1354,7 @@ namespace DalriLin.Unit
                 float base_ = value;
                 if (_Pdog_base.Equals(base_)) return;
                 _Pdog_base = value;
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                DalriLin.Common.UiDispatcher.BeginInvoke(new Action(() =>
                 {
                     (Contens[_Pdog_] as FloatContent).SetValue_n((float)Math.Round(base_, 3));
                     (Contens[_Pdog_2_] as FloatContent).SetValue_n((float)Math.Round(base_ / 0.0980665f, 3));
@@ -1400,7 +1400,7 @@ namespace DalriLin.Unit
                 float base_ = value;
                 if (_Pmax_base.Equals(base_)) return;
                 _Pmax_base = value;
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                DalriLin.Common.UiDispatcher.BeginInvoke(new Action(() =>
                 {
                     (Contens[_Pmax_] as FloatContent).SetValue_n((float)Math.Round(base_, 3));
                     (Contens[_Pmax_2_] as FloatContent).SetValue_n((float)Math.Round(base_ / 0.0980665f, 3));

@@ -152,20 +152,19 @@ namespace DalriLin.ViewModel
             this.OnPropertyChanged(() => this.ArhiveResult);
         }
         /// <summary>
-        /// End of a wait period. If loading is still on and periodic mode is on, the cycle stops
-        /// here; otherwise a new read is started. A cancelled wait has already cleared
-        /// LoadArhiveNow, so it also falls through to a new read.
+        /// End of a wait period. If loading is still on and periodic mode is on, a new read is
+        /// started; otherwise the cycle stops here. A cancelled wait has already cleared
+        /// LoadArhiveNow, so it also stops.
         /// </summary>
         private void _BWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (LoadArhiveNow == true && IsPeriod == true)
             {
-                LoadArhiveNow = false;
+                this.getValue();
             }
             else
             {
-                LoadArhiveNow = true;
-                this.getValue();
+                LoadArhiveNow = false;
             }
         }
         /// <summary>
@@ -247,6 +246,7 @@ namespace DalriLin.ViewModel
                         // In periodic mode the flag stays set so the wait-and-repeat cycle keeps
                         // running.
                         if (IsPeriod == false) this.LoadArhiveNow = false;
+                        else _BWorker.RunWorkerAsync();
                         break;
                     default: break;
                 }

@@ -23,7 +23,7 @@ namespace SelbeMex.Drivers
             // curjob is set before the cancellation check, so it names the requested job even when
             // the worker returns at once without doing anything.
             curjob = (WorkProc_Type)e.Argument;
-            if (WorkProc.CancellationPending) return;
+            if (WorkProc.CancellationPending) { e.Cancel = true; return; }
 
             // Each case that shows progress sets NeedVisibleProgress before starting the read.
             // ReadMonthArhiv, DB1Settins and SettingsLoad do not set it, so progress visibility
@@ -45,7 +45,7 @@ namespace SelbeMex.Drivers
                         {
                             fCopy_To(sender, e);
                         }
-                        else if (InOutProtocol.Device.CT == ConnectionType.COM || InOutProtocol.Device.CT == ConnectionType.DevV2)
+                        else if (InOutProtocol.Device.CT == ConnectionType.DevV1 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                         {
                             // This check repeats the one at entry, so a cancel requested while the
                             // status update ran still stops the device read before it starts.
@@ -323,6 +323,7 @@ namespace SelbeMex.Drivers
                         break;
                     }
                 case WorkProc_Type.SetConnectParamToDev:
+                case WorkProc_Type.SetConnectParamToDev_:
                     {
                         Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Запись настроек соединения..."));
                         SetConnectParamToDev(sender, e);
@@ -364,6 +365,8 @@ namespace SelbeMex.Drivers
 
 
             }
+            // A job stopped by CancelAsync completes as cancelled, so the models see e.Cancelled.
+            if (WorkProc.CancellationPending) e.Cancel = true;
 
         }
 

@@ -570,7 +570,7 @@ namespace SelbeMex.Drivers
             byte[] buff = InOutProtocol.ReadBytesMassive(1372, 26);
             if (InOutProtocol.HasError){ throw new Exception(); }
             Singleton<AppContext>.Instance.WorkMode = BitConverter.ToUInt32(buff, 0);
-            DateTime devtime = getcurentDtime(buff, 8);
+            DateTime devtime = BConverter.getcurentDtime(buff, 8);
             
             DateTime ttt = DevSystembuf.CurrentDtime;
             TimeSpan dif = ((ttt < devtime) ? devtime - ttt : ttt - devtime);

@@ -16,7 +16,6 @@ using EventPoolEnum;
 using SelbeMex.units;
 
 
-using r = Termostat.Common.Resources.Resources;
 using AppContext = Termostat.units.AppContext;
 namespace SelbeMex.Drivers
 {
@@ -209,9 +208,9 @@ namespace SelbeMex.Drivers
             e.Result = (WorkProc_Type)e.Argument;
             // The clock is only read for file and DevV2 connections; for other connection types
             // nothing is read and Result alone is set.
-            if (InOutProtocol.Device.CT == ConnectionType.File ||InOutProtocol.Device.CT== ConnectionType.DevV2)
+            if (InOutProtocol.Device.CT == ConnectionType.DevV1 ||InOutProtocol.Device.CT== ConnectionType.DevV2)
             {
-                InOutProtocol.Open();
+                InOutProtocol.Open(0);
                 try
                 {
                     Byte[] buffer;
@@ -223,7 +222,7 @@ namespace SelbeMex.Drivers
                         if (InOutProtocol.HasError) throw new Exception();
 
                         Singleton<AppContext>.Instance.WorkMode = BitConverter.ToUInt32(buffer, 0);
-                        DevSystembuf.CurrentDtime = getcurentDtime(buffer, 8);
+                        DevSystembuf.CurrentDtime = BConverter.getcurentDtime(buffer, 8);
                     }
                     catch
                     {
@@ -232,7 +231,7 @@ namespace SelbeMex.Drivers
                 }
                 finally 
                 {
-                    InOutProtocol.Close();
+                    InOutProtocol.Close(0);
                 }
             }
 
@@ -248,7 +247,7 @@ namespace SelbeMex.Drivers
                 throw new Exception();
             }
             Singleton<AppContext>.Instance.WorkMode = BitConverter.ToUInt32(buffer, 0);
-            DevSystembuf.CurrentDtime = getcurentDtime(buffer, 8);
+            DevSystembuf.CurrentDtime = BConverter.getcurentDtime(buffer, 8);
             DateTime lastime = DateTime.Now;
             TimeSpan datet;
             if (lastime < DevSystembuf.CurrentDtime)
@@ -504,7 +503,7 @@ namespace SelbeMex.Drivers
                             case 10: //Статус сообщения 31(1Ah). Запрошенная запись архива отсутствует(Проблемы при однократном чтении)
                                 try
                                 {
-                                    InOutProtocol.Close();
+                                    InOutProtocol.Close(0);
                                 }
                                 catch
                                 { }
@@ -574,7 +573,7 @@ namespace SelbeMex.Drivers
             ArhBuffer.Clear();
             try
             {
-                InOutProtocol.Open();
+                InOutProtocol.Open(0);
                 bool Read = true;
                 bool todo = true;
 
@@ -732,7 +731,7 @@ namespace SelbeMex.Drivers
             finally
             {
                 // The connection is closed on every exit path, including the early returns above.
-                InOutProtocol.Close();
+                InOutProtocol.Close(0);
             }
         }
 

@@ -8,14 +8,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Windows.Forms;
 using Termostat.Drivers.FDEV;
 using Termostat.Interfaces;
 using Termostat.units;
 using Unversal.Interfaces;
-using static DalriLin.ViewModel.PropertyDevice;
 using AppContext = Termostat.units.AppContext;
-using Device = IxdevelTC100Collection.TC100.DEV.Device;
 
 #endregion
 

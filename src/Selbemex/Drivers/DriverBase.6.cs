@@ -868,7 +868,7 @@ namespace SelbeMex.Drivers
         /// </summary>
         public void GetHourRange()
         {
-            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.Serial ||
+            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV1 ||
                 InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.ReadHourDevRange);
         }
@@ -877,24 +877,24 @@ namespace SelbeMex.Drivers
         /// </summary>
         public void GetDayRange()
         {
-            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.Serial || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
+            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV1 || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.ReadDayDevRange);
             else
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.ReadMonthDevRange);
         }
         public void GetMonthRange()
         {
-            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.Serial || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
+            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV1 || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.ReadMonthDevRange);
         }
         public void GetNSRange()
         {
-            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.Serial || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
+            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV1 || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.ReadNSDevRange);
         }
         public void GetJNSRange()
         {
-            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.Serial || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
+            if (InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV1 || InOutProtocol.Device.CT == Termostat.Common.Interfaces.ConnectionType.DevV2)
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.ReadJASDevRange);
 
         }

@@ -390,7 +390,7 @@ namespace SelbeMex.Drivers
 
                 // On DevV2 and DevV3 a 4-byte value is read from device address 1372. maxlen is
                 // read but not used afterwards.
-                if (InOutProtocol.Device.CT == ConnectionType.DevV3 || InOutProtocol.Device.CT == ConnectionType.DevV2)
+                if (InOutProtocol.Device.CT == ConnectionType.DevV2 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                 {
 
                     byte[] b = InOutProtocol.ReadBytesMassive_not_reopen(1372, 2);
@@ -408,7 +408,7 @@ namespace SelbeMex.Drivers
                
                
                 #region !!!CODE V2!!!
-                if (InOutProtocol.Device.CT == ConnectionType.DevV3 || InOutProtocol.Device.CT == ConnectionType.DevV2)
+                if (InOutProtocol.Device.CT == ConnectionType.DevV2 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                 {
                     // On DevV2 and DevV3 the settings area is built from eight device ranges into
                     // a buffer of 8 * 32 * 8 = 2048 bytes, which is pre-filled with 0xFF. The
@@ -465,7 +465,7 @@ namespace SelbeMex.Drivers
 
                 // Pages 16 to 24 are copied page by page only for other connection types. DevV2
                 // and DevV3 get filler here.
-                if (InOutProtocol.Device.CT == ConnectionType.DevV3 || InOutProtocol.Device.CT == ConnectionType.DevV2)
+                if (InOutProtocol.Device.CT == ConnectionType.DevV2 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                     WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                 else
                     for (ushort i = current; i < end; i++)
@@ -502,7 +502,7 @@ namespace SelbeMex.Drivers
                 {
                     return;
                 }
-                if (InOutProtocol.Device.CT == ConnectionType.DevV3 || InOutProtocol.Device.CT == ConnectionType.DevV2)
+                if (InOutProtocol.Device.CT == ConnectionType.DevV2 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                     WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                 else
                 {
@@ -536,7 +536,7 @@ namespace SelbeMex.Drivers
 
                 current += ready; end += ready;
                 offset = current;
-                if (InOutProtocol.Device.CT == ConnectionType.DevV3 || InOutProtocol.Device.CT == ConnectionType.DevV2)
+                if (InOutProtocol.Device.CT == ConnectionType.DevV2 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                     WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                 else
                 {

@@ -108,7 +108,7 @@ namespace SelbeMex.Drivers
             InOutProtocol.Device.CT = ConnectionType.noConnect;
 
             ((FileDev)InOutProtocol.Device).Filename = defaultpath;
-            ((FileDev)WorkProtocol.Device).defaultFilename = defaultpath;
+            ((FileDev)InOutProtocol.Device).defaultFilename = defaultpath;
 
             WorkProc = new BackgroundWorker();
             WorkProc.WorkerSupportsCancellation = true;
@@ -303,7 +303,7 @@ namespace SelbeMex.Drivers
                 // converted.
                 CurResultBuffer = WorkProtocol.convertarraytoArhive_(getresBytes, getresBytes_smscnt);
 
-                DateTime dt = getcurentDtime(getrescrc, 0);
+                DateTime dt = BConverter.getcurentDtime(getrescrc, 0);
                 // Result records are stamped with the end of the previous full hour. For example,
                 // a device time of 14:23 gives 14:59, then 13:59 after the AddHours(-1).
                 DateTime lasthoure = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, 59, 0, 0);
@@ -412,7 +412,7 @@ namespace SelbeMex.Drivers
                             // WorkMode comes from the first 4 bytes of the 38-byte block. The
                             // device time is decoded from offset 8 of the same block.
                             Singleton<AppContext>.Instance.WorkMode = BitConverter.ToUInt32(buf, 0);
-                            DevSystembuf.CurrentDtime = getcurentDtime(buf, 08);
+                            DevSystembuf.CurrentDtime = BConverter.getcurentDtime(buf, 08);
                         }
                         catch
                         {
@@ -471,7 +471,7 @@ namespace SelbeMex.Drivers
                             byte[] buf = InOutProtocol.ReadBytesMassive_not_reopen(1372, 38);
                             if (InOutProtocol.HasError) throw new Exception();
                             Singleton<AppContext>.Instance.WorkMode = BitConverter.ToUInt32(buf, 0);
-                            DevSystembuf.CurrentDtime = getcurentDtime(buf, 08);
+                            DevSystembuf.CurrentDtime = BConverter.getcurentDtime(buf, 08);
                         }
                         catch
                         {

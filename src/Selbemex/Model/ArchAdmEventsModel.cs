@@ -82,7 +82,7 @@ namespace SelbeMex.Model
 
             // If no program is registered to open the file the report is still written; the
             // failure to open it is ignored.
-            try { Process.Start(hpath); }
+            try { Process.Start(new ProcessStartInfo(hpath) { UseShellExecute = true }); }
             catch {
             }
 

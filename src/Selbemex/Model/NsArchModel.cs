@@ -80,7 +80,7 @@ namespace SelbeMex.Model
                     returnaddr = doc.DocCreator_1(path);
                     // Opening the report goes through the shell's default HTML handler; a failure
                     // to launch is ignored after the file is written.
-                    try { Process.Start(path); } catch { }
+                    try { Process.Start(new ProcessStartInfo(path) { UseShellExecute = true }); } catch { }
 
 
                 }
@@ -255,7 +255,7 @@ namespace SelbeMex.Model
             comand = 1;
             // DevV0 and DevV2 connections can report the range directly; other connection types
             // read the whole archive and SetRange takes the first and last record.
-            if (driver.InOutProtocol.Device.CT == ConnectionType.DevV0 ||
+            if (driver.InOutProtocol.Device.CT == ConnectionType.DevV1 ||
               driver.InOutProtocol.Device.CT == ConnectionType.DevV2)
                 driver.GetNSRange();
             else

@@ -250,24 +250,24 @@ namespace SelbeMex.units
                     item1 = item0 - 1;
                     try
                     {
-                        // The hourly table is indexed by frt directly, not frt - 1; each lookup
+                        // The table is indexed by frt - 1, as in the other copies; each lookup
                         // has its own catch so an out-of-range frt skips only that column.
-                        if (frts.Where(it => TF.tmpVMQ_2[item1, it, 7] == 1).ToList().Count != 0) TempVisibilityRecord.dM = true;
+                        if (frts.Where(it => TF.tmpVMQ_2[item1, it - 1, 7] == 1).ToList().Count != 0) TempVisibilityRecord.dM = true;
                     }
                     catch { }
                     try
                     {
-                        if (frts.Where(it => TF.tmpVMQ_2[item1, it, 8] == 1).ToList().Count != 0) TempVisibilityRecord.Q = true;
+                        if (frts.Where(it => TF.tmpVMQ_2[item1, it - 1, 8] == 1).ToList().Count != 0) TempVisibilityRecord.Q = true;
                     }
                     catch { }
                     try
                     {
-                        if (frts.Where(it => TF.tmpVMQ_2[item1, it, 9] == 1).ToList().Count != 0) TempVisibilityRecord.Qc = true;
+                        if (frts.Where(it => TF.tmpVMQ_2[item1, it - 1, 9] == 1).ToList().Count != 0) TempVisibilityRecord.Qc = true;
                     }
                     catch { }
                     try
                     {
-                        if (frts.Where(it => TF.tmpVMQ_2[item1, it, 3] == 1).ToList().Count != 0) TempVisibilityRecord.dV = true;
+                        if (frts.Where(it => TF.tmpVMQ_2[item1, it - 1, 3] == 1).ToList().Count != 0) TempVisibilityRecord.dV = true;
                     }
                     catch { }
                     if (TF.tmpTP[item1, 6] == 1) TempVisibilityRecord.dt = true;

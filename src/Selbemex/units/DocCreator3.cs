@@ -42,17 +42,6 @@ namespace SelbeMex.units
 ";
         }
 
-        /// <summary>
-        /// Канал НС: 0..2 - ТВ1..ТВ3 БД1, 3..5 - ТВ1..ТВ3 БД2, 6 - общие.
-        /// </summary>
-        private string ChannalToStr(int ch)
-        {
-            if (ch >= 0 && ch < 3) return "БД1 ТВ" + (ch + 1).ToString();
-            if (ch >= 3 && ch < 6) return "БД2 ТВ" + (ch - 2).ToString();
-            if (ch == 6) return "Общие";
-            return ch.ToString();
-        }
-
         private string CreateTablebody0_value(string value, int top, int bottom, int left, int right)
         {
             return "<td style =\"border-top: " + top.ToString() + "px solid #000000; border-bottom: " + bottom.ToString() + "px solid #000000; border-left: " + left.ToString() + "px solid #000000; border-right: " + right.ToString() + "px solid #000000\" align=\"center\" valign=middle >" + value + "</td>\n";
@@ -86,7 +75,7 @@ namespace SelbeMex.units
                 docbody1 += "         <tr>\n";
                 docbody1 += CreateTablebody0_value((j + 1).ToString(), 0, 1, 2, 1);
                 docbody1 += CreateTablebody0_value(val.DateAndTime.ToString("dd.MM.yyyy HH:mm:ss"), 0, 1, 0, 1);
-                docbody1 += CreateTablebody0_value(ChannalToStr(val.Channal), 0, 1, 0, 1);
+                docbody1 += CreateTablebody0_value(val.ChStr, 0, 1, 0, 1);
                 docbody1 += CreateTablebody0_text(val.Text, 0, 1, 0, 2);
                 docbody1 += "         </tr>\n";
                 j++;

@@ -22,6 +22,7 @@ namespace SelbeMex.units
             sM = new string[3];
             NSbits = new bool[32];
             NStvbits = new bool[32];
+            M_ns = new bool[3];
 
             for (int i = 0; i < 3; i++)
             {
@@ -51,6 +52,7 @@ namespace SelbeMex.units
             sM = new string[3];
             NSbits = new bool[32];
             NStvbits = new bool[32];
+            M_ns = new bool[3];
             isMKS = false;
 
             if (!isEmpty)
@@ -92,6 +94,7 @@ namespace SelbeMex.units
             sM = new string[3];
             NSbits = new bool[32];
             NStvbits = new bool[32];
+            M_ns = new bool[3];
             isMKS = false;
 
             if (!isEmpty)
@@ -797,8 +800,8 @@ namespace SelbeMex.units
         {
             if (isEmpty)
             {
-                // For an empty record sQ is left unchanged; only sQc is blanked.
-                sQc = " ";
+                // For an empty record sQ is blanked, as setQc blanks sQc.
+                sQ = " ";
             }
             else if (NStvbits[0])
             {

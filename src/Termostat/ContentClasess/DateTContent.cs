@@ -132,6 +132,7 @@ namespace Termostat.ContentClasess
 
             if (DateTime.TryParse(_StrValue, out time) == false)
             {
+                DateTime.TryParseExact(_StrValue, _Format, ci, DateTimeStyles.None, out time);
             }
 
             return time;
@@ -183,7 +184,7 @@ namespace Termostat.ContentClasess
 
             CultureInfo ci = new CultureInfo("ru-RU", false);
 
-            if (DateTime.TryParse(value, out result) == false)
+            if (DateTime.TryParse(value, out result) == false && DateTime.TryParseExact(value, _Format, ci, DateTimeStyles.None, out result) == false)
             {
                 error = "Введите число.";
                 return error;

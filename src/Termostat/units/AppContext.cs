@@ -30,7 +30,6 @@ namespace Termostat.units
             iuniversalSettings = _Settings.Base;
             IKhtm = LoadHelp("IK");
             tpramhtm = LoadHelp("tpram");
-            TC = new TreeCreator();
         }
 
         private readonly AppSettingsXML _Settings;
@@ -61,7 +60,16 @@ namespace Termostat.units
 
         public Dictionary<int, htmlStore> tpramhtm { get; set; }
 
-        public TreeCreator TC { get; set; }
+        private TreeCreator _TC;
+
+        /// <summary>
+        /// Создаётся при первом обращении: TreeCreator сам читает справку из контекста.
+        /// </summary>
+        public TreeCreator TC
+        {
+            get { return _TC ?? (_TC = new TreeCreator()); }
+            set { _TC = value; }
+        }
 
         public TreeFactory TF { get; set; }
 

@@ -151,6 +151,9 @@ namespace DalriLin.Drivers.MDEV
                     else
                         Port = portcollection.FirstOrDefault();
                 }
+            // A path (a pty on Linux, e.g. /tmp/ttyA) is not listed by GetPortNames; it is used as given.
+            if (!string.IsNullOrEmpty(__portname) && __portname.Trim().StartsWith("/") && Port.PortName != __portname.Trim())
+                Port = new SerialPort(__portname.Trim());
 
 
 

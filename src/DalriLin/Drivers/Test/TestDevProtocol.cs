@@ -327,8 +327,8 @@ namespace DalriLin.Drivers.Test
                 count++;
 
             }
-            // Reaching the retry limit returns null even when the last read succeeded.
-            if (!(count < TryCount))
+            // Reaching the retry limit without a successful read returns null.
+            if (!(count < TryCount) && trying)
             {
                 return null;
             }
@@ -797,7 +797,7 @@ namespace DalriLin.Drivers.Test
                 count++;
 
             }
-            if (!(count < TryCount))
+            if (!(count < TryCount) && trying)
             {
                 return null;
             }

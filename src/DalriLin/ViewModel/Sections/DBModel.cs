@@ -139,9 +139,8 @@ namespace DalriLin.ViewModel.Sections
 
             num = 0;
             setIKArray();
-            // count + 1 fills only the first three channel slots here, while the numbered
-            // constructor fills all five.
-            for (int i = 0; i < count + 1; i++)
+            // count + 3 fills all five channel slots, as the numbered constructor does.
+            for (int i = 0; i < count + 3; i++)
             {
                 IKs[i] = setNewik();
             }
@@ -445,9 +444,8 @@ namespace DalriLin.ViewModel.Sections
                                 SHchWin2.Model.SetShemParam((int)TV2.ShemNum.Value, TV2.frt.Value);
                                 bool? res = SHchWin2.ShowDialog();
                                 setshem(SHchWin2, res, tvnum);
-                                // This branch updates TV1 and not TV2, even though the second
-                                // input's scheme is the one that changed.
-                                TV1.Update();
+                                // The second input's scheme is the one that changed.
+                                TV2.Update();
                                 if (num == 0)
                                 {
                                     ((Tree_Builder)AppContext.Instance.TBuilder).DTm.SetShemNum(2695938512, TV1.GetNum());

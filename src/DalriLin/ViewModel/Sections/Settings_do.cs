@@ -238,14 +238,14 @@ namespace DalriLin.ViewModel.Sections
                 // Events are raised later, at ContextIdle priority, so listeners read _HasChanged
                 // at that point, not the value that was assigned here. This needs
                 // Application.Current to exist.
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                DalriLin.Common.UiDispatcher.BeginInvoke(new Action(() =>
                 {
                     eHAS_Changed?.Invoke(this, new ElementEventArgs(_HasChanged));
                     // The same ActivateParam id is used for both the change lamp and the error
                     // lamp in the tree.
                     Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(2695938259L, _HasChanged)));
                     OnPropertyChanged(() => HasChanged);
-                }), DispatcherPriority.ContextIdle);
+                }), true);
             }
         }
         protected bool _HasError;

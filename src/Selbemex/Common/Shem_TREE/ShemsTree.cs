@@ -51,7 +51,7 @@ namespace SelbeMex.Common.Shem_TREE
 				{
 					int _step = step;
 					int parentkey = -1;
-					if(step<=Keys.Count)
+					if(step<Keys.Count)
 					{
 						parentkey = Keys[step];
 						Node _parentNode = node.Children[parentkey];

@@ -1072,7 +1072,7 @@ namespace Termostat.Drivers.FDEV
                 // The text ends at the first NUL. With no NUL, IndexOf gives -1 and Remove throws,
                 // so the whole decoded string is returned. A range outside tmp returns "".
                 Val = Encoding.GetEncoding(RU_Encoding).GetString(tmp, (int)offset, (int)len);
-                Val = Val.Remove(Val.IndexOf("\0"));
+                Val = Val.Remove(Val.IndexOf('\0'));
             }
             catch
             {

@@ -77,7 +77,7 @@ namespace Utility.Tool.Controls.View
             // from the text now shown.
             if (popChioce.IsOpen == true) { popChioce.IsOpen = false; }
             //浮动按钮弹出日期时间选择，并确定的时候赋值
-            TDateTimeView controls = new TDateTimeView(textBlock1.Text, TimeFormat, DataFormat);
+            TDateTimeView_H controls = new TDateTimeView_H(textBlock1.Text, TimeFormat, DataFormat);
             // Runs when the picker confirms. dateTimeStr is expected as a date part and a time
             // part separated by one space.
             controls.DateTimeOK += dateTimeStr =>

@@ -76,7 +76,7 @@ namespace Utility.Tool.Controls.View
             // Closing first lets a repeated click swap in a picker built from the text now shown.
             if (popChioce.IsOpen == true) { popChioce.IsOpen = false; }
             //浮动按钮弹出日期时间选择，并确定的时候赋值
-            TDateTimeView controls = new TDateTimeView(textBlock1.Text, TimeFormat, DataFormat);
+            TDateTimeView_H controls = new TDateTimeView_H(textBlock1.Text, TimeFormat, DataFormat);
             // Called on confirm with the chosen text: a date part, one space, then a time part.
             controls.DateTimeOK += dateTimeStr =>
             {

@@ -76,7 +76,7 @@ namespace Utility.Tool.Controls.View
             // Closing first makes a repeated click swap in a picker built from the current text.
             if (popChioce.IsOpen == true) { popChioce.IsOpen = false; }
             //浮动按钮弹出日期时间选择，并确定的时候赋值
-            TDateTimeView controls = new TDateTimeView(textBlock1.Text, TimeFormat, DataFormat);
+            TDateTimeView_H controls = new TDateTimeView_H(textBlock1.Text, TimeFormat, DataFormat);
             // Confirm handler. The chosen text must hold a date part and a time part split by one
             // space.
             controls.DateTimeOK += dateTimeStr =>

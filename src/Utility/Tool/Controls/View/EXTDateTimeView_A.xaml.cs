@@ -40,7 +40,7 @@ namespace Utility.Tool.Controls.View
             {
                 popChioce.IsOpen = false;
             }
-            TDateTimeView_A d = new TDateTimeView_A(textBlock1.Text, TimeFormat, DataFormat);
+            TDateTimeView_H d = new TDateTimeView_H(textBlock1.Text, TimeFormat, DataFormat);
             d.DateTimeOK += (string dateTimeStr) =>
             {
                 textBlock1.Text = dateTimeStr;

@@ -1,0 +1,180 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using CommandSample;
+using DalriLin.Common;
+using DalriLin.Tree;
+using DalriLin.Unit;
+using DalriLin.ViewModel.Sections;
+using SelbeMex.Common.Shem_TREE;
+using SelbeMex.Drivers;
+using SelbeMex.units;
+using Termostat.Interfaces;
+using UEventPools;
+using AppContext = Termostat.units.AppContext;
+
+namespace Termostat.TreeBuilder
+{
+    /// <summary>
+    /// Сеанс работы с прибором для одного кода дерева: дерево (DTm), модели разделов настроек,
+    /// лампы дерева и команды чтения, записи и печати настроек узла "Параметры".
+    /// </summary>
+    public class Tree_Builder : BaseModel, IDisposable
+    {
+        /// <summary>
+        /// Узел "Параметры"
+        /// </summary>
+        public const long ParamsNodeID = 0xA0B0;
+
+        // листы ТВ1-ТВ3 БД1 и БД2 (подпись схемы)
+        private static readonly long[] DB1TVs = { 0xA0B0C1D0, 0xA0B0C1D1, 0xA0B0C1D2 };
+        private static readonly long[] DB2TVs = { 0xA0B0C2D0, 0xA0B0C2D1, 0xA0B0C2D2 };
+
+        public int TreeCode { get; set; }
+
+        public IDev Dev { get; set; }
+
+        public DevTreeModel DTm { get; set; }
+
+        public Settings_Base ASettings { get; set; }
+
+        public SettingsAdminVM_v1 settingsAdmin_V1 { get; set; }
+
+        public Settingsdb settingsdb { get; set; }
+
+        public SettingsDI_VM settingsDI { get; set; }
+
+        public Settings_do settings_Do { get; set; }
+
+        public DBModel DB1 { get; set; }
+
+        public DBModel DB2 { get; set; }
+
+        public Tree_Builder(int code, IDev dev)
+        {
+            TreeCode = code;
+            Dev = dev;
+            // модели разделов читают код дерева при создании
+            AppContext.Instance.TreeCode = code;
+
+            DTm = new DevTreeModel(code);
+
+            ASettings = new Settings_Base();
+            settingsAdmin_V1 = new SettingsAdminVM_v1();
+            settingsdb = new Settingsdb();
+            switch (code)
+            {
+                case SchemeCodes.Code_TREE_11_2:
+                case SchemeCodes.Code_TREE_12_2:
+                case SchemeCodes.Code_TREE_13:
+                    settingsDI = new SettingsDI_VM_2();
+                    break;
+                default:
+                    settingsDI = new SettingsDI_VM();
+                    break;
+            }
+            settings_Do = new Settings_do();
+            DB1 = new DBModel(0);
+            DB2 = new DBModel(1);
+
+            for (int i = 0; i < 3; i++)
+            {
+                DTm.SetShemNum(DB1TVs[i], DB1.TVs[i].GetNum());
+                DTm.SetShemNum(DB2TVs[i], DB2.TVs[i].GetNum());
+            }
+
+            AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), OntreeLampChanged);
+            AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OntreeLampError.ToString(), OntreeLampError);
+
+            DTm.SetCommand_GetSettings(ParamsNodeID, new DelegateCommand(GetSettings));
+            DTm.SetCommand_SetSettings(ParamsNodeID, new DelegateCommand(SetSettings));
+            DTm.SetCommand_Print(ParamsNodeID, new DelegateCommand(PrintSettings));
+        }
+
+        #region Лампы дерева
+
+        /// <summary>
+        /// Param - ActivateParam: код узла и горит/погасла
+        /// </summary>
+        private void OntreeLampChanged(object sender, EventArgs e)
+        {
+            ActivateParam p = (e as ElementEventArgs)?.Param as ActivateParam;
+            if (p == null)
+                return;
+            if (p.Value)
+                DTm.SETHasCHBuble(p.idPoint);
+            else
+                DTm.ClearHasCHBuble(p.idPoint);
+        }
+
+        private void OntreeLampError(object sender, EventArgs e)
+        {
+            ActivateParam p = (e as ElementEventArgs)?.Param as ActivateParam;
+            if (p == null)
+                return;
+            if (p.Value)
+                DTm.SETHasERBuble(p.idPoint);
+            else
+                DTm.ClearHasERBuble(p.idPoint);
+        }
+
+        #endregion
+
+        #region Команды
+
+        private void GetSettings(object o)
+        {
+            AppContext.Instance.Driver.GetSettings();
+        }
+
+        private void SetSettings(object o)
+        {
+            AppContext.Instance.Driver.SetSetting();
+        }
+
+        /// <summary>
+        /// Отчет о настроечных параметрах (DocCreator1) по значениям разделов; файл в папке
+        /// заводского номера, затем открывается
+        /// </summary>
+        private void PrintSettings(object o)
+        {
+            DriverBase driver = (DriverBase)AppContext.Instance.Driver;
+            DocCreator1 doc = new DocCreator1();
+            doc.DevSystemSettingsBuffer = ConvertToSettings.ConvertBack_2(doc.DevSystemSettingsBuffer,
+                ASettings, settingsAdmin_V1, settingsdb, settingsDI, settings_Do);
+            doc.DB1Buffer = ConvertToSettings.ConvertBack(doc.DB1Buffer, DB1);
+            doc.DB2Buffer = ConvertToSettings.ConvertBack(doc.DB2Buffer, DB2);
+            doc.DevIdBuffer = driver.DevIDBuffer;
+
+            string SN = doc.DevSystemSettingsBuffer.SerNum;
+            string folder = driver.WorkProtocol.CretePath("sum_sn" + SN);
+            string name = "settings_SN_" + SN + "_" + DateTime.Now.ToString("ddMMyyyy_HHmmss");
+            string path;
+            int cnt = 0;
+            do
+            {
+                path = Path.Combine(folder, name + "_" + cnt.ToString() + ".html");
+                cnt++;
+            } while (File.Exists(path));
+
+            File.WriteAllText(path, doc.DocCreator_1(), Encoding.GetEncoding(1251));
+            try { Process.Start(new ProcessStartInfo(path) { UseShellExecute = true }); }
+            catch { }
+        }
+
+        #endregion
+
+        public void Dispose()
+        {
+            try
+            {
+                AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), OntreeLampChanged);
+                AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OntreeLampError.ToString(), OntreeLampError);
+            }
+            catch { }
+            if (DB1 != null) DB1.UnSubscribe();
+            if (DB2 != null) DB2.UnSubscribe();
+        }
+    }
+}
