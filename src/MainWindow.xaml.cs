@@ -23,6 +23,8 @@ namespace DalriLin
         public MainWindow()
         {
             InitializeComponent();
+            AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(),
+                (s, e) => Dispatcher.BeginInvoke(new Action(() => Status.Text = Convert.ToString(((ElementEventArgs)e).Param))));
             ShowTree();
         }
 

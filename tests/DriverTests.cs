@@ -174,10 +174,17 @@ namespace DalriLin.Tests
             Page(dump, 0, img);
             File.WriteAllBytes(((FileDev)d.InOutProtocol.Device).Filename, dump);
 
-            Run(d, d.GetSettings, WorkProc_Type.Copy_To);
-            Run(d, d.GetSystemSettings, WorkProc_Type.SysSettigs);
-            Run(d, d.GetDB1SettinsCH, WorkProc_Type.DB1Settins);
-            Run(d, d.GetDB2SettinsCH, WorkProc_Type.DB2Settins);
+            // команда "Прочитать" узла "Параметры", как ее дает сеанс Buider
+            new Buider((int)ConnectionType.FileV1, d.InOutProtocol.Device);
+            Tree_Builder tb = AppContext.Instance.TBuilder;
+            var node = (Termostat.Tree.Node2)tb.DTm.Devices[0].Childrens.First(n => n.ID == Tree_Builder.ParamsNodeID);
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            node.GetSettingsCommand.Execute(null);
+            // после обработчика сеанса: значения уже в разделах
+            d.WorkProc.RunWorkerCompleted += (s, e) => { if (!e.Cancelled && e.Error == null && (WorkProc_Type)e.Result == WorkProc_Type.SettingsLoad) done.Set(); };
+            Assert.True(done.Wait(60000));
+            Assert.Equal(7, tb.ASettings.Address.Value);
+            Assert.Equal("12345678", tb.settingsAdmin_V1.SerNum.Value);
 
             Assert.Equal(7, d.DevSystembuf.Address);
             Assert.Equal(19200, d.DevSystembuf.BaudRate);

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -10,6 +11,7 @@ using DalriLin.ViewModel.Sections;
 using SelbeMex.Common.Shem_TREE;
 using SelbeMex.Drivers;
 using SelbeMex.units;
+using Termostat.Common.Interfaces;
 using Termostat.Interfaces;
 using UEventPools;
 using AppContext = Termostat.units.AppContext;
@@ -123,9 +125,56 @@ namespace Termostat.TreeBuilder
 
         #region Команды
 
+        /// <summary>
+        /// Чтение настроек: копия памяти, системные настройки, БД1, БД2; по окончании значения
+        /// буферов драйвера переносятся в разделы.
+        /// </summary>
         private void GetSettings(object o)
         {
+            DriverBase driver = (DriverBase)AppContext.Instance.Driver;
+            driver.WorkProc.RunWorkerCompleted -= SettingsRead_Completed;
+            driver.WorkProc.RunWorkerCompleted += SettingsRead_Completed;
             AppContext.Instance.Driver.GetSettings();
+        }
+
+        private void SettingsRead_Completed(object sender, RunWorkerCompletedEventArgs e)
+        {
+            DriverBase driver = (DriverBase)AppContext.Instance.Driver;
+            if (e.Cancelled || e.Error != null)
+            {
+                driver.WorkProc.RunWorkerCompleted -= SettingsRead_Completed;
+                return;
+            }
+            switch ((WorkProc_Type)e.Result)
+            {
+                case WorkProc_Type.Copy_To: driver.GetSystemSettings(); break;
+                case WorkProc_Type.SysSettigs: driver.GetDB1SettinsCH(); break;
+                case WorkProc_Type.DB1Settins: driver.GetDB2SettinsCH(); break;
+                case WorkProc_Type.DB2Settins: driver.StopSettinsRead(); break;
+                case WorkProc_Type.SettingsLoad:
+                    driver.WorkProc.RunWorkerCompleted -= SettingsRead_Completed;
+                    SetValues(driver);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Значения из буферов драйвера в разделы настроек и подписи схем ТВ в дереве.
+        /// </summary>
+        public void SetValues(DriverBase driver)
+        {
+            ASettings.SetValueBase(driver.DevSystembuf);
+            settingsAdmin_V1.SetValueBase(driver.DevSystembuf);
+            settingsdb.SetValueBase(driver.DevSystembuf);
+            settingsDI.SetValueBase(driver.DevSystembuf);
+            settings_Do.SetValueBase(driver.DevSystembuf);
+            DB1.SetValueBase(driver.DB1Buffer);
+            DB2.SetValueBase(driver.DB2Buffer);
+            for (int i = 0; i < 3; i++)
+            {
+                DTm.SetShemNum(DB1TVs[i], DB1.TVs[i].GetNum());
+                DTm.SetShemNum(DB2TVs[i], DB2.TVs[i].GetNum());
+            }
         }
 
         private void SetSettings(object o)
