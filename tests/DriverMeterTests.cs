@@ -1,0 +1,127 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DalriLin.Drivers.MDEV;
+using SelbeMex.Common.Shem_TREE;
+using SelbeMex.Drivers;
+using Termostat.Common.Interfaces;
+using Xunit;
+using AppContext = Termostat.units.AppContext;
+
+namespace DalriLin.Tests
+{
+    /// <summary>
+    /// Задачи драйвера с прибором: DriverBase, как его создает программа, над заменителем прибора
+    /// (MeterStandIn), задачи через WorkProc.
+    /// </summary>
+    public class DriverMeterTests
+    {
+        private static DriverBase Driver(MeterStandIn m, ConnectionType ct)
+        {
+            AppContext.Instance.TF = new TreeFactory(0x100);
+            AppContext.Instance.TF.CreateTree();
+            DriverBase d = new DriverBase();
+            AppContext.Instance.Driver = d;
+            // тип соединения у устройства ставит проверка прибора (Test*), как при подключении
+            MechanismDev dev = new MechanismDev(m.Settings());
+            dev.CT = ct;
+            d.SetProtocol(ct, dev);
+            return d;
+        }
+
+        private static void Run(DriverBase d, Action start, int timeout = 20000)
+        {
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            Exception error = null;
+            RunWorkerCompletedEventHandler h = (s, e) => { error = e.Error; done.Set(); };
+            d.WorkProc.RunWorkerCompleted += h;
+            start();
+            bool ok = done.Wait(timeout);
+            d.WorkProc.RunWorkerCompleted -= h;
+            Assert.True(ok, "задача не завершилась");
+            Assert.Null(error);
+        }
+
+        private static ushort Shema()
+        {
+            return Convert.ToUInt16(AppContext.Instance.TF.basearray.OrderBy(it => it.count).First().num);
+        }
+
+        private static string HourImage(DateTime t0, int n)
+        {
+            byte[] flash = Enumerable.Repeat((byte)0xFF, 4096 * 256).ToArray();
+            for (int k = 0; k < n; k++)
+            {
+                byte[] r = new byte[256];
+                SelbeMex.Protocol.MDEV.MDevProtocol.DateToBytes(t0.AddHours(k)).CopyTo(r, 0);
+                BitConverter.GetBytes(1u).CopyTo(r, 8);
+                for (int i = 0; i < 3; i++) BitConverter.GetBytes(Shema()).CopyTo(r, 12 + 2 * i);
+                BitConverter.GetBytes(1.5f + k).CopyTo(r, 124);
+                r.CopyTo(flash, (64 + k) * 256);
+            }
+            string path = Path.Combine(TestEnv.Home, "flash_" + Guid.NewGuid().ToString("N"));
+            File.WriteAllBytes(path, flash);
+            return path;
+        }
+
+        [Fact]
+        public void CurrentValuesAndTotals()
+        {
+            // dt ТВ1: байт 188 блока с регистра 584 = регистр 678
+            using (var m = new MeterStandIn(150619, null, "--set 678=" + BitConverter.ToUInt32(BitConverter.GetBytes(12.25f), 0) + " --set 1372=1"))
+            {
+                DriverBase d = Driver(m, ConnectionType.DevV1);
+                // как CurrentModel: буфер создает модель, схемы каналов известны из настроек
+                d.BufferCurrent = new SelbeMex.units.Current.curPageElement();
+                for (int i = 0; i < 3; i++) d.BufferCurrent.TV[i].shema = Shema();
+                Run(d, d.GetCurrentValue);
+                Assert.Equal(12.25f, d.BufferCurrent.TV1.dt);
+
+                Run(d, d.GetCurrentResValue);
+                DateTime now = DateTime.Now;
+                DateTime last = new DateTime(now.Year, now.Month, now.Day, now.Hour, 59, 0).AddHours(-1);
+                Assert.Equal(last, d.CurResultBuffer.Arch[0].DT);
+            }
+        }
+
+        [Fact]
+        public void FactoryResetRestoresStartSettings()
+        {
+            using (var m = new MeterStandIn(150619, null, "--set 1372=3"))
+            {
+                DriverBase d = Driver(m, ConnectionType.DevV1);
+                byte[] before = d.InOutProtocol.ReadBytesMassive(0, 584);
+                d.InOutProtocol.Open(0);
+                d.InOutProtocol.WriteMassiveNotReopen(56, new byte[] { 9, 0, 0, 0, 0, 0x4B, 0, 0 }, true);
+                d.InOutProtocol.Close(0);
+                Run(d, d.SetCMD21, 20000);
+                Assert.True(d.NeedsetCMD2);
+                Assert.Equal(before, d.InOutProtocol.ReadBytesMassive(0, 584));
+            }
+        }
+
+        [Fact]
+        public void HourArchiveByRangeFromTheMeter()
+        {
+            DateTime t0 = new DateTime(2024, 3, 1, 10, 0, 0);
+            using (var m = new MeterStandIn(150619, HourImage(t0, 4)))
+            {
+                DriverBase d = Driver(m, ConnectionType.DevV1);
+                d.StartA = t0.AddHours(1);
+                d.StopA = t0.AddHours(2);
+                Run(d, d.GetHourArchivRange);
+                Assert.False(d.work_haserro);
+                Assert.Equal(new[] { t0.AddHours(1), t0.AddHours(2) }, d.ArhBuffer.Select(a => a.TV1.DT));
+                Assert.Equal(3.5f, d.ArhBuffer[1].TV1.Q);
+
+                d.StartA = t0.AddYears(1);
+                d.StopA = t0.AddYears(1).AddDays(1);
+                Run(d, d.GetHourArchivRange);
+                Assert.Empty(d.ArhBuffer);
+                Assert.False(d.work_haserro);
+            }
+        }
+    }
+}
