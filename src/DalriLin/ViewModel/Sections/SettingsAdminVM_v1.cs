@@ -8,15 +8,8 @@ namespace DalriLin.ViewModel.Sections
     /// <summary>
     /// Административные настройки: заводской номер, код организации, номер договора, отчетный день, перевод времени, тип термопреобразователей
     /// </summary>
-    public class SettingsAdminVM_v1 : Common.BaseModel
+    public class SettingsAdminVM_v1 : SettingsSection
     {
-        public delegate void ContentChangedHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public delegate void ContentErrorHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
-        public int indexarray;
-
-        protected IEXTContent[] Contens;
         protected const int count = 6;
 
         protected const int _SerNum_ = 0;
@@ -32,12 +25,8 @@ namespace DalriLin.ViewModel.Sections
         private const long idPoint = 2695938257L;
 
         #region Constructor
-        public SettingsAdminVM_v1()
+        public SettingsAdminVM_v1() : base(count, idPoint)
         {
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
-            Contens = new IEXTContent[count];
-
             Contens[_SerNum_] = new StringContent("", "Заводской №", 12, _SerNum_);
             Contens[_OrganizationID_] = new UIntContent(0, "Код организации", 0, UInt32.MaxValue, _OrganizationID_);
             Contens[_DogovorID_] = new UIntContent(0, "Номер договора", 0, UInt32.MaxValue, _DogovorID_);
@@ -66,75 +55,6 @@ namespace DalriLin.ViewModel.Sections
         public IntContent ReportingDays { get { return (IntContent)Contens[_ReportingDays_]; } set { Contens[_ReportingDays_] = value; } }
         public BoolContent NeedClockBrek { get { return (BoolContent)Contens[_NeedClockBrek_]; } set { Contens[_NeedClockBrek_] = value; } }
         public UIntContent Type_TC { get { return (UIntContent)Contens[_Type_TC_]; } set { Contens[_Type_TC_] = value; } }
-        #endregion
-
-        #region Handlers
-        protected void Item_eHAS_Error(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASError_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-            }
-            catch { }
-            this.HasError = hasitError();
-        }
-
-        protected void Item_eHAS_Changed(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASChanged_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-            }
-            catch { }
-            this.HasChanged = isitchanged();
-        }
-        #endregion
-
-        #region Event
-        public event ContentChangedHandler eHAS_Changed;
-        public event ContentErrorHandler eHAS_Error;
-
-        protected bool _HasChanged;
-        public bool HasChanged
-        {
-            get { return _HasChanged; }
-            set
-            {
-                _HasChanged = value;
-                eHAS_Changed?.Invoke(this, new ElementEventArgs(_HasChanged));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasChanged)));
-                OnPropertyChanged(() => HasChanged);
-            }
-        }
-        protected bool _HasError;
-        public bool HasError
-        {
-            get { return _HasError; }
-            set
-            {
-                _HasError = value;
-                eHAS_Error?.Invoke(this, new ElementEventArgs(_HasError));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampError.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasError)));
-                OnPropertyChanged(() => HasError);
-            }
-        }
-
-        protected virtual bool isitchanged()
-        {
-            for (int i = 0; i < HASChanged_2.Length; i++)
-                if (HASChanged_2[i] == true)
-                    return true;
-            return false;
-        }
-        protected virtual bool hasitError()
-        {
-            for (int i = 0; i < HASError_2.Length; i++)
-                if (HASError_2[i] == true)
-                    return true;
-            return false;
-        }
         #endregion
     }
 }

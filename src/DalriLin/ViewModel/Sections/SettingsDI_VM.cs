@@ -9,15 +9,8 @@ namespace DalriLin.ViewModel.Sections
     /// Дискретный вход: функция ДВ, время подтверждения состояния, уровень нормального состояния.
     /// Места 3 и 4 (логика работы D1 и D2 СФО) показывает SettingsDI_VM_2.
     /// </summary>
-    public class SettingsDI_VM : Common.BaseModel
+    public class SettingsDI_VM : SettingsSection
     {
-        public delegate void ContentChangedHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public delegate void ContentErrorHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
-        public int indexarray;
-
-        protected IEXTContent[] Contens;
         protected const int count = 5;
 
         protected const int _Type_IN_ = 0;
@@ -32,12 +25,8 @@ namespace DalriLin.ViewModel.Sections
         private const long idPoint = 2695938260L;
 
         #region Constructor
-        public SettingsDI_VM()
+        public SettingsDI_VM() : base(count, idPoint)
         {
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
-            Contens = new IEXTContent[count];
-
             Contens[_Type_IN_] = new UIntContent(0, "Функция ДВ", 0, 2, _Type_IN_);
             Contens[_Tpod_IN_] = new UIntContent(0, "Время подтверждения", 0, UInt32.MaxValue, _Tpod_IN_);
             Contens[_Level_IN_] = new UIntContent(0, "Уровень нормального состояния", 0, 1, _Level_IN_);
@@ -60,75 +49,6 @@ namespace DalriLin.ViewModel.Sections
         public UIntContent Type_IN { get { return (UIntContent)Contens[_Type_IN_]; } set { Contens[_Type_IN_] = value; } }
         public UIntContent Tpod_IN { get { return (UIntContent)Contens[_Tpod_IN_]; } set { Contens[_Tpod_IN_] = value; } }
         public UIntContent Level_IN { get { return (UIntContent)Contens[_Level_IN_]; } set { Contens[_Level_IN_] = value; } }
-        #endregion
-
-        #region Handlers
-        protected void Item_eHAS_Error(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASError_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-            }
-            catch { }
-            this.HasError = hasitError();
-        }
-
-        protected void Item_eHAS_Changed(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASChanged_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-            }
-            catch { }
-            this.HasChanged = isitchanged();
-        }
-        #endregion
-
-        #region Event
-        public event ContentChangedHandler eHAS_Changed;
-        public event ContentErrorHandler eHAS_Error;
-
-        protected bool _HasChanged;
-        public bool HasChanged
-        {
-            get { return _HasChanged; }
-            set
-            {
-                _HasChanged = value;
-                eHAS_Changed?.Invoke(this, new ElementEventArgs(_HasChanged));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasChanged)));
-                OnPropertyChanged(() => HasChanged);
-            }
-        }
-        protected bool _HasError;
-        public bool HasError
-        {
-            get { return _HasError; }
-            set
-            {
-                _HasError = value;
-                eHAS_Error?.Invoke(this, new ElementEventArgs(_HasError));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampError.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasError)));
-                OnPropertyChanged(() => HasError);
-            }
-        }
-
-        protected virtual bool isitchanged()
-        {
-            for (int i = 0; i < HASChanged_2.Length; i++)
-                if (HASChanged_2[i] == true)
-                    return true;
-            return false;
-        }
-        protected virtual bool hasitError()
-        {
-            for (int i = 0; i < HASError_2.Length; i++)
-                if (HASError_2[i] == true)
-                    return true;
-            return false;
-        }
         #endregion
     }
 }

@@ -8,15 +8,8 @@ namespace DalriLin.ViewModel.Sections
     /// <summary>
     /// Общие системные настройки: адрес в сети, скорость обмена, единицы измерений, вид отчета
     /// </summary>
-    public class Settings_Base : Common.BaseModel
+    public class Settings_Base : SettingsSection
     {
-        public delegate void ContentChangedHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public delegate void ContentErrorHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
-        public int indexarray;
-
-        private IEXTContent[] Contens;
         private const int count = 4;
 
         private const int _Address_ = 0;
@@ -30,12 +23,8 @@ namespace DalriLin.ViewModel.Sections
         private const long idPoint = 2695938256L;
 
         #region Constructor
-        public Settings_Base()
+        public Settings_Base() : base(count, idPoint)
         {
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
-            Contens = new IEXTContent[count];
-
             Contens[_Address_] = new IntContent(1, "Адрес в сети", 1, 247, _Address_);
             Contens[_BaudRate_] = new IntContent(9600, "Скорость обмена", 0, int.MaxValue, _BaudRate_);
             Contens[_Type_Rep_] = new UIntContent(0, "Вид отчета", 0, 1, _Type_Rep_);
@@ -98,84 +87,21 @@ namespace DalriLin.ViewModel.Sections
         {
             Cur_time = DateTime.Now;
         }
-        #endregion
 
-        #region Handlers
-        private void Item_eHAS_Error(object sender, UEventPools.ElementEventArgs eventArgs)
+        /// <summary>
+        /// единицы измерений и вид отчета нужны архивам и текущим
+        /// </summary>
+        protected override void ItemChanged(int index)
         {
-            try
+            switch (index)
             {
-                var sender_2 = (IEXTContent)sender;
-                this.HASError_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+                case _IsMks_:
+                    Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnIsItMks.ToString(), this, new ElementEventArgs(IsMks.Value));
+                    break;
+                case _Type_Rep_:
+                    Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnType_REP.ToString(), this, new ElementEventArgs((int)Type_Rep.Value));
+                    break;
             }
-            catch { }
-            this.HasError = hasitError();
-        }
-
-        private void Item_eHAS_Changed(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASChanged_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-                // единицы измерений и вид отчета нужны архивам и текущим
-                switch (sender_2.indexarray_2)
-                {
-                    case _IsMks_:
-                        Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnIsItMks.ToString(), this, new ElementEventArgs(IsMks.Value));
-                        break;
-                    case _Type_Rep_:
-                        Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnType_REP.ToString(), this, new ElementEventArgs((int)Type_Rep.Value));
-                        break;
-                }
-            }
-            catch { }
-            this.HasChanged = isitchanged();
-        }
-        #endregion
-
-        #region Event
-        public event ContentChangedHandler eHAS_Changed;
-        public event ContentErrorHandler eHAS_Error;
-
-        protected bool _HasChanged;
-        public bool HasChanged
-        {
-            get { return _HasChanged; }
-            set
-            {
-                _HasChanged = value;
-                eHAS_Changed?.Invoke(this, new ElementEventArgs(_HasChanged));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasChanged)));
-                OnPropertyChanged(() => HasChanged);
-            }
-        }
-        protected bool _HasError;
-        public bool HasError
-        {
-            get { return _HasError; }
-            set
-            {
-                _HasError = value;
-                eHAS_Error?.Invoke(this, new ElementEventArgs(_HasError));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampError.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasError)));
-                OnPropertyChanged(() => HasError);
-            }
-        }
-
-        protected virtual bool isitchanged()
-        {
-            for (int i = 0; i < HASChanged_2.Length; i++)
-                if (HASChanged_2[i] == true)
-                    return true;
-            return false;
-        }
-        protected virtual bool hasitError()
-        {
-            for (int i = 0; i < HASError_2.Length; i++)
-                if (HASError_2[i] == true)
-                    return true;
-            return false;
         }
         #endregion
     }

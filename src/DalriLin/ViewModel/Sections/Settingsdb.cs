@@ -8,15 +8,8 @@ namespace DalriLin.ViewModel.Sections
     /// <summary>
     /// Настройки БД: переход БД, время перехода на БД1 и БД2, текущая БД
     /// </summary>
-    public class Settingsdb : Common.BaseModel
+    public class Settingsdb : SettingsSection
     {
-        public delegate void ContentChangedHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public delegate void ContentErrorHandler(object sender, UEventPools.ElementEventArgs eventArgs);
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
-        public int indexarray;
-
-        protected IEXTContent[] Contens;
         protected const int count = 4;
 
         protected const int _Type_DB_ = 0;
@@ -30,12 +23,8 @@ namespace DalriLin.ViewModel.Sections
         private const long idPoint = 2695938258L;
 
         #region Constructor
-        public Settingsdb()
+        public Settingsdb() : base(count, idPoint)
         {
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
-            Contens = new IEXTContent[count];
-
             Contens[_Type_DB_] = new UIntContent(0, "Переход БД", 0, 3, _Type_DB_);
             Contens[_DB1Datetime_] = new DateTContent(new DateTime(DateTime.Now.Year, 9, 15, 0, 0, 0), "Время перехода на БД 1", "HH:mm dd.MM", _DB1Datetime_);
             Contens[_DB2Datetime_] = new DateTContent(new DateTime(DateTime.Now.Year, 4, 15, 0, 0, 0), "Время перехода на БД 2", "HH:mm dd.MM", _DB2Datetime_);
@@ -76,74 +65,5 @@ namespace DalriLin.ViewModel.Sections
             CurrentDB.Value = !CurrentDB.Value;
             OnPropertyChanged(() => CurrentDB);
         }
-
-        #region Handlers
-        protected void Item_eHAS_Error(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASError_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-            }
-            catch { }
-            this.HasError = hasitError();
-        }
-
-        protected void Item_eHAS_Changed(object sender, UEventPools.ElementEventArgs eventArgs)
-        {
-            try
-            {
-                var sender_2 = (IEXTContent)sender;
-                this.HASChanged_2[sender_2.indexarray_2] = ElementEventArgs.GetBoolValueFromEventArg(eventArgs);
-            }
-            catch { }
-            this.HasChanged = isitchanged();
-        }
-        #endregion
-
-        #region Event
-        public event ContentChangedHandler eHAS_Changed;
-        public event ContentErrorHandler eHAS_Error;
-
-        protected bool _HasChanged;
-        public bool HasChanged
-        {
-            get { return _HasChanged; }
-            set
-            {
-                _HasChanged = value;
-                eHAS_Changed?.Invoke(this, new ElementEventArgs(_HasChanged));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampChanged.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasChanged)));
-                OnPropertyChanged(() => HasChanged);
-            }
-        }
-        protected bool _HasError;
-        public bool HasError
-        {
-            get { return _HasError; }
-            set
-            {
-                _HasError = value;
-                eHAS_Error?.Invoke(this, new ElementEventArgs(_HasError));
-                Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OntreeLampError.ToString(), this, new UEventPools.ElementEventArgs(new Common.ActivateParam(idPoint, _HasError)));
-                OnPropertyChanged(() => HasError);
-            }
-        }
-
-        protected virtual bool isitchanged()
-        {
-            for (int i = 0; i < HASChanged_2.Length; i++)
-                if (HASChanged_2[i] == true)
-                    return true;
-            return false;
-        }
-        protected virtual bool hasitError()
-        {
-            for (int i = 0; i < HASError_2.Length; i++)
-                if (HASError_2[i] == true)
-                    return true;
-            return false;
-        }
-        #endregion
     }
 }
