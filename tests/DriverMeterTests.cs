@@ -123,5 +123,33 @@ namespace DalriLin.Tests
                 Assert.False(d.work_haserro);
             }
         }
+
+        [Fact]
+        public void ClockReadSetAndSync()
+        {
+            using (var m = new MeterStandIn(150619, null, "--set 1372=3"))
+            {
+                DriverBase d = Driver(m, ConnectionType.DevV1);
+                Run(d, d.CopyTo);
+                Run(d, d.GetSystemSettings);
+                Run(d, d.ReadCurrentDateTime);
+                Assert.InRange((d.DevSystembuf.CurrentDtime - DateTime.Now).TotalSeconds, -5, 5);
+                Assert.Equal(3u, AppContext.Instance.WorkMode);
+
+                DateTime dev = new DateTime(2024, 3, 1, 10, 20, 0);
+                Assert.True(((SelbeMex.Protocol.MDEV.MDevProtocol)d.InOutProtocol).CMD1(dev));
+                d.DevSystembuf.CurrentDtime = dev.AddMinutes(5);
+                Run(d, d.SetDateTime);
+                Assert.InRange((d.DevSystembuf.CurrentDtime - dev.AddMinutes(5)).TotalSeconds, 0, 5);
+
+                // синхронизация: коррекция только в пределах 15 мин и с чч:16 до чч:45 по часам прибора
+                dev = DateTime.Now.AddMinutes(-3);
+                bool window = dev.Minute >= 16 && dev.Minute <= 45;
+                Assert.True(((SelbeMex.Protocol.MDEV.MDevProtocol)d.InOutProtocol).CMD1(dev));
+                Run(d, d.SyncCurrentDateTime);
+                Run(d, d.ReadCurrentDateTime);
+                Assert.InRange((d.DevSystembuf.CurrentDtime - DateTime.Now).TotalSeconds, window ? -5 : -185, window ? 5 : -175);
+            }
+        }
     }
 }
