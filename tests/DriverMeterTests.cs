@@ -18,7 +18,7 @@ namespace DalriLin.Tests
     /// </summary>
     public class DriverMeterTests
     {
-        private static DriverBase Driver(MeterStandIn m, ConnectionType ct)
+        internal static DriverBase Driver(MeterStandIn m, ConnectionType ct)
         {
             AppContext.Instance.TF = new TreeFactory(0x100);
             AppContext.Instance.TF.CreateTree();
@@ -31,7 +31,7 @@ namespace DalriLin.Tests
             return d;
         }
 
-        private static void Run(DriverBase d, Action start, int timeout = 20000)
+        internal static void Run(DriverBase d, Action start, int timeout = 20000)
         {
             ManualResetEventSlim done = new ManualResetEventSlim();
             Exception error = null;
@@ -46,10 +46,10 @@ namespace DalriLin.Tests
 
         private static ushort Shema()
         {
-            return Convert.ToUInt16(AppContext.Instance.TF.basearray.OrderBy(it => it.count).First().num);
+            return Convert.ToUInt16(new TreeFactory(0x100).basearray.OrderBy(it => it.count).First().num);
         }
 
-        private static string HourImage(DateTime t0, int n)
+        internal static string HourImage(DateTime t0, int n)
         {
             byte[] flash = Enumerable.Repeat((byte)0xFF, 4096 * 256).ToArray();
             for (int k = 0; k < n; k++)

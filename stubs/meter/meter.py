@@ -252,7 +252,8 @@ def main():
         regs[:len(data)] = data[:len(regs)]
     for item in a.set:
         reg, val = item.split('=')
-        struct.pack_into('<I', regs, int(reg) * 2, int(val, 0) & 0xFFFFFFFF)
+        # registers 0-583 live in the flash image (see Meter.reg_bytes)
+        struct.pack_into('<I', image if int(reg) < SETTINGS_REGS else regs, int(reg) * 2, int(val, 0) & 0xFFFFFFFF)
     if a.fwdate is not None:
         struct.pack_into('<I', regs, 1606 * 2, a.fwdate)
     meter = Meter(image, regs, a.address, a.fault_file)

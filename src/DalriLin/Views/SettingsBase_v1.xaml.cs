@@ -32,8 +32,18 @@ namespace DalriLin.Views
         /// </summary>
         public Settings_Base model { get => _model; set { _model = value; DataContext = _model; } }
 
+        /// <summary>
+        /// Время компьютера - в прибор: SetCurTime сравнивает DevSystembuf.CurrentDtime с часами
+        /// прибора и корректирует их (или устанавливает заново с подтверждением).
+        /// </summary>
         private void SetTimeButton_Click(object sender, RoutedEventArgs e)
         {
+            SelbeMex.Drivers.DriverBase driver = Singleton<Termostat.units.AppContext>.Instance.Driver as SelbeMex.Drivers.DriverBase;
+            if (driver == null || driver.DevSystembuf == null)
+                return;
+            _model.SetCur_time();
+            driver.DevSystembuf.CurrentDtime = _model.Cur_time;
+            driver.SetDateTime();
         }
 
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
