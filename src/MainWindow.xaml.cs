@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using AlneTro.Model;
 using DalriLin.Drivers.Test;
@@ -7,7 +8,9 @@ using DalriLin.Unit;
 using DalriLin.ViewModel;
 using DalriLin.ViewModel.Sections;
 using DalriLin.Views;
+using SelbeMex.Drivers;
 using SelbeMex.Model;
+using SelbeMex.Win;
 using Termostat.Common.Interfaces;
 using Termostat.TreeBuilder;
 using UEventPools;
@@ -125,6 +128,46 @@ namespace DalriLin
         {
             new Buider(-2, null);
             ShowTree();
+        }
+
+        private static DriverBase Driver { get { return (DriverBase)AppContext.Instance.Driver; } }
+
+        /// <summary>
+        /// Идентификация: по окончании GetID_Info - окно с версией, CRC и датой ПО.
+        /// </summary>
+        private void DevID_Click(object sender, RoutedEventArgs e)
+        {
+            RunWorkerCompletedEventHandler done = null;
+            done = (s, a) =>
+            {
+                Driver.WorkProc.RunWorkerCompleted -= done;
+                if (a.Error == null && !a.Cancelled)
+                    new UnitIDWindow(Driver.DevIDBuffer) { Owner = this }.ShowDialog();
+            };
+            Driver.WorkProc.RunWorkerCompleted += done;
+            Driver.GetID_Info();
+        }
+
+        private void SyncTime_Click(object sender, RoutedEventArgs e)
+        {
+            Driver.SyncCurrentDateTime();
+        }
+
+        private void Bin_Click(object sender, RoutedEventArgs e)
+        {
+            Driver.DCreateBIN();
+        }
+
+        private void ClearArchives_Click(object sender, RoutedEventArgs e)
+        {
+            if (AppContext.Instance.ErrorReportMSG("Очистить архивы прибора?", "Очистка архивов", MsgType.Question))
+                Driver.SetCMD2();
+        }
+
+        private void Reset_Click(object sender, RoutedEventArgs e)
+        {
+            if (AppContext.Instance.ErrorReportMSG("Сбросить настройки прибора?", "Сброс настроек", MsgType.Question))
+                Driver.SetCMD21();
         }
     }
 }
