@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using AlneTro.Model;
+using Microsoft.Win32;
 using DalriLin.Drivers.Test;
 using DalriLin.Tree;
 using DalriLin.Unit;
@@ -128,6 +129,25 @@ namespace DalriLin
         {
             new Buider(-2, null);
             ShowTree();
+        }
+
+        private void SaveSettings_Click(object sender, RoutedEventArgs e)
+        {
+            SaveFileDialog dlg = new SaveFileDialog { Filter = "Файл настроек|*.*" };
+            if (dlg.ShowDialog(this) == true)
+                AppContext.Instance.TBuilder.SaveSettingsFile(dlg.FileName);
+        }
+
+        private void OpenSettings_Click(object sender, RoutedEventArgs e)
+        {
+            OpenFileDialog dlg = new OpenFileDialog { Filter = "Файл настроек|*.*" };
+            if (dlg.ShowDialog(this) == true)
+                AppContext.Instance.TBuilder.LoadSettings(dlg.FileName);
+        }
+
+        private void DefaultSettings_Click(object sender, RoutedEventArgs e)
+        {
+            AppContext.Instance.TBuilder.LoadSettings(null);
         }
 
         private static DriverBase Driver { get { return (DriverBase)AppContext.Instance.Driver; } }

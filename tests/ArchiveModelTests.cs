@@ -22,7 +22,7 @@ namespace DalriLin.Tests
     /// </summary>
     public class ArchiveModelTests
     {
-        private class Msgs : IsysMsg
+        internal class Msgs : IsysMsg
         {
             public List<string> Texts = new List<string>();
             public bool ReportMsg(string text, string header, MsgType type) { lock (Texts) Texts.Add(text); return true; }

@@ -31,11 +31,15 @@ namespace DalriLin.Tests
             return d;
         }
 
+        /// <summary>
+        /// Запускает задачу и ждет, пока WorkProc не освободится: следующую задачу цепочки
+        /// (часть дампа BIN) драйвер запускает из своего завершения, до этого обработчика.
+        /// </summary>
         internal static void Run(DriverBase d, Action start, int timeout = 20000)
         {
             ManualResetEventSlim done = new ManualResetEventSlim();
             Exception error = null;
-            RunWorkerCompletedEventHandler h = (s, e) => { error = e.Error; done.Set(); };
+            RunWorkerCompletedEventHandler h = (s, e) => { error = error ?? e.Error; if (!d.WorkProc.IsBusy) done.Set(); };
             d.WorkProc.RunWorkerCompleted += h;
             start();
             bool ok = done.Wait(timeout);
@@ -44,26 +48,40 @@ namespace DalriLin.Tests
             Assert.Null(error);
         }
 
-        private static ushort Shema()
+        internal static ushort Shema()
         {
             return Convert.ToUInt16(new TreeFactory(0x100).basearray.OrderBy(it => it.count).First().num);
         }
 
-        internal static string HourImage(DateTime t0, int n)
+        /// <summary>
+        /// Образ памяти прибора (4096 страниц, стерто 0xFF) с данными по байтовым адресам.
+        /// </summary>
+        internal static string Image(params (int at, byte[] data)[] parts)
         {
             byte[] flash = Enumerable.Repeat((byte)0xFF, 4096 * 256).ToArray();
-            for (int k = 0; k < n; k++)
-            {
-                byte[] r = new byte[256];
-                SelbeMex.Protocol.MDEV.MDevProtocol.DateToBytes(t0.AddHours(k)).CopyTo(r, 0);
-                BitConverter.GetBytes(1u).CopyTo(r, 8);
-                for (int i = 0; i < 3; i++) BitConverter.GetBytes(Shema()).CopyTo(r, 12 + 2 * i);
-                BitConverter.GetBytes(1.5f + k).CopyTo(r, 124);
-                r.CopyTo(flash, (64 + k) * 256);
-            }
+            foreach (var p in parts) p.data.CopyTo(flash, p.at);
             string path = Path.Combine(TestEnv.Home, "flash_" + Guid.NewGuid().ToString("N"));
             File.WriteAllBytes(path, flash);
             return path;
+        }
+
+        /// <summary>
+        /// Запись часов/суток/месяцев/итогов: время 0, БД 8, схемы 12/14/16, Q ТВ1 124 (у итогов
+        /// дробная часть Q, целая в 120 - ноль).
+        /// </summary>
+        internal static byte[] Record(DateTime t, float q)
+        {
+            byte[] r = new byte[256];
+            SelbeMex.Protocol.MDEV.MDevProtocol.DateToBytes(t).CopyTo(r, 0);
+            BitConverter.GetBytes(1u).CopyTo(r, 8);
+            for (int i = 0; i < 3; i++) BitConverter.GetBytes(Shema()).CopyTo(r, 12 + 2 * i);
+            BitConverter.GetBytes(q).CopyTo(r, 124);
+            return r;
+        }
+
+        internal static string HourImage(DateTime t0, int n)
+        {
+            return Image(Enumerable.Range(0, n).Select(k => ((64 + k) * 256, Record(t0.AddHours(k), 1.5f + k))).ToArray());
         }
 
         [Fact]
@@ -92,13 +110,13 @@ namespace DalriLin.Tests
             using (var m = new MeterStandIn(150619, null, "--set 1372=3"))
             {
                 DriverBase d = Driver(m, ConnectionType.DevV1);
-                byte[] before = d.InOutProtocol.ReadBytesMassive(0, 584);
+                byte[] before = DriverSettingsTests.Regs(d);
                 d.InOutProtocol.Open(0);
                 d.InOutProtocol.WriteMassiveNotReopen(56, new byte[] { 9, 0, 0, 0, 0, 0x4B, 0, 0 }, true);
                 d.InOutProtocol.Close(0);
                 Run(d, d.SetCMD21, 20000);
                 Assert.True(d.NeedsetCMD2);
-                Assert.Equal(before, d.InOutProtocol.ReadBytesMassive(0, 584));
+                Assert.Equal(before, DriverSettingsTests.Regs(d));
             }
         }
 

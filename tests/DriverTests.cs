@@ -142,6 +142,18 @@ namespace DalriLin.Tests
             Assert.Null(error);
         }
 
+        /// <summary>
+        /// Задача сеанса (Tree_Builder подписывается на ее окончание в start): ждать, пока отработает
+        /// и его обработчик.
+        /// </summary>
+        private static void AfterSession(DriverBase d, Action start)
+        {
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            start();
+            d.WorkProc.RunWorkerCompleted += (s, e) => done.Set();
+            Assert.True(done.Wait(60000));
+        }
+
         private static string WorkDir()
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ПрамерТС-100_Мастер_2", "WorkPlace");
@@ -212,15 +224,17 @@ namespace DalriLin.Tests
         [Fact]
         public void SaveSettingsFileAndOpenIt()
         {
+            // меню "Настройки" сеанса без соединения: по умолчанию, правка разделов, сохранить, открыть
             new Buider(-2, null);
+            Tree_Builder tb = AppContext.Instance.TBuilder;
             DriverBase d = (DriverBase)AppContext.Instance.Driver;
-            Run(d, d.LoadDefaultSettings_2, WorkProc_Type.LoadDefaultSettings_2);
-            d.DevSystembuf.Address = 33;
-            d.DB1Buffer.lTVs[1].t_dogh = 7.5f;
+            AfterSession(d, () => tb.LoadSettings(null));
+            Assert.Equal(5f, tb.DB1.TVs[0].t_dogh.Value);
+            tb.ASettings.Address.Value = 33;
+            tb.DB1.TVs[1].t_dogh.Value = 7.5f;
             string file = Path.Combine(TestEnv.Home, "settings_" + Guid.NewGuid().ToString("N"));
-            d.WorkFileName = file;
 
-            Run(d, d.CreateFile, WorkProc_Type.SaveToFile);
+            Run(d, () => tb.SaveSettingsFile(file), WorkProc_Type.SaveToFile);
 
             byte[] saved = File.ReadAllBytes(file);
             Assert.Equal(8 + 1168, saved.Length);
@@ -229,12 +243,11 @@ namespace DalriLin.Tests
             d.GetCRC(saved, ref crc, 8 + 164, 8 + 1160);
             Assert.Equal(crc, saved.Skip(8 + 1160).Take(2));
 
-            d.DevSystembuf.Address = 1;
-            d.DB1Buffer.lTVs[1].t_dogh = 0f;
-            d.WorkFileName = null;
-            Run(d, () => d.ReadSystemSettings_tmp(file), WorkProc_Type.SysSettigs_tmp);
-            Assert.Equal(33, d.DevSystembuf.Address);
-            Assert.Equal(7.5f, d.DB1Buffer.lTVs[1].t_dogh);
+            tb.ASettings.Address.Value = 1;
+            tb.DB1.TVs[1].t_dogh.Value = 0f;
+            AfterSession(d, () => tb.LoadSettings(file));
+            Assert.Equal(7.5f, tb.DB1.TVs[1].t_dogh.Value);
+            Assert.Equal(33, tb.ASettings.Address.Value);
             Assert.Equal("0x" + crc[1].ToString("X2") + crc[0].ToString("X2"), d.DevSystembuf.CRC);
         }
 

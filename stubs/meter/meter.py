@@ -10,7 +10,8 @@ from its state:
     (16-byte slots), 3888-4095 events (32-byte slots); each archive is a ring with an erased
     (0xFF) gap;
   - a register array (2048 registers, low byte first in memory); registers 0-583 (the
-    settings image) are the first 1168 bytes of the flash image.
+    settings image) are the first 1168 bytes of the flash image; a write to registers 0-579
+    recomputes the settings CRCs (block 164..1159 at register 580, all 0..1163 at 582).
 Wire: 0x03 read, 0x10 write (registers high byte first on the wire), CRC-16 (0xFFFF, 0xA001,
 low byte first), exception reply [addr][fn|0x80][code][crc].
 Command block at register 1476: [u32 op][params]; op 25 = page read (after the 0x10 reply the
@@ -38,6 +39,7 @@ import tty
 PAGES, PAGE = 4096, 256
 NREGS = 2048
 SETTINGS_REGS = 584
+SETTINGS_CRC = 580         # block CRC (580) and full CRC (582), kept by the meter
 CMD_BLOCK = 1476
 CLOCK_REG = 1380          # struct tm: sec, min, hour, mday, mon (0-11), year (-1900), u32 each
 FLAGS_REG = 1374
@@ -89,6 +91,11 @@ class Meter:
             r = start + i
             dst = self.flash if r < SETTINGS_REGS else self.regs
             dst[2 * r:2 * r + 2] = data[2 * i:2 * i + 2]
+
+    def seal_settings(self):
+        """The meter keeps its settings CRCs: block 164..1159 at register 580, all 0..1163 at 582."""
+        self.flash[1160:1162] = crc16(self.flash[164:1160])
+        self.flash[1164:1166] = crc16(self.flash[0:1164])
 
     def refresh_clock(self):
         t = time.localtime(time.time() + self.clock_offset)
@@ -189,6 +196,8 @@ class Meter:
             for i in range(count):
                 mem += bytes((wire[2 * i + 1], wire[2 * i]))
             self.set_reg_bytes(start, mem)
+            if start < SETTINGS_CRC:
+                self.seal_settings()
             raw = b''
             if start <= CMD_BLOCK < start + count:
                 raw = self.command()

@@ -679,17 +679,17 @@ namespace DalriLin.Unit
             {
                 Value.IKs[i].Activ_p.SetValue_n(value_t.lIKs[i].activ_p == 0 ? false : true);
                 Value.IKs[i].Class_pp.SetValue_n(value_t.lIKs[i].class_pp);                
-                // In trees 11, 12 and 13 cnt_rev is a flag (non-zero means true). In the _2 trees
-                // the full number is kept, and those IKs must be IkParams_2.
+                // In trees 11 and 12 cnt_rev is a flag (non-zero means true). In the _2 trees
+                // and 13 the full number is kept, and those IKs must be IkParams_2.
                 switch (Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.TreeCode)
                 {
                     case SchemeCodes.Code_TREE_11:
                     case SchemeCodes.Code_TREE_12:
-                    case SchemeCodes.Code_TREE_13:
                         Value.IKs[i].cnt_rev.SetValue_n(value_t.lIKs[i].cnt_rev == 0 ? false : true);
                         break;
                     case SchemeCodes.Code_TREE_12_2:
                     case SchemeCodes.Code_TREE_11_2:
+                    case SchemeCodes.Code_TREE_13:
                         (Value.IKs[i] as IkParams_2).cnt_rev.SetValue_n(value_t.lIKs[i].cnt_rev);
                         break;
                     default:
@@ -766,11 +766,11 @@ namespace DalriLin.Unit
                 {
                     case SchemeCodes.Code_TREE_11:
                     case SchemeCodes.Code_TREE_12:
-                    case SchemeCodes.Code_TREE_13:
                         Value.IKs[i].cnt_rev.Value = value_t.lIKs[i].cnt_rev == 0 ? false : true;
                         break;
                     case SchemeCodes.Code_TREE_12_2:
                     case SchemeCodes.Code_TREE_11_2:
+                    case SchemeCodes.Code_TREE_13:
                         (Value.IKs[i] as IkParams_2).cnt_rev.Value = value_t.lIKs[i].cnt_rev;
                         break;
                     default:
@@ -826,11 +826,11 @@ namespace DalriLin.Unit
                 {
                     case SchemeCodes.Code_TREE_11:
                     case SchemeCodes.Code_TREE_12:
-                    case SchemeCodes.Code_TREE_13:
                         Value.IKs[i].cnt_rev.Value = value_t.IKs[i].cnt_rev.Value;
                         break;
                     case SchemeCodes.Code_TREE_12_2:
                     case SchemeCodes.Code_TREE_11_2:
+                    case SchemeCodes.Code_TREE_13:
                         (Value.IKs[i] as IkParams_2).cnt_rev.Value = (value_t.IKs[i] as IkParams_2).cnt_rev.Value;
                         break;
                     default:
@@ -877,11 +877,11 @@ namespace DalriLin.Unit
                     {
                         case SchemeCodes.Code_TREE_11:
                         case SchemeCodes.Code_TREE_12:
-                        case SchemeCodes.Code_TREE_13:
                             Value.TVs[i].TV_IKs[j].cnt_rev.Value = value_t.TVs[i].TV_IKs[j].cnt_rev.Value;
                             break;
                         case SchemeCodes.Code_TREE_12_2:
                         case SchemeCodes.Code_TREE_11_2:
+                        case SchemeCodes.Code_TREE_13:
                             (Value.TVs[i].TV_IKs[j] as IkParams_2).cnt_rev.Value = (value_t.TVs[i].TV_IKs[j] as IkParams_2).cnt_rev.Value;
                             break;
                         default:
@@ -1205,12 +1205,12 @@ namespace DalriLin.Unit
                 {
                     case SchemeCodes.Code_TREE_11:
                     case SchemeCodes.Code_TREE_12:
-                    case SchemeCodes.Code_TREE_13:
                         // Flag trees write 1 or 0; the _2 trees write the full number.
                         Value.lIKs[i].cnt_rev = (UInt32)(op1.IKs[i].cnt_rev.Value ? 1 : 0);
                         break;
                     case SchemeCodes.Code_TREE_12_2:
                     case SchemeCodes.Code_TREE_11_2:
+                    case SchemeCodes.Code_TREE_13:
                         Value.lIKs[i].cnt_rev = (op1.IKs[i] as IkParams_2).cnt_rev.Value;
                         break;
                     default:
@@ -1301,11 +1301,11 @@ namespace DalriLin.Unit
                         {
                             case SchemeCodes.Code_TREE_11:
                             case SchemeCodes.Code_TREE_12:
-                            case SchemeCodes.Code_TREE_13:
                                 Value.lTVs[i].TVIKs[j].cnt_rev = (UInt32)(op1.TVs[i].TV_IKs[j].cnt_rev.Value ? 1 : 0);
                                 break;
                             case SchemeCodes.Code_TREE_12_2:
                             case SchemeCodes.Code_TREE_11_2:
+                            case SchemeCodes.Code_TREE_13:
                                 Value.lTVs[i].TVIKs[j].cnt_rev = (op1.TVs[i].TV_IKs[j] as IkParams_2).cnt_rev.Value;
                                 break;
                             default:
@@ -1342,11 +1342,11 @@ namespace DalriLin.Unit
                     {
                         case SchemeCodes.Code_TREE_11:
                         case SchemeCodes.Code_TREE_12:
-                        case SchemeCodes.Code_TREE_13:
                             Value.lIKs[i].cnt_rev = (UInt32)(op1.IKs[i].cnt_rev.Value ? 1 : 0);
                             break;
                         case SchemeCodes.Code_TREE_12_2:
                         case SchemeCodes.Code_TREE_11_2:
+                        case SchemeCodes.Code_TREE_13:
                             Value.lIKs[i].cnt_rev = (op1.IKs[i] as IkParams_2).cnt_rev.Value;
                             break;
                         default:

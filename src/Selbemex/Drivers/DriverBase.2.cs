@@ -464,6 +464,9 @@ namespace SelbeMex.Drivers
             byte[] massive = new byte[1168];
             try
             {
+                // нет рабочей копии памяти прибора (настройки не читались, например после
+                // LoadDefaultSettings) - сначала копия, как Copy_To
+                if (!System.IO.File.Exists(defaultpath)) dCopy_To(sender, e);
                 WorkProtocol.Open(0);
                 var header = WorkProtocol.Creatheader();
                 // Reads 0x248 (584) units from address 0. The 1168-byte buffer matches 584
@@ -555,6 +558,7 @@ namespace SelbeMex.Drivers
             byte[] massive = new byte[1168];
             try
             {
+                if (!System.IO.File.Exists(defaultpath)) dCopy_To(sender, e);
                 WorkProtocol.Open(0);
                 var header = WorkProtocol.Creatheader();
                 massive = WorkProtocol.ReadBytesMassive_not_reopen(0, 0x248);

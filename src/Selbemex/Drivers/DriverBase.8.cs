@@ -585,7 +585,12 @@ namespace SelbeMex.Drivers
         public void DCreateBIN()
         {
             if (!WorkProc.IsBusy)
+            {
+                // The dump starts from its first part; the next parts are started on completion.
+                Headpoint = 0;
+                CopyMemBreak = false;
                 WorkProc.RunWorkerAsync(Termostat.Common.Interfaces.WorkProc_Type.BIN);
+            }
         }
         public int Headpoint { get; set; }
         /// <summary>
@@ -723,6 +728,7 @@ namespace SelbeMex.Drivers
                 max = 0;
                 head0 = null;
                 moffset = 0;
+                points_h_0 = new Sheet[64];
                
             }
             // Successive headpoints alternate the span between 1280 and 2816 bytes. Headpoint 0

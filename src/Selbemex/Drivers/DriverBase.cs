@@ -215,6 +215,15 @@ namespace SelbeMex.Drivers
                     case WorkProc_Type.JASCopy_To:
                         WorkProc.RunWorkerAsync(WorkProc_Type.AdmEventsArchiv);
                         break;
+                    case WorkProc_Type.BIN:
+                        // The dump goes in parts, Headpoint 0..7, and the last part writes the file.
+                        // A part that lost the link (CopyMemBreak) ends the dump without a file.
+                        if (Headpoint < 7 && !CopyMemBreak)
+                        {
+                            Headpoint++;
+                            WorkProc.RunWorkerAsync(WorkProc_Type.BIN);
+                        }
+                        break;
                     case WorkProc_Type.SettingsLoad:
                         Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new ElementEventArgs("Чтение настроек завершено."));
                         break;

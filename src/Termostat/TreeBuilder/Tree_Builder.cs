@@ -179,7 +179,51 @@ namespace Termostat.TreeBuilder
 
         private void SetSettings(object o)
         {
-            AppContext.Instance.Driver.SetSetting();
+            ToDriver((DriverBase)AppContext.Instance.Driver).SetSetting();
+        }
+
+        /// <summary>
+        /// Правки разделов - в буферы драйвера, из которых пишутся настройки (прибор, файл).
+        /// </summary>
+        private DriverBase ToDriver(DriverBase driver)
+        {
+            driver.DevSystembuf = driver.DevSystembuf.ConvertBack(ASettings, settingsAdmin_V1, settingsdb, settingsDI, settings_Do);
+            driver.DB1Buffer = driver.DB1Buffer.ConvertBack(DB1);
+            driver.DB2Buffer = driver.DB2Buffer.ConvertBack(DB2);
+            return driver;
+        }
+
+        /// <summary>
+        /// Файл настроек: запись значений разделов (CreateParamsFile).
+        /// </summary>
+        public void SaveSettingsFile(string path)
+        {
+            DriverBase driver = ToDriver((DriverBase)AppContext.Instance.Driver);
+            driver.WorkFileName = path;
+            driver.CreateFile();
+        }
+
+        /// <summary>
+        /// Файл настроек (ReadSystemSettings_tmp) или настройки по умолчанию (path == null; образ
+        /// Default_2 для кодов дерева версии 2, как в Buider) - по окончании в разделы.
+        /// </summary>
+        public void LoadSettings(string path)
+        {
+            DriverBase driver = (DriverBase)AppContext.Instance.Driver;
+            RunWorkerCompletedEventHandler done = null;
+            done = (s, e) =>
+            {
+                driver.WorkProc.RunWorkerCompleted -= done;
+                if (e.Error == null && !e.Cancelled)
+                    SetValues(driver);
+            };
+            driver.WorkProc.RunWorkerCompleted += done;
+            if (path != null)
+                driver.ReadSystemSettings_tmp(path);
+            else if (TreeCode == -2 || TreeCode == 16 || TreeCode == 4096)
+                driver.LoadDefaultSettings_2();
+            else
+                driver.LoadDefaultSettings();
         }
 
         /// <summary>

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using SelbeMex.Drivers;
+using Termostat.Common.Interfaces;
+using Xunit;
+using AppContext = Termostat.units.AppContext;
+
+namespace DalriLin.Tests
+{
+    /// <summary>
+    /// Запись настроек и параметров соединения в прибор (MeterStandIn): задачи DriverBase через WorkProc.
+    /// </summary>
+    public class DriverSettingsTests
+    {
+        /// <summary>
+        /// Память прибора: настройки - образ по умолчанию программы (ресурс Default без заголовка).
+        /// </summary>
+        private static string Image()
+        {
+            byte[] flash = Enumerable.Repeat((byte)0xFF, 4096 * 256).ToArray();
+            Array.Copy(DalriLin.Properties.Resources.Default, 8, flash, 0, 1168);
+            string path = Path.Combine(TestEnv.Home, "flash_" + Guid.NewGuid().ToString("N"));
+            File.WriteAllBytes(path, flash);
+            return path;
+        }
+
+        /// <summary>
+        /// Как команда "Прочитать" узла "Параметры": копия памяти, системные настройки, БД1, БД2.
+        /// </summary>
+        private static DriverBase ReadSettings(MeterStandIn m)
+        {
+            DriverBase d = DriverMeterTests.Driver(m, ConnectionType.DevV1);
+            DriverMeterTests.Run(d, d.CopyTo);
+            DriverMeterTests.Run(d, d.GetSystemSettings);
+            DriverMeterTests.Run(d, d.GetDB1SettinsCH);
+            DriverMeterTests.Run(d, d.GetDB2SettinsCH);
+            return d;
+        }
+
+        /// <summary>
+        /// Регистры настроек 0-583 (кадр 0x03 - не более 125 регистров).
+        /// </summary>
+        internal static byte[] Regs(DriverBase d)
+        {
+            return Enumerable.Range(0, 5).SelectMany(i => d.InOutProtocol.ReadBytesMassive((ushort)(120 * i), (ushort)Math.Min(120, 584 - 120 * i))).ToArray();
+        }
+
+        [Fact]
+        public void SettingsWrittenToTheMeter()
+        {
+            using (var m = new MeterStandIn(150619, Image(), "--set 1372=2"))
+            {
+                DriverBase d = ReadSettings(m);
+                d.DB1Buffer.lTVs[1].t_dogh = 7.5f;
+
+                DriverMeterTests.Run(d, d.SetSetting);
+
+                // t_dogh ТВ2 БД1: 192 + 40 + 28; CRC блока 164..1159 в 580, полный CRC в 582
+                byte[] regs = Regs(d);
+                Assert.Equal(7.5f, BitConverter.ToSingle(regs, 260));
+                byte[] crc = new byte[2];
+                d.GetCRC(regs, ref crc, 164, 1160);
+                Assert.Equal(crc, regs.Skip(1160).Take(2));
+                Assert.Equal(d.CRCCur, regs.Skip(1164).Take(2));
+            }
+        }
+
+        [Fact]
+        public void ConnectParamsWrittenAfterDefaults()
+        {
+            using (var m = new MeterStandIn(150619, Image(), "--set 1372=3"))
+            {
+                // настройки не читались: рабочей копии памяти прибора (CurrentDoc) нет
+                File.Delete(Path.Combine(TestEnv.Home, "Documents", "ПрамерТС-100_Мастер_2", "WorkPlace", "CurrentDoc"));
+                DriverBase d = DriverMeterTests.Driver(m, ConnectionType.DevV1);
+                DriverMeterTests.Run(d, d.LoadDefaultSettings);
+                Assert.Equal(3u, AppContext.Instance.WorkMode);
+                d.DevSystembuf.Address = 5;
+                d.DevSystembuf.BaudRate = 19200;
+
+                DriverMeterTests.Run(d, d.SetConnectParamToDev);
+
+                byte[] regs = d.InOutProtocol.ReadBytesMassive(56, 4);
+                Assert.Equal(5u, BitConverter.ToUInt32(regs, 0));
+                Assert.Equal(19200u, BitConverter.ToUInt32(regs, 4));
+            }
+        }
+
+        [Fact]
+        public void PressureSensorOnChannel5IsNotWritten()
+        {
+            using (var m = new MeterStandIn(150619, Image(), "--set 1372=2"))
+            {
+                DriverBase d = ReadSettings(m);
+                byte[] before = Regs(d);
+                d.DB1Buffer.lTVs[1].t_dogh = 7.5f;
+                d.DB2Buffer.lIKs[4].activ_p = 1;
+                var msgs = new ArchiveModelTests.Msgs();
+                AppContext.Instance._sysMsg = msgs;
+                try
+                {
+                    DriverMeterTests.Run(d, d.SetSetting);
+                }
+                finally { AppContext.Instance._sysMsg = null; }
+
+                Assert.True(d.InOutProtocol.HasError);
+                Assert.Equal("Невозможно включить датчик давления на 5 канале.", msgs.Texts.Single());
+                Assert.Equal(before, Regs(d));
+            }
+        }
+    }
+}
