@@ -173,6 +173,11 @@ namespace DalriLin
             Driver.SyncCurrentDateTime();
         }
 
+        private void ConnectParams_Click(object sender, RoutedEventArgs e)
+        {
+            AppContext.Instance.TBuilder.SetConnectParams();
+        }
+
         private void Bin_Click(object sender, RoutedEventArgs e)
         {
             Driver.DCreateBIN();

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using SelbeMex.Drivers;
 using Termostat.Common.Interfaces;
+using Termostat.TreeBuilder;
 using Xunit;
 using AppContext = Termostat.units.AppContext;
 
@@ -52,9 +53,14 @@ namespace DalriLin.Tests
             using (var m = new MeterStandIn(150619, Image(), "--set 1372=2"))
             {
                 DriverBase d = ReadSettings(m);
-                d.DB1Buffer.lTVs[1].t_dogh = 7.5f;
+                // сеанс прибора: значения в разделах, правка на экране ТВ2 БД1, команда "Записать"
+                new Buider((int)ConnectionType.DevV1, d.InOutProtocol.Device);
+                Tree_Builder tb = AppContext.Instance.TBuilder;
+                tb.SetValues(d);
+                tb.DB1.TVs[1].t_dogh.Value = 7.5f;
+                var node = (Termostat.Tree.Node2)tb.DTm.Devices[0].Childrens.First(n => n.ID == Tree_Builder.ParamsNodeID);
 
-                DriverMeterTests.Run(d, d.SetSetting);
+                DriverMeterTests.Run(d, () => node.SetSettingsCommand.Execute(null));
 
                 // t_dogh ТВ2 БД1: 192 + 40 + 28; CRC блока 164..1159 в 580, полный CRC в 582
                 byte[] regs = Regs(d);
@@ -71,15 +77,19 @@ namespace DalriLin.Tests
         {
             using (var m = new MeterStandIn(150619, Image(), "--set 1372=3"))
             {
+                DriverBase d = DriverMeterTests.Driver(m, ConnectionType.DevV1);
                 // настройки не читались: рабочей копии памяти прибора (CurrentDoc) нет
                 File.Delete(Path.Combine(TestEnv.Home, "Documents", "ПрамерТС-100_Мастер_2", "WorkPlace", "CurrentDoc"));
-                DriverBase d = DriverMeterTests.Driver(m, ConnectionType.DevV1);
                 DriverMeterTests.Run(d, d.LoadDefaultSettings);
                 Assert.Equal(3u, AppContext.Instance.WorkMode);
-                d.DevSystembuf.Address = 5;
-                d.DevSystembuf.BaudRate = 19200;
+                // пункт меню "Записать параметры связи": адрес и скорость с экрана "Общие"
+                new Buider((int)ConnectionType.DevV1, d.InOutProtocol.Device);
+                Tree_Builder tb = AppContext.Instance.TBuilder;
+                tb.SetValues(d);
+                tb.ASettings.Address.Value = 5;
+                tb.ASettings.BaudRate.Value = 19200;
 
-                DriverMeterTests.Run(d, d.SetConnectParamToDev);
+                DriverMeterTests.Run(d, tb.SetConnectParams);
 
                 byte[] regs = d.InOutProtocol.ReadBytesMassive(56, 4);
                 Assert.Equal(5u, BitConverter.ToUInt32(regs, 0));

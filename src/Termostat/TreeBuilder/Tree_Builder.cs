@@ -183,6 +183,14 @@ namespace Termostat.TreeBuilder
         }
 
         /// <summary>
+        /// Параметры связи (адрес, скорость) из раздела "Общие" - в прибор.
+        /// </summary>
+        public void SetConnectParams()
+        {
+            ToDriver((DriverBase)AppContext.Instance.Driver).SetConnectParamToDev();
+        }
+
+        /// <summary>
         /// Правки разделов - в буферы драйвера, из которых пишутся настройки (прибор, файл).
         /// </summary>
         private DriverBase ToDriver(DriverBase driver)
