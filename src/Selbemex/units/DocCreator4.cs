@@ -1,10 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Text;
-
-using DalriLin.Unit;
 
 namespace SelbeMex.units
 {
@@ -12,113 +6,34 @@ namespace SelbeMex.units
     /// Отчет о журнале событий (HTML, 1251). Перед DocCreator_1 заполнить
     /// DevSystemSettingsBuffer и Values.
     /// </summary>
-    public class DocCreator4 : DocCreatorBase
+    public class DocCreator4 : DocCreatorRecords<AdmEventsRecord>
     {
-        public DevSystemSettings DevSystemSettingsBuffer;
-        public List<AdmEventsRecord> Values;
-
-        /// <summary>
-        /// Период по первой и последней записи списка; закрывает блок названия.
-        /// </summary>
-        protected string Createtitle3()
+        protected override DateTime DateOf(AdmEventsRecord val)
         {
-            AdmEventsRecord first = Values.FirstOrDefault();
-            string tdat1 = "";
-            if (first != null) tdat1 = first.DateAndTime.ToString("HH:mm dd.MM.yyyy");
-
-            AdmEventsRecord last = Values.LastOrDefault();
-            string tdat2 = "";
-            if (last != null) tdat2 = last.DateAndTime.ToString("HH:mm dd.MM.yyyy");
-
-            return "за " + tdat1 + " - " + tdat2 + "<br>\n\n </div>\n";
+            return val.DateAndTime;
         }
 
-        protected string text1()
+        protected override string HeaderCells()
         {
-            return @"<br>
-Вычислитель «ПРАМЕР-ТС-100» Заводской № " + DevSystemSettingsBuffer.SerNum + " сетевой № " + DevSystemSettingsBuffer.Address.ToString() + " КСН = " + DevSystemSettingsBuffer.CRC + @"
-<br>
-<br>
-";
-        }
-
-        private string CreateTablebody0_value(string value, int top, int bottom, int left, int right)
-        {
-            return "<td style =\"border-top: " + top.ToString() + "px solid #000000; border-bottom: " + bottom.ToString() + "px solid #000000; border-left: " + left.ToString() + "px solid #000000; border-right: " + right.ToString() + "px solid #000000\" align=\"center\" valign=middle >" + value + "</td>\n";
-        }
-
-        private string CreateTablebody0_text(string value, int top, int bottom, int left, int right)
-        {
-            return "<td style =\"border-top: " + top.ToString() + "px solid #000000; border-bottom: " + bottom.ToString() + "px solid #000000; border-left: " + left.ToString() + "px solid #000000; border-right: " + right.ToString() + "px solid #000000\" align=\"left\" valign=middle >" + value + "</td>\n";
-        }
-
-        private string CreateMainTableheader()
-        {
-            return table1heder0 +
-                "         <tr>\n" +
-                CreateTablebody0_value("№", 2, 2, 2, 1) +
-                CreateTablebody0_value("Дата и время", 2, 2, 1, 1) +
-                CreateTablebody0_value("Группа", 2, 2, 1, 1) +
+            return CreateTablebody0_value("Группа", 2, 2, 1, 1) +
                 CreateTablebody0_value("Событие", 2, 2, 1, 1) +
                 CreateTablebody0_value("Старое значение", 2, 2, 1, 1) +
-                CreateTablebody0_value("Новое значение", 2, 2, 1, 2) +
-                "         </tr>\n";
+                CreateTablebody0_value("Новое значение", 2, 2, 1, 2);
         }
 
-        /// <summary>
-        /// Строки таблицы дописываются в файл порциями по 10, как в DocCreator2.
-        /// </summary>
-        private void CreateMainTableBody(string docname_2)
+        protected override string RowCells(AdmEventsRecord val)
         {
-            string docbody1 = "";
-            int j = 0;
-            foreach (AdmEventsRecord val in Values)
-            {
-                docbody1 += "         <tr>\n";
-                docbody1 += CreateTablebody0_value((j + 1).ToString(), 0, 1, 2, 1);
-                docbody1 += CreateTablebody0_value(val.DateAndTime.ToString("dd.MM.yyyy HH:mm:ss"), 0, 1, 0, 1);
-                docbody1 += CreateTablebody0_value(val.ChStr, 0, 1, 0, 1);
-                docbody1 += CreateTablebody0_text(val.Text, 0, 1, 0, 1);
-                docbody1 += CreateTablebody0_value(val.OldValue, 0, 1, 0, 1);
-                docbody1 += CreateTablebody0_value(val.NewValue, 0, 1, 0, 2);
-                docbody1 += "         </tr>\n";
-                j++;
-                if (j % 10 == 0)
-                {
-                    File.AppendAllText(docname_2, docbody1, Encoding.GetEncoding(1251));
-                    docbody1 = "";
-                }
-            }
-            docbody1 += "         <tr>\n";
-            docbody1 += "<td style =\"border-top: 2px solid #000000; border-bottom: 2px solid #000000; border-left: 2px solid #000000; border-right: 2px solid #000000\" colspan=6 align=\"left\" valign=middle >Всего записей: " + Values.Count.ToString() + "</td>\n";
-            docbody1 += "         </tr>\n";
-            File.AppendAllText(docname_2, docbody1, Encoding.GetEncoding(1251));
+            return CreateTablebody0_value(val.ChStr, 0, 1, 0, 1) +
+                CreateTablebody0_text(val.Text, 0, 1, 0, 1) +
+                CreateTablebody0_value(val.OldValue, 0, 1, 0, 1) +
+                CreateTablebody0_value(val.NewValue, 0, 1, 0, 2);
         }
 
-        /// <summary>
-        /// Пишет отчет в docname_2 (создает или перезаписывает) и возвращает этот путь.
-        /// </summary>
+        protected override int Columns { get { return 6; } }
+
         public string DocCreator_1(string docname_2)
         {
-            string docbody = docstart + dochead + docbody1 + doctitle2 + Createtitle2("ОТЧЕТ О СОБЫТИЯХ (ЖУРНАЛ СОБЫТИЙ)") + this.Createtitle3() +
-                this.text1() + CreateMainTableheader();
-            File.WriteAllText(docname_2, docbody, Encoding.GetEncoding(1251));
-            CreateMainTableBody(docname_2);
-            File.AppendAllText(docname_2, table1_Bottom + docottom, Encoding.GetEncoding(1251));
-            return docname_2;
+            return DocCreator(docname_2, docbody1, "ОТЧЕТ О СОБЫТИЯХ (ЖУРНАЛ СОБЫТИЙ)");
         }
-
-        string docottom = @"            </div>
-       <div class=""maintext"">
-          <table cellspacing=""0"" cellpadding=""0"" width=""100%"">
-            <tr>
-              <td align=""left""><font style=""font-family: 'Times New Roman'; font-size: 7pt;"">" + GetName() + @" </font></td>
-              <td align=""right""><font style=""font-family: 'Times New Roman'; font-size: 9pt;"">ФИО ответственного лица/______________________________/Подпись________________</font></td>
-            </tr>
-          </table>
-       </div>
-       </div>
-</body>
-</html>";
     }
 }
