@@ -126,6 +126,22 @@ namespace Common.ModBusBase
         }
 
         /// <summary>
+        /// Порт открыт и входной буфер очищен; иначе HasError и ERRNO (-1 - порт не открыт).
+        /// </summary>
+        protected bool ReadyToSend()
+        {
+            if (!Port.IsOpen)
+            {
+                BusStatus = "Serial port не открыт";
+                ErrorModBusStatus = "Порт не открыт";
+                HasError = true;
+                ERRNO = -1;
+                return false;
+            }
+            return ClearBuffer();
+        }
+
+        /// <summary>
         /// Сбрасывает принятое и неотправленное, чтобы ответ относился к текущему запросу.
         /// </summary>
         protected bool ClearBuffer()
@@ -375,15 +391,7 @@ namespace Common.ModBusBase
 
         private bool ReadNoConvBytes_(byte address, ushort start, ushort registers, ref byte[] response, int pause)
         {
-            if (!Port.IsOpen)
-            {
-                BusStatus = "Serial port не открыт";
-                ErrorModBusStatus = "Порт не открыт";
-                HasError = true;
-                ERRNO = -1;
-                return false;
-            }
-            if (!ClearBuffer())
+            if (!ReadyToSend())
                 return false;
             byte[] message = new byte[8];
             message = BuildMessage(address, 0x03, start, registers, message);
@@ -426,28 +434,10 @@ namespace Common.ModBusBase
         /// </summary>
         public bool ReadBytes(byte address, ushort start, ushort registers, ref ushort[] values)
         {
-            int count = 1;
-            while (count < TryCount)
-            {
-                if (readBytes(address, start, registers, ref values, 0))
-                    return true;
-                if (HasError)
-                    switch (ERRNO)
-                    {
-                        case -1:
-                        case 1:
-                        case 2:
-                        case 3:
-                        case 8:
-                        case 9:
-                        case 10:
-                            return false;
-                    }
-                count++;
-                if (HasError)
-                    Thread.Sleep(Port.ReadTimeout);
-            }
-            return false;
+            ushort[] read = values;
+            bool ok = WithRetry(() => readBytes(address, start, registers, ref read, 0));
+            values = read;
+            return ok;
         }
 
         /// <summary>
@@ -473,15 +463,7 @@ namespace Common.ModBusBase
         /// </summary>
         protected bool writeBytes(byte address, ushort start, ushort registers, ushort[] values)
         {
-            if (!Port.IsOpen)
-            {
-                BusStatus = "Serial port не открыт";
-                ErrorModBusStatus = "Порт не открыт";
-                HasError = true;
-                ERRNO = -1;
-                return false;
-            }
-            if (!ClearBuffer())
+            if (!ReadyToSend())
                 return false;
             byte[] message = new byte[9 + 2 * registers];
             byte[] response = new byte[8];
@@ -529,10 +511,19 @@ namespace Common.ModBusBase
         /// </summary>
         public bool WriteBytes(byte address, ushort start, ushort registers, ushort[] values)
         {
+            return WithRetry(() => writeBytes(address, start, registers, values));
+        }
+
+        /// <summary>
+        /// До TryCount - 1 попыток с паузой ReadTimeout после ошибки; -1 (порт не открыт, нет
+        /// ответа), коды 1..3 и 8..10 прекращают повторы сразу.
+        /// </summary>
+        private bool WithRetry(Func<bool> attempt)
+        {
             int count = 1;
             while (count < TryCount)
             {
-                if (writeBytes(address, start, registers, values))
+                if (attempt())
                     return true;
                 if (HasError)
                     switch (ERRNO)

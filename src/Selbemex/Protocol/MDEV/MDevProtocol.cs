@@ -337,15 +337,7 @@ namespace SelbeMex.Protocol.MDEV
         protected byte[] UserCommand(ushort subcommand, byte p1, byte p2, byte[] payload)
         {
             byte address = Address;
-            if (!Port.IsOpen)
-            {
-                BusStatus = "Serial port не открыт";
-                ErrorModBusStatus = "Порт не открыт";
-                HasError = true;
-                ERRNO = -1;
-                return null;
-            }
-            if (!ClearBuffer())
+            if (!ReadyToSend())
                 return null;
             byte[] message = new byte[9 + payload.Length];
             message[6] = (byte)payload.Length;
