@@ -47,18 +47,7 @@ namespace DalriLin.Tests
             BitConverter.GetBytes(710u).CopyTo(dump, 0);
             BitConverter.GetBytes(261218u).CopyTo(dump, 4);
             foreach (var p in pages) Array.Copy(p.Value, 0, dump, 8 + p.Key * 256, p.Value.Length);
-            string path = Path.Combine(TestEnv.Home, "arch_" + Guid.NewGuid().ToString("N") + ".bin");
-            File.WriteAllBytes(path, dump);
-
-            AppContext.Instance.TF = new TreeFactory(0x100);
-            AppContext.Instance.TF.CreateTree();
-            DriverBase d = new DriverBase();
-            AppContext.Instance.Driver = d;
-            FileDev dev = new FileDev(AppContext.Instance.iuniversalSettings);
-            dev.Filename = path;
-            dev.defaultFilename = path;
-            d.SetProtocol(ConnectionType.FileV1, dev);
-            return d;
+            return DriverTests.FileDriver(DriverTests.WriteDump(dump));
         }
 
         /// <summary>Страница записей по 16 (НС, стр. 3776) или 32 байта (события, стр. 3888): время, слово 8, слово 10.</summary>

@@ -99,7 +99,7 @@ namespace DalriLin.Tests
             return r;
         }
 
-        private static string WriteDump(byte[] dump)
+        internal static string WriteDump(byte[] dump)
         {
             string path = Path.Combine(TestEnv.Home, "dump_" + Guid.NewGuid().ToString("N") + ".bin");
             File.WriteAllBytes(path, dump);
@@ -108,7 +108,7 @@ namespace DalriLin.Tests
 
         // --- драйвер, как его создает программа ----------------------------------------------
 
-        private static DriverBase FileDriver(string path)
+        internal static DriverBase FileDriver(string path)
         {
             AppContext.Instance.TF = new TreeFactory(0x100);
             AppContext.Instance.TF.CreateTree();
