@@ -213,7 +213,7 @@ namespace Termostat.TreeBuilder
 
         /// <summary>
         /// Файл настроек (ReadSystemSettings_tmp) или настройки по умолчанию (path == null; образ
-        /// Default_2 для кодов дерева версии 2, как в Buider) - по окончании в разделы.
+        /// Default_2 для деревьев версии 2, как SettingsDI_VM_2 выше) - по окончании в разделы.
         /// </summary>
         public void LoadSettings(string path)
         {
@@ -228,7 +228,7 @@ namespace Termostat.TreeBuilder
             driver.WorkProc.RunWorkerCompleted += done;
             if (path != null)
                 driver.ReadSystemSettings_tmp(path);
-            else if (TreeCode == -2 || TreeCode == 16 || TreeCode == 4096)
+            else if (TreeCode == SchemeCodes.Code_TREE_13 || TreeCode == SchemeCodes.Code_TREE_11_2 || TreeCode == SchemeCodes.Code_TREE_12_2)
                 driver.LoadDefaultSettings_2();
             else
                 driver.LoadDefaultSettings();
