@@ -29,6 +29,8 @@ namespace DalriLin
             InitializeComponent();
             AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(),
                 (s, e) => Dispatcher.BeginInvoke(new Action(() => Status.Text = Convert.ToString(((ElementEventArgs)e).Param))));
+            AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnNeedVisibleProgress.ToString(),
+                (s, e) => Dispatcher.BeginInvoke(new Action(() => Busy.Visibility = ElementEventArgs.GetBoolValueFromEventArg(e) ? Visibility.Visible : Visibility.Collapsed)));
             ShowTree();
         }
 
@@ -44,7 +46,19 @@ namespace DalriLin
             _tree = AppContext.Instance.TBuilder.DTm;
             _tree.SelectedItem_Changed += OnSelectedItem_Changed;
             Tree.DataContext = _tree;
+            ReleaseView();
             Host.Content = null;
+        }
+
+        /// <summary>
+        /// Уход с экрана: его чтение останавливается, модель отпускается.
+        /// </summary>
+        private void ReleaseView()
+        {
+            object model = (Host.Content as FrameworkElement)?.DataContext;
+            if (model is CurrentModel) ((CurrentModel)model).ClearALL();
+            if (model is ArchModel) ((ArchModel)model).ClearALL();
+            if (model is CurrentResult_Model) ((CurrentResult_Model)model).IsPeriod = false;
         }
 
         private void Tree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
@@ -54,6 +68,7 @@ namespace DalriLin
 
         private void OnSelectedItem_Changed(object sender, ElementEventArgs eventArgs)
         {
+            ReleaseView();
             Host.Content = CreateView(Convert.ToInt64(eventArgs.Param), AppContext.Instance.TBuilder);
         }
 
@@ -161,7 +176,7 @@ namespace DalriLin
             done = (s, a) =>
             {
                 Driver.WorkProc.RunWorkerCompleted -= done;
-                if (a.Error == null && !a.Cancelled)
+                if (a.Error == null && !a.Cancelled && Equals(a.Result, WorkProc_Type.GetID_Info))
                     new UnitIDWindow(Driver.DevIDBuffer) { Owner = this }.ShowDialog();
             };
             Driver.WorkProc.RunWorkerCompleted += done;

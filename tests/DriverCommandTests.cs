@@ -1,6 +1,7 @@
 using System;
 using SelbeMex.Drivers;
 using Termostat.Common.Interfaces;
+using Termostat.Drivers.FDEV;
 using Xunit;
 using AppContext = Termostat.units.AppContext;
 
@@ -81,6 +82,11 @@ namespace DalriLin.Tests
                 Assert.Equal("1.2.3.4", d.DevIDBuffer.versDevPO);
                 Assert.Equal("0xBEEF", d.DevIDBuffer.CRCPO);
                 Assert.Equal("010522", d.DevIDBuffer.dataPO);
+
+                // следующий сеанс (рабочий файл) тем же драйвером: данных прошлого прибора нет
+                d.SetProtocol(ConnectionType.FileV1, new FileDev(AppContext.Instance.iuniversalSettings));
+                DriverMeterTests.Run(d, d.GetID_Info);
+                Assert.Null(d.DevIDBuffer.versDevPO);
             }
         }
 

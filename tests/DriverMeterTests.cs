@@ -147,9 +147,8 @@ namespace DalriLin.Tests
         {
             using (var m = new MeterStandIn(150619, null, "--set 1372=3"))
             {
+                // сразу после подключения, до чтения настроек
                 DriverBase d = Driver(m, ConnectionType.DevV1);
-                Run(d, d.CopyTo);
-                Run(d, d.GetSystemSettings);
                 Run(d, d.ReadCurrentDateTime);
                 Assert.InRange((d.DevSystembuf.CurrentDtime - DateTime.Now).TotalSeconds, -5, 5);
                 Assert.Equal(3u, AppContext.Instance.WorkMode);

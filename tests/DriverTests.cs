@@ -252,6 +252,22 @@ namespace DalriLin.Tests
         }
 
         [Fact]
+        public void SessionHandlersTakeOnlyTheirOwnJob()
+        {
+            new Buider(-2, null);
+            Tree_Builder tb = AppContext.Instance.TBuilder;
+            DriverBase d = (DriverBase)AppContext.Instance.Driver;
+            AfterSession(d, () => tb.LoadSettings(null));
+            tb.DB1.TVs[1].t_dogh.Value = 7.5f;
+
+            // "Прочитать" без соединения кончается тихо; "По умолчанию" при занятом драйвере
+            // отброшено, и окончание чужой задачи правки разделов не трогает
+            var node = (Termostat.Tree.Node2)tb.DTm.Devices[0].Childrens.First(n => n.ID == Tree_Builder.ParamsNodeID);
+            AfterSession(d, () => { node.GetSettingsCommand.Execute(null); tb.LoadSettings(null); });
+            Assert.Equal(7.5f, tb.DB1.TVs[1].t_dogh.Value);
+        }
+
+        [Fact]
         public void SettingsFileOfAnotherVersionIsRejected()
         {
             new Buider(-2, null);

@@ -301,6 +301,8 @@ namespace SelbeMex.Drivers
         private void GetID_Info(object sender, DoWorkEventArgs e)
         {
             e.Result = (WorkProc_Type)e.Argument;
+            // без прибора (рабочий файл) - пустые данные, не данные прошлого прибора
+            DevIDBuffer = new DevID();
             if (!IsDevLink()) return;
             InOutProtocol.Open(0);
             try

@@ -127,6 +127,8 @@ namespace SelbeMex.Drivers
             DB2Buffer = new lDBSettings { num = 1 };
 
             DevIDBuffer = new DevID();
+            // часы (SyncCurTime, SetCurTime) работают и до чтения настроек
+            DevSystembuf = new DevSystemSettings();
 
             // Each CRC buffer holds two bytes.
             CRCPrev = new byte[2];

@@ -140,7 +140,8 @@ namespace Termostat.TreeBuilder
         private void SettingsRead_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             DriverBase driver = (DriverBase)AppContext.Instance.Driver;
-            if (e.Cancelled || e.Error != null)
+            // без соединения Copy_To ничего не делает и не ставит Result - чтение заканчивается
+            if (e.Cancelled || e.Error != null || e.Result == null)
             {
                 driver.WorkProc.RunWorkerCompleted -= SettingsRead_Completed;
                 return;
@@ -222,7 +223,9 @@ namespace Termostat.TreeBuilder
             done = (s, e) =>
             {
                 driver.WorkProc.RunWorkerCompleted -= done;
-                if (e.Error == null && !e.Cancelled)
+                // только окончание своей задачи: занятый драйвер запрос отбросил
+                WorkProc_Type? job = e.Error == null && !e.Cancelled ? e.Result as WorkProc_Type? : null;
+                if (job == WorkProc_Type.SysSettigs_tmp || job == WorkProc_Type.LoadDefaultSettings || job == WorkProc_Type.LoadDefaultSettings_2)
                     SetValues(driver);
             };
             driver.WorkProc.RunWorkerCompleted += done;
