@@ -16,11 +16,6 @@ namespace DalriLin.Tests
     {
         const uint Fw = 150619;
 
-        private static string WorkDir()
-        {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ПрамерТС-100_Мастер_2", "WorkPlace");
-        }
-
         /// <summary>
         /// Страницы 0..63 (заголовок и настройки), ни одна не стерта.
         /// </summary>
@@ -58,7 +53,7 @@ namespace DalriLin.Tests
                 BitConverter.GetBytes(710u).CopyTo(expect, 0);
                 BitConverter.GetBytes(Fw).CopyTo(expect, 4);
                 Array.Copy(pages, 0, expect, 8, 1168);
-                string doc = Path.Combine(WorkDir(), "CurrentDoc");
+                string doc = DriverTests.WorkDoc(d);
                 Assert.Equal(expect, File.ReadAllBytes(doc));
                 for (int i = 0; i < 6; i++) Assert.Empty(File.ReadAllBytes(doc + i));
             }
@@ -76,13 +71,14 @@ namespace DalriLin.Tests
                 byte[] expect = new byte[8 + pages.Length];
                 expect[0] = 101;
                 BitConverter.GetBytes(Fw).CopyTo(expect, 4);
+                string dir = Path.GetDirectoryName(DriverTests.WorkDoc(d));
                 Action dump = () =>
                 {
-                    foreach (string f in Directory.GetFiles(WorkDir(), "full_sn*.bin")) File.Delete(f);
+                    foreach (string f in Directory.GetFiles(dir, "full_sn*.bin")) File.Delete(f);
                     // как пункт меню "Копия памяти (BIN)": части 0..7 идут цепочкой, файл пишет последняя
                     DriverMeterTests.Run(d, d.DCreateBIN);
                     pages.CopyTo(expect, 8);
-                    Assert.Equal(expect, File.ReadAllBytes(Directory.GetFiles(WorkDir(), "full_sn*.bin").Single()));
+                    Assert.Equal(expect, File.ReadAllBytes(Directory.GetFiles(dir, "full_sn*.bin").Single()));
                 };
                 dump();
                 // второй дамп сеанса - после записи в настройки прибора (регистр 200 - байт 400, страница 1)

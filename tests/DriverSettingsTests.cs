@@ -79,7 +79,7 @@ namespace DalriLin.Tests
             {
                 DriverBase d = DriverMeterTests.Driver(m, ConnectionType.DevV1);
                 // настройки не читались: рабочей копии памяти прибора (CurrentDoc) нет
-                File.Delete(Path.Combine(TestEnv.Home, "Documents", "ПрамерТС-100_Мастер_2", "WorkPlace", "CurrentDoc"));
+                File.Delete(DriverTests.WorkDoc(d));
                 DriverMeterTests.Run(d, d.LoadDefaultSettings);
                 Assert.Equal(3u, AppContext.Instance.WorkMode);
                 // пункт меню "Записать параметры связи": адрес и скорость с экрана "Общие"

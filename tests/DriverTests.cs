@@ -154,9 +154,12 @@ namespace DalriLin.Tests
             Assert.True(done.Wait(60000));
         }
 
-        private static string WorkDir()
+        /// <summary>
+        /// Рабочая копия памяти прибора (CurrentDoc в рабочей папке программы).
+        /// </summary>
+        internal static string WorkDoc(DriverBase d)
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ПрамерТС-100_Мастер_2", "WorkPlace");
+            return ((FileDev)d.WorkProtocol.Device).defaultFilename;
         }
 
         // --- задачи ------------------------------------------------------------------------
@@ -171,7 +174,7 @@ namespace DalriLin.Tests
 
             Run(d, d.CopyTo, WorkProc_Type.Copy_To);
 
-            byte[] doc = File.ReadAllBytes(Path.Combine(WorkDir(), "CurrentDoc"));
+            byte[] doc = File.ReadAllBytes(WorkDoc(d));
             Assert.Equal(8 + 64 * 256, doc.Length);
             Assert.Equal(dump.Take(8 + 1168), doc.Take(8 + 1168));
             Assert.All(doc.Skip(8 + 8 * 256).Take(8 * 256), b => Assert.Equal(0xFF, b));

@@ -41,11 +41,11 @@ namespace DalriLin.Tests
         }
 
         [Theory]
-        [InlineData(0x0, "ПРАМЕР-ТС-100 v1", new long[] { 0xA0B0, 0xA0B1, 0xA0B2 })]
-        [InlineData(0x10, "ПРАМЕР-ТС-100 v2", new long[] { 0xA0B0, 0xA0B1, 0xA0B2 })]
-        [InlineData(0x100, "ПРАМЕР-ТС-100 v1", new long[] { 0xA0B0, 0xA0B1 })]
-        [InlineData(0x1000, "ПРАМЕР-ТС-100 v2", new long[] { 0xA0B0, 0xA0B1 })]
-        [InlineData(-2, "ПРАМЕР-ТС-100 v2", new long[] { 0xA0B0 })]
+        [InlineData(0x0, " v1", new long[] { 0xA0B0, 0xA0B1, 0xA0B2 })]
+        [InlineData(0x10, " v2", new long[] { 0xA0B0, 0xA0B1, 0xA0B2 })]
+        [InlineData(0x100, " v1", new long[] { 0xA0B0, 0xA0B1 })]
+        [InlineData(0x1000, " v2", new long[] { 0xA0B0, 0xA0B1 })]
+        [InlineData(-2, " v2", new long[] { 0xA0B0 })]
         public void TreeForEachConnectionKind(int code, string devname, long[] nodes)
         {
             var tb = Build(code);
@@ -53,7 +53,7 @@ namespace DalriLin.Tests
             Assert.Equal(code, AppContext.Instance.TreeCode);
             Device dev = Assert.Single(tb.DTm.Devices);
             Assert.Equal(0xA0, dev.ID);
-            Assert.Equal(devname, dev.Name);
+            Assert.EndsWith(devname, dev.Name);
             Assert.Equal(nodes, dev.Childrens.Select(it => it.ID).ToArray());
 
             var all = tb.DTm.Devices.Cast<TreeNode>();

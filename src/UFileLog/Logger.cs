@@ -4,8 +4,7 @@ using System.IO;
 namespace UFileLog
 {
     /// <summary>
-    /// Журнал ошибок программы: текстовый файл log.txt в рабочей папке рядом с config.xml
-    /// (Документы\ПрамерТС-100_Мастер_2).
+    /// Журнал ошибок программы: текстовый файл log.txt в рабочей папке рядом с config.xml.
     /// </summary>
     public class Logger
     {
@@ -15,8 +14,7 @@ namespace UFileLog
 
         private Logger()
         {
-            string folder = Path.Combine(Path.GetFullPath(Environment.GetFolderPath(Environment.SpecialFolder.Personal)), "ПрамерТС-100_Мастер_2");
-            _fileName = Path.Combine(folder, "log.txt");
+            _fileName = Path.Combine(((Common.SettingsXML.AppSettingsXML)Termostat.units.AppContext.Instance.GetISettings()).Path, "log.txt");
         }
 
         public static Logger instance()
