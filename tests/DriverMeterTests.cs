@@ -114,7 +114,7 @@ namespace DalriLin.Tests
                 d.InOutProtocol.Open(0);
                 d.InOutProtocol.WriteMassiveNotReopen(56, new byte[] { 9, 0, 0, 0, 0, 0x4B, 0, 0 }, true);
                 d.InOutProtocol.Close(0);
-                Run(d, d.SetCMD21, 20000);
+                Run(d, d.SetCMD21, 30000);
                 Assert.True(d.NeedsetCMD2);
                 Assert.Equal(before, DriverSettingsTests.Regs(d));
             }
@@ -145,7 +145,8 @@ namespace DalriLin.Tests
         [Fact]
         public void ClockReadSetAndSync()
         {
-            using (var m = new MeterStandIn(150619, null, "--set 1372=3"))
+            DateTime t0 = new DateTime(2024, 3, 1, 10, 0, 0);
+            using (var m = new MeterStandIn(150619, HourImage(t0, 2), "--set 1372=3"))
             {
                 // сразу после подключения, до чтения настроек
                 DriverBase d = Driver(m, ConnectionType.DevV1);
@@ -166,6 +167,16 @@ namespace DalriLin.Tests
                 Run(d, d.SyncCurrentDateTime);
                 Run(d, d.ReadCurrentDateTime);
                 Assert.InRange((d.DevSystembuf.CurrentDtime - DateTime.Now).TotalSeconds, window ? -5 : -185, window ? 5 : -175);
+
+                // разница больше 15 мин: вопрос (ответ "да"), CMD1, затем очистка архивов
+                d.DevSystembuf.CurrentDtime = DateTime.Now.AddHours(1);
+                AppContext.Instance._sysMsg = new ArchiveModelTests.Msgs();
+                try { Run(d, d.SetDateTime); }
+                finally { AppContext.Instance._sysMsg = null; }
+                d.StartA = t0;
+                d.StopA = t0.AddHours(1);
+                Run(d, d.GetHourArchivRange);
+                Assert.Empty(d.ArhBuffer);
             }
         }
     }

@@ -59,8 +59,13 @@ namespace DalriLin.Tests
                 tb.SetValues(d);
                 tb.DB1.TVs[1].t_dogh.Value = 7.5f;
                 var node = (Termostat.Tree.Node2)tb.DTm.Devices[0].Childrens.First(n => n.ID == Tree_Builder.ParamsNodeID);
+                var lamp = (Termostat.Tree.TreeNode)tb.DTm.Find_1(0xA0B0C1D1E0);
+                Assert.True(tb.DB1.TVs[1].HasChanged && lamp.HasChanged);
 
-                DriverMeterTests.Run(d, () => node.SetSettingsCommand.Execute(null));
+                DriverTests.AfterSession(d, () => node.SetSettingsCommand.Execute(null));
+
+                // записанное - значения прибора: лампы изменений погасли
+                Assert.False(tb.DB1.TVs[1].HasChanged || lamp.HasChanged);
 
                 // t_dogh ТВ2 БД1: 192 + 40 + 28; CRC блока 164..1159 в 580, полный CRC в 582
                 byte[] regs = Regs(d);

@@ -146,7 +146,7 @@ namespace DalriLin.Tests
         /// Задача сеанса (Tree_Builder подписывается на ее окончание в start): ждать, пока отработает
         /// и его обработчик.
         /// </summary>
-        private static void AfterSession(DriverBase d, Action start)
+        internal static void AfterSession(DriverBase d, Action start)
         {
             ManualResetEventSlim done = new ManualResetEventSlim();
             start();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DalriLin.Drivers.MDEV;
+using DalriLin.Unit;
 using DalriLin.ViewModel.Sections;
 using SelbeMex.Common.Shem_TREE;
 using Termostat.Drivers.FDEV;
@@ -112,6 +113,24 @@ namespace DalriLin.Tests
 
             Assert.Equal(TF.basearray.First(it => it.num == 7).count, tb.DB1.TV3.TV_IKs.Count(it => it.IsActive == true));
             Assert.Equal("7", ((Sheet1)Find(tb.DTm.Devices.Cast<TreeNode>(), 0xA0B0C1D2)).Shema);
+        }
+
+        [Fact]
+        public void SchemeButtonReachesItsDBAndTV()
+        {
+            // "Сменить схему" ТВ3 БД2: OnShemCH с БД 1 и ТВ 2 доходит до DBModel.OnSHch_Click этой БД;
+            // дальше - окно выбора схемы (WPF), здесь его нет
+            DBTV got = null;
+            UEventPools.MulticastDelegate h = (s, e) => got = (DBTV)((UEventPools.ElementEventArgs)e).Param;
+            AppContext.Instance.Eventpool.Subscribe("OnShemCH", h);
+            try
+            {
+                var tb = Build(0x100);
+                var ex = Assert.Throws<System.IO.FileNotFoundException>(() => tb.DB2.TV3.ShemCH());
+                Assert.Contains("DBModel.OnSHch_Click", ex.StackTrace);
+            }
+            finally { AppContext.Instance.Eventpool.UnSubscribe("OnShemCH", h); }
+            Assert.Equal((1, 2), (got.DB_num, got.TV_num));
         }
     }
 }

@@ -350,6 +350,14 @@ namespace DalriLin.Unit
             return ShemNum.Value.ToString();
         }
 
+        /// <summary>
+        /// смена схемы: DBModel этой БД открывает окно выбора схемы для этого ТВ
+        /// </summary>
+        public void ShemCH()
+        {
+            Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnShemCH.ToString(), this, new UEventPools.ElementEventArgs(new DBTV() { DB_num = dbnum, TV_num = num }));
+        }
+
         public void SetISmks(bool __isMks)
         {
             isMKS = __isMks;

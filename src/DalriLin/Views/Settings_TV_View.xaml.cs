@@ -20,12 +20,20 @@ namespace DalriLin.Views
     public partial class Settings_TV_View : UserControl
     {
         /// <summary>
-        /// Only loads the XAML. Unlike the views with a help icon, this panel defines no handlers
-        /// in code, so nothing here opens a help window.
+        /// Only loads the XAML. Unlike the views with a help icon, this panel defines no help
+        /// handler in code, so nothing here opens a help window.
         /// </summary>
         public Settings_TV_View()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// DataContext - tvparams этого ТВ (MainWindow.CreateView).
+        /// </summary>
+        private void Shem_Change_Click(object sender, RoutedEventArgs e)
+        {
+            ((DalriLin.Unit.tvparams)DataContext).ShemCH();
         }
     }
 }

@@ -226,6 +226,12 @@ namespace SelbeMex.Drivers
                             WorkProc.RunWorkerAsync(WorkProc_Type.BIN);
                         }
                         break;
+                    case WorkProc_Type.SetCurTime:
+                    case WorkProc_Type.CMD21:
+                        // A hard clock set (CMD1) or a settings reset leaves NeedsetCMD2 set: the
+                        // archives are cleared next, with the wait of SetCMD2_.
+                        if (NeedsetCMD2) SetCMD2_();
+                        break;
                     case WorkProc_Type.SettingsLoad:
                         Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new ElementEventArgs("Чтение настроек завершено."));
                         break;

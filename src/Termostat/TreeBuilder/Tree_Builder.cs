@@ -178,9 +178,22 @@ namespace Termostat.TreeBuilder
             }
         }
 
+        /// <summary>
+        /// Запись настроек; записанные без ошибки значения становятся значениями прибора (лампы
+        /// изменений гаснут), при отказе (датчик давления на 5 канале) лампы остаются.
+        /// </summary>
         private void SetSettings(object o)
         {
-            ToDriver((DriverBase)AppContext.Instance.Driver).SetSetting();
+            DriverBase driver = ToDriver((DriverBase)AppContext.Instance.Driver);
+            RunWorkerCompletedEventHandler done = null;
+            done = (s, e) =>
+            {
+                driver.WorkProc.RunWorkerCompleted -= done;
+                if (e.Error == null && !e.Cancelled && Equals(e.Result, WorkProc_Type.SaveToDev) && !driver.InOutProtocol.HasError)
+                    SetValues(driver);
+            };
+            driver.WorkProc.RunWorkerCompleted += done;
+            driver.SetSetting();
         }
 
         /// <summary>
