@@ -163,6 +163,27 @@ namespace DalriLin.Tests
         }
 
         [Fact]
+        public void HourAndDayPages_RangeFromTheBoxesKeepsTheFirstRecordRead()
+        {
+            // записи 07:00 и 08:00; поля диапазона экрана пишут Begin/End.StrValue: 07:10 .. 08:20
+            DateTime t0 = new DateTime(2020, 3, 1, 7, 0, 0);
+            DriverBase d = FileDriver(new Dictionary<int, byte[]> { { 64, DriverMeterTests.Record(t0, 1f) }, { 65, DriverMeterTests.Record(t0.AddHours(1), 2f) } });
+            DriverMeterTests.Run(d, d.ReadHourArciv, 60000);
+            new Termostat.TreeBuilder.Buider(-2, null);
+            foreach (ArchType at in new[] { ArchType.HourArhiv, ArchType.DayArhiv })
+            {
+                SelbeMex.units.ArhivePage page = new SelbeMex.units.ArhivePage(at);
+                page.Begin.StrValue = t0.AddMinutes(10).ToString("s");
+                page.End.StrValue = t0.AddHours(1).AddMinutes(20).ToString("s");
+                // конец и отбор - как в ArchModel.Selected
+                DateTime e = page.End.Value;
+                DateTime end = at == ArchType.HourArhiv ? new DateTime(e.Year, e.Month, e.Day, e.Hour, 59, 59) : new DateTime(e.Year, e.Month, e.Day, 23, 59, 59);
+                Assert.True(page.SetVal(d.ArhBuffer, page.Begin.Value, end, 0));
+                Assert.Equal(new[] { t0, t0.AddHours(1) }, page.StandartArh.Select(a => a.TV1.DT));
+            }
+        }
+
+        [Fact]
         public void EmptyArchives_NoRowsAndTheMessage()
         {
             Msgs msgs = new Msgs();

@@ -105,6 +105,27 @@ namespace DalriLin.Tests
         }
 
         [Fact]
+        public void CurrentTotalsStopDuringReadEndsTheRepeat()
+        {
+            using (var m = new MeterStandIn(150619, null, "--set 1372=1"))
+            {
+                new Termostat.TreeBuilder.Buider(-2, null);
+                DriverBase d = Driver(m, ConnectionType.DevV1);
+                int reads = 0;
+                d.WorkProc.RunWorkerCompleted += (s, e) => { if (e.Error == null && !e.Cancelled && (WorkProc_Type)e.Result == WorkProc_Type.GetCurrentResValue) Interlocked.Increment(ref reads); };
+                var model = new DalriLin.ViewModel.CurrentResult_Model { IsPeriod = true };
+                model.GetCurValue();
+                Assert.True(d.WorkProc.IsBusy);
+                // "Считать" еще раз во время чтения - стоп: после чтения за период и еще 3 с повтора нет
+                model.GetCurValue();
+                for (int i = 0; i < 200 && reads == 0; i++) Thread.Sleep(100);
+                Thread.Sleep((model.PeriodValue.Value + 3) * 1000);
+                Assert.Equal(1, reads);
+                Assert.False(model.LoadArhiveNow);
+            }
+        }
+
+        [Fact]
         public void FactoryResetRestoresStartSettings()
         {
             using (var m = new MeterStandIn(150619, null, "--set 1372=3"))

@@ -199,6 +199,34 @@ namespace DalriLin.Tests
         }
 
         [Fact]
+        public void DayCsvAveragesSkipTheMissingDay()
+        {
+            uint[] si = Schemes();
+            // 06.03 нет в архиве: пустую строку вставляет драйвер (FillingInTheBlanks)
+            var two = new List<Archive> { new Archive(), new Archive() };
+            for (int i = 0; i < 3; i++) { two[0].Arch[i].DT = new DateTime(2024, 3, 5); two[1].Arch[i].DT = new DateTime(2024, 3, 7); }
+            var blank = new RecordEx(two.FillingInTheBlanks(new TimeSpan(1, 0, 0, 0), 1)[1].Arch[0]);
+            var days = new List<RecordEx> { Rec(new DateTime(2024, 3, 5), si[0], 10f), blank, Rec(new DateTime(2024, 3, 7), si[0], 20f) };
+
+            var csv = new DOC_CSV_Creator2();
+            csv.DevSystemSettingsBuffer = Sys();
+            csv.DB1Buffer = Db(1, si);
+            csv.DB2Buffer = Db(2, si);
+            csv.Values = days;
+            csv.ResultVlues = new List<ResultRecordEx> { Res(new DateTime(2024, 3, 4), si[0], 100.0), Res(new DateTime(2024, 3, 7), si[0], 130.0) };
+            csv.Visirecord = DBArhRecords.getnewline(0, days);
+            csv.Visirecordr = new VisibilityRecord();
+            csv.Atype = ArchType.DayArhiv;
+            string cpath = ReportPath("day_SN_" + SN + "_1_1", ".csv");
+            csv.DOC_Creator2(cpath);
+
+            // строка итогов: t1 и dt - средние по двум дням, как в HTML-отчете (не по трем строкам)
+            string[] total = Read(cpath).Split('\n').First(l => l.StartsWith("Итого/Средн")).Split(';');
+            Assert.StartsWith(70f.ToString("F2"), total[4]);
+            Assert.Equal(70f.ToString("F2"), total[8]);
+        }
+
+        [Fact]
         public void TotalsReportHasEveryDayAndLastTotals()
         {
             uint[] si = Schemes();

@@ -208,6 +208,9 @@ namespace DalriLin.ViewModel
             {
                 if (IsPeriod == true) 
                 {
+                    // Cleared here as well, because during a driver read the wait worker is idle
+                    // and the cancel alone would be lost when the read restarts it.
+                    LoadArhiveNow = false;
                     _BWorker.CancelAsync();
                 }
             }
@@ -244,9 +247,9 @@ namespace DalriLin.ViewModel
                         this.ArhiveResult.SetVal(driver.CurResultBuffer,curenttv,isMKS);                         
                         setcurtv(curenttv);
                         // In periodic mode the flag stays set so the wait-and-repeat cycle keeps
-                        // running.
+                        // running, unless a stop press during the read has cleared it.
                         if (IsPeriod == false) this.LoadArhiveNow = false;
-                        else _BWorker.RunWorkerAsync();
+                        else if (LoadArhiveNow) _BWorker.RunWorkerAsync();
                         break;
                     default: break;
                 }

@@ -258,8 +258,10 @@ namespace SelbeMex.units
             {
                 StandartArh.Clear();
                 // Only records inside the inclusive range are kept, both in StandartArh and in the
-                // two banks.
-                var TVList = ArhiveList.Where(it => it.TV1.DT >= __Begin && it.TV1.DT <= __End).ToList();
+                // two banks. The begin goes through the Begin setter, so it is rounded down to the
+                // hour or day as the driver's read start is (the range box writes it unrounded).
+                Begin = new DateTContent(__Begin, "Начало", 0);
+                var TVList = ArhiveList.Where(it => it.TV1.DT >= Begin.Value && it.TV1.DT <= __End).ToList();
                 foreach (Archive it in TVList) StandartArh.Add(it);
 
 

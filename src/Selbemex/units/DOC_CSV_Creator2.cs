@@ -469,7 +469,7 @@ namespace SelbeMex.units
                         it.sdV = it.setdV();
                         a += CreateTablebody0_value1(it.sdV, 0, 1, 0, 1);
                         // dV and dM are summed even when they show "---", and they are later
-                        // divided by the full record count, not by the count of valid entries.
+                        // divided by the count of non-empty records, not of valid entries.
                         totalvalues.dV += it.dV;
                     }
                 }
@@ -594,7 +594,7 @@ namespace SelbeMex.units
                     }
                     if (Visirecord.dV)
                     {
-                        int itmp = Values.Count;
+                        int itmp = Values.Count(it => !it.isEmpty);
                         // The guard against an empty list keeps the division away from zero. With
                         // no records the sum stays at its starting value.
                         if (itmp == 0) itmp = 1;
@@ -610,11 +610,11 @@ namespace SelbeMex.units
                     {
                         if (Visirecord.flagsarray[9 + i])
                         {
-                            // The average divides by the number of records whose string is not
-                            // "---". For example, temperatures 70, --- and 80 average to 150/2 =
-                            // 75. With no valid records the cell shows "---" and nothing is
+                            // The average divides by the number of non-empty records whose string
+                            // is not "---". For example, temperatures 70, --- and 80 average to
+                            // 150/2 = 75. With no valid records the cell shows "---" and nothing is
                             // divided.
-                            int itmp = Values.Where(it => !it.st[i].Contains("---")).Count();
+                            int itmp = Values.Where(it => !it.st[i].Contains("---") && !it.isEmpty).Count();
                             if (itmp == 0) totalvalues.st[i] = "---";
                             else
                             {
@@ -630,7 +630,7 @@ namespace SelbeMex.units
                     }
                     if (Visirecord.dt)
                     {
-                        int itmp = Values.Where(it => !it.sdt.Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.sdt.Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.sdt = "---";
                         else
                         {
@@ -648,7 +648,7 @@ namespace SelbeMex.units
                     {
                         if (Visirecord.flagsarray[12 + i])
                         {
-                            int itmp = Values.Where(it => !it.sP[i].Contains("---")).Count();
+                            int itmp = Values.Where(it => !it.sP[i].Contains("---") && !it.isEmpty).Count();
                             if (itmp == 0) totalvalues.sP[i] = "---";
                             else
                             {
@@ -676,7 +676,7 @@ namespace SelbeMex.units
                     }
                     if (Visirecord.dM)
                     {
-                        int itmp = Values.Count;
+                        int itmp = Values.Count(it => !it.isEmpty);
                         if (itmp == 0) itmp = 1;
                         var ftmp2 = totalvalues.dM / itmp;
                         totalvalues.dM = ftmp2;
@@ -1199,7 +1199,7 @@ namespace SelbeMex.units
                 {
                     if (Visirecord.flagsarray[9 + i])
                     {
-                        int itmp = Values.Where(it => !it.st[i].Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.st[i].Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.st[i] = "---";
                         else
                         {
@@ -1212,7 +1212,7 @@ namespace SelbeMex.units
                 }
                 if (Visirecord.dt)
                 {
-                    int itmp = Values.Where(it => !it.sdt.Contains("---")).Count();
+                    int itmp = Values.Where(it => !it.sdt.Contains("---") && !it.isEmpty).Count();
                     if (itmp == 0) totalvalues.sdt = "---";
                     else
                     {
@@ -1229,7 +1229,7 @@ namespace SelbeMex.units
                 {
                     if (Visirecord.flagsarray[12 + i])
                     {
-                        int itmp = Values.Where(it => !it.sP[i].Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.sP[i].Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.sP[i] = "---";
                         else
                         {
@@ -1593,7 +1593,7 @@ namespace SelbeMex.units
                 {
                     if (Visirecord.flagsarray[9 + i])
                     {
-                        int itmp = Values.Where(it => !it.st[i].Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.st[i].Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.st[i] = "---";
                         else
                         {
@@ -1607,7 +1607,7 @@ namespace SelbeMex.units
                 }
                 if (Visirecord.dt)
                 {
-                    int itmp = Values.Where(it => !it.sdt.Contains("---")).Count();
+                    int itmp = Values.Where(it => !it.sdt.Contains("---") && !it.isEmpty).Count();
                     if (itmp == 0) totalvalues.sdt = "---";
                     else
                     {
@@ -1625,7 +1625,7 @@ namespace SelbeMex.units
                 {
                     if (Visirecord.flagsarray[12 + i])
                     {
-                        int itmp = Values.Where(it => !it.sP[i].Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.sP[i].Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.sP[i] = "---";
                         else
                         {
@@ -1926,7 +1926,7 @@ namespace SelbeMex.units
                 }
                 if (Visirecord.dV)
                 {
-                    int itmp = Values.Count;
+                    int itmp = Values.Count(it => !it.isEmpty);
                     if (itmp == 0) itmp = 1;
                     var ftmp2 = totalvalues.dV / itmp;
                     totalvalues.dV = ftmp2;
@@ -1941,7 +1941,7 @@ namespace SelbeMex.units
                 {
                     if (Visirecord.flagsarray[9 + i])
                     {
-                        int itmp = Values.Where(it => !it.st[i].Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.st[i].Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.st[i] = "---";
                         else
                         {
@@ -1956,7 +1956,7 @@ namespace SelbeMex.units
                 }
                 if (Visirecord.dt)
                 {
-                    int itmp = Values.Where(it => !it.sdt.Contains("---")).Count();
+                    int itmp = Values.Where(it => !it.sdt.Contains("---") && !it.isEmpty).Count();
                     if (itmp == 0) totalvalues.sdt = "---";
                     else
                     {
@@ -1975,7 +1975,7 @@ namespace SelbeMex.units
                 {
                     if (Visirecord.flagsarray[12 + i])
                     {
-                        int itmp = Values.Where(it => !it.sP[i].Contains("---")).Count();
+                        int itmp = Values.Where(it => !it.sP[i].Contains("---") && !it.isEmpty).Count();
                         if (itmp == 0) totalvalues.sP[i] = "---";
                         else
                         {
@@ -2001,7 +2001,7 @@ namespace SelbeMex.units
                 }
                 if (Visirecord.dM)
                 {
-                    int itmp = Values.Count;
+                    int itmp = Values.Count(it => !it.isEmpty);
                     if (itmp == 0) itmp = 1;
                     var ftmp2 = totalvalues.dM / itmp;
                     totalvalues.dM = ftmp2;
