@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Windows;
 using AlneTro.Model;
 using Microsoft.Win32;
@@ -172,14 +171,7 @@ namespace DalriLin
         /// </summary>
         private void DevID_Click(object sender, RoutedEventArgs e)
         {
-            RunWorkerCompletedEventHandler done = null;
-            done = (s, a) =>
-            {
-                Driver.WorkProc.RunWorkerCompleted -= done;
-                if (a.Error == null && !a.Cancelled && Equals(a.Result, WorkProc_Type.GetID_Info))
-                    new UnitIDWindow(Driver.DevIDBuffer) { Owner = this }.ShowDialog();
-            };
-            Driver.WorkProc.RunWorkerCompleted += done;
+            Driver.AfterJob(() => new UnitIDWindow(Driver.DevIDBuffer) { Owner = this }.ShowDialog(), WorkProc_Type.GetID_Info);
             Driver.GetID_Info();
         }
 

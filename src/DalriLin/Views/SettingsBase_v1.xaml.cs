@@ -39,7 +39,7 @@ namespace DalriLin.Views
         private void SetTimeButton_Click(object sender, RoutedEventArgs e)
         {
             SelbeMex.Drivers.DriverBase driver = Singleton<Termostat.units.AppContext>.Instance.Driver as SelbeMex.Drivers.DriverBase;
-            if (driver == null || driver.DevSystembuf == null)
+            if (driver == null)
                 return;
             _model.SetCur_time();
             driver.DevSystembuf.CurrentDtime = _model.Cur_time;

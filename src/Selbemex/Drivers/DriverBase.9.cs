@@ -231,13 +231,12 @@ namespace SelbeMex.Drivers
 
         public string ReadSerNum()
         {
-            if (DevSystembuf == null) return "";
             return DevSystembuf.SerNum;
         }
 
         public void SetSerNum(string Value)
         {
-            if (DevSystembuf != null) DevSystembuf.SerNum = Value;
+            DevSystembuf.SerNum = Value;
         }
 
         /// <summary>

@@ -247,6 +247,22 @@ namespace SelbeMex.Drivers
 
 
         /// <summary>
+        /// Один раз, по окончании следующей задачи: act - только если это одна из jobs и она
+        /// кончилась без ошибки (занятый драйвер запрос отбрасывает, и кончается чужая задача).
+        /// </summary>
+        public void AfterJob(Action act, params WorkProc_Type[] jobs)
+        {
+            RunWorkerCompletedEventHandler done = null;
+            done = (s, e) =>
+            {
+                WorkProc.RunWorkerCompleted -= done;
+                if (e.Error == null && !e.Cancelled && Array.IndexOf(jobs, e.Result) >= 0)
+                    act();
+            };
+            WorkProc.RunWorkerCompleted += done;
+        }
+
+        /// <summary>
         /// When the worker is busy, this request and the ones below are dropped, not queued.
         /// </summary>
         public void GetCurrentValue()

@@ -185,14 +185,7 @@ namespace Termostat.TreeBuilder
         private void SetSettings(object o)
         {
             DriverBase driver = ToDriver((DriverBase)AppContext.Instance.Driver);
-            RunWorkerCompletedEventHandler done = null;
-            done = (s, e) =>
-            {
-                driver.WorkProc.RunWorkerCompleted -= done;
-                if (e.Error == null && !e.Cancelled && Equals(e.Result, WorkProc_Type.SaveToDev) && !driver.InOutProtocol.HasError)
-                    SetValues(driver);
-            };
-            driver.WorkProc.RunWorkerCompleted += done;
+            driver.AfterJob(() => { if (!driver.InOutProtocol.HasError) SetValues(driver); }, WorkProc_Type.SaveToDev);
             driver.SetSetting();
         }
 
@@ -232,16 +225,7 @@ namespace Termostat.TreeBuilder
         public void LoadSettings(string path)
         {
             DriverBase driver = (DriverBase)AppContext.Instance.Driver;
-            RunWorkerCompletedEventHandler done = null;
-            done = (s, e) =>
-            {
-                driver.WorkProc.RunWorkerCompleted -= done;
-                // только окончание своей задачи: занятый драйвер запрос отбросил
-                WorkProc_Type? job = e.Error == null && !e.Cancelled ? e.Result as WorkProc_Type? : null;
-                if (job == WorkProc_Type.SysSettigs_tmp || job == WorkProc_Type.LoadDefaultSettings || job == WorkProc_Type.LoadDefaultSettings_2)
-                    SetValues(driver);
-            };
-            driver.WorkProc.RunWorkerCompleted += done;
+            driver.AfterJob(() => SetValues(driver), WorkProc_Type.SysSettigs_tmp, WorkProc_Type.LoadDefaultSettings, WorkProc_Type.LoadDefaultSettings_2);
             if (path != null)
                 driver.ReadSystemSettings_tmp(path);
             else if (TreeCode == SchemeCodes.Code_TREE_13 || TreeCode == SchemeCodes.Code_TREE_11_2 || TreeCode == SchemeCodes.Code_TREE_12_2)
