@@ -17,7 +17,7 @@ namespace Termostat.ContentClasess
         }
 
         public IntContent(int Val, string name, int __Min, int __Max, string __Format, int __indexarray)
-            : base(Val, name, __Min, __Max, __Format, __indexarray)
+            : base(Val, name, __Min, __Max, __Format, "", __indexarray)
         {
         }
         #endregion

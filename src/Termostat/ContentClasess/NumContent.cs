@@ -8,7 +8,8 @@ using System.Numerics;
 namespace Termostat.ContentClasess
 {
     /// <summary>
-    /// Целый параметр (IntContent, UIntContent) с пределами Min..Max, вводимый строкой.
+    /// Числовой параметр (IntContent, UIntContent, FloatContent) с пределами Min..Max, вводимый
+    /// строкой.
     /// </summary>
     public abstract class NumContent<T> : EXTContent<T>, IDataErrorInfo where T : struct, INumber<T>
     {
@@ -39,7 +40,7 @@ namespace Termostat.ContentClasess
         public override T Converter()
         {
             T result;
-            if (T.TryParse(_StrValue, NumberStyles.Integer, _provider, out result) == false)
+            if (TryParseStr(_StrValue, out result) == false)
                 return _Value;
             return result;
         }
@@ -50,6 +51,19 @@ namespace Termostat.ContentClasess
             return String.IsNullOrEmpty(error);
         }
         #endregion
+
+        protected virtual bool TryParseStr(string value, out T result)
+        {
+            return T.TryParse(value, NumberStyles.Integer, _provider, out result);
+        }
+
+        /// <summary>
+        /// Сообщение о пределах Min..Max.
+        /// </summary>
+        protected virtual string LimitsMsg()
+        {
+            return string.Format("Мин {0}; Макс {1}.", _Min, _Max);
+        }
 
         #region IDataErrorInfo
         public string error;
@@ -72,21 +86,21 @@ namespace Termostat.ContentClasess
                 error = "Введите число.";
                 return error;
             }
-            if (T.TryParse(iValue, NumberStyles.Integer, _provider, out result) == false)
+            if (TryParseStr(iValue, out result) == false)
             {
                 error = "Введите число.";
                 return error;
             }
             if (result < _Min || result > _Max)
             {
-                error = string.Format("Мин {0}; Макс {1}.", _Min, _Max);
+                error = LimitsMsg();
                 return error;
             }
             error = "";
             return error;
         }
 
-        public string this[string propertyName]
+        public virtual string this[string propertyName]
         {
             get
             {
@@ -110,10 +124,10 @@ namespace Termostat.ContentClasess
             _StrValue = StrGetVal();
         }
 
-        protected NumContent(T Val, string name, T __Min, T __Max, string __Format, int __indexarray)
+        protected NumContent(T Val, string name, T __Min, T __Max, string __Format, string desc, int __indexarray)
         {
             _OnlyOneStep = true;
-            _description = "";
+            _description = desc;
             _HasError = false;
             _HasChanged = false;
             _NeedShowLamp = true;

@@ -17,7 +17,7 @@ namespace Termostat.ContentClasess
         }
 
         public UIntContent(uint Val, string name, uint __Min, uint __Max, string __Format, int __indexarray)
-            : base(Val, name, __Min, __Max, __Format, __indexarray)
+            : base(Val, name, __Min, __Max, __Format, "", __indexarray)
         {
         }
         #endregion
