@@ -408,13 +408,7 @@ namespace Common.ModBusBase
             }
             catch (Exception ex)
             {
-                if (!HasError)
-                {
-                    BusStatus = "Ошибка в событии чтения: " + ex.Message;
-                    HasError = true;
-                    ErrorModBusStatus = ex.Message;
-                    ERRNO = -2;
-                }
+                Failed("чтения", ex);
                 return false;
             }
             return true;
@@ -494,13 +488,7 @@ namespace Common.ModBusBase
             }
             catch (Exception ex)
             {
-                if (!HasError)
-                {
-                    BusStatus = "Ошибка в событии записи: " + ex.Message;
-                    HasError = true;
-                    ErrorModBusStatus = ex.Message;
-                    ERRNO = -2;
-                }
+                Failed("записи", ex);
                 return false;
             }
             return true;
@@ -512,6 +500,20 @@ namespace Common.ModBusBase
         public bool WriteBytes(byte address, ushort start, ushort registers, ushort[] values)
         {
             return WithRetry(() => writeBytes(address, start, registers, values));
+        }
+
+        /// <summary>
+        /// Исключение обмена: если ошибка еще не отмечена (ответ прибора), - статус шины, HasError
+        /// и ERRNO -2.
+        /// </summary>
+        protected void Failed(string what, Exception ex)
+        {
+            if (HasError)
+                return;
+            BusStatus = "Ошибка в событии " + what + ": " + ex.Message;
+            HasError = true;
+            ErrorModBusStatus = ex.Message;
+            ERRNO = -2;
         }
 
         /// <summary>

@@ -276,21 +276,21 @@ namespace SelbeMex.Protocol.MDEV
         /// </summary>
         public byte[] GetSheetNOC(ushort sheetnum)
         {
+            return WithReopen(() => getsheet(sheetnum), 1, 2, 3, 8, 9);
+        }
+
+        /// <summary>
+        /// До TryCount - 1 попыток; после неудачи порт переоткрывается с паузой ReadTimeout, коды
+        /// ERRNO из stop прекращают повторы сразу.
+        /// </summary>
+        private byte[] WithReopen(Func<byte[]> attempt, params int[] stop)
+        {
             int count = 1;
             while (count < TryCount)
             {
-                byte[] res = getsheet(sheetnum);
-                if (res != null)
+                byte[] res = attempt();
+                if (res != null || Array.IndexOf(stop, ERRNO) >= 0)
                     return res;
-                switch (ERRNO)
-                {
-                    case 1:
-                    case 2:
-                    case 3:
-                    case 8:
-                    case 9:
-                        return null;
-                }
                 Close();
                 Thread.Sleep(Port.ReadTimeout);
                 Open();
@@ -358,13 +358,7 @@ namespace SelbeMex.Protocol.MDEV
             }
             catch (Exception ex)
             {
-                if (!HasError)
-                {
-                    BusStatus = "Ошибка в событии запроса: " + ex.Message;
-                    HasError = true;
-                    ErrorModBusStatus = ex.Message;
-                    ERRNO = -2;
-                }
+                Failed("запроса", ex);
                 return null;
             }
         }
@@ -448,28 +442,7 @@ namespace SelbeMex.Protocol.MDEV
         /// </summary>
         public byte[] GetArhiveNOC(ushort TypeRequest, byte TypeArch, byte Channel, byte[] DateTime)
         {
-            int count = 1;
-            while (count < TryCount)
-            {
-                byte[] res = GetArhive(TypeRequest, TypeArch, Channel, DateTime);
-                if (res != null)
-                    return res;
-                switch (ERRNO)
-                {
-                    case -4:
-                    case -3:
-                    case -2:
-                    case 1:
-                    case 2:
-                    case 3:
-                        return null;
-                }
-                Close();
-                Thread.Sleep(Port.ReadTimeout);
-                Open();
-                count++;
-            }
-            return null;
+            return WithReopen(() => GetArhive(TypeRequest, TypeArch, Channel, DateTime), -4, -3, -2, 1, 2, 3);
         }
         #endregion
 
