@@ -232,21 +232,22 @@ namespace Common.ModBusBase
 
         #region Приём и проверка ответа
         /// <summary>
-        /// Ожидаемая длина ответа по первым p принятым байтам: ответ-исключение - 5 байт,
-        /// 0x03 - счётчик байт + 5, 0x10 - 8 байт.
+        /// Ожидаемая длина ответа по первым p принятым байтам: исключение на эту команду
+        /// (команда | 0x80) - 5 байт, чужой код функции - 2, 0x03 и 0x65 (команда пользователя
+        /// прибора) - счётчик байт + 5, 0x10 - 8 байт.
         /// </summary>
         public virtual long testValue(ref byte[] response, int p, Byte __command, long length)
         {
             switch (p)
             {
                 case 2:
-                    if ((response[1] & 0x80) != 0)
+                    if (response[1] == (__command | 0x80))
                         length = 5;
                     else if (response[1] != __command)
                         length = 2;
                     break;
                 case 3:
-                    if (response[1] == 0x03)
+                    if (response[1] == 0x03 || response[1] == 0x65)
                         length = response[2] + 5;
                     break;
                 case 5:

@@ -362,42 +362,6 @@ namespace SelbeMex.Protocol.MDEV
                 return null;
             }
         }
-
-        /// <summary>
-        /// Длина ответа: исключение - 5 байт, 0x03 и 0x65 - счётчик байт + 5, 0x10 - 8 байт.
-        /// </summary>
-        public override long testValue(ref byte[] response, int p, Byte __command, long length)
-        {
-            switch (p)
-            {
-                case 2:
-                    if (((__command | 0x80) ^ response[1]) != 0)
-                    {
-                        if ((__command ^ response[1]) != 0)
-                        {
-                            length = 2;
-                        }
-                    }
-                    else
-                    {
-                        length = 5;
-                    }
-                    break;
-                case 3:
-                    if (response[1] == 0x03 || response[1] == UserComand_D)
-                    {
-                        length = response[2] + 5;
-                    }
-                    break;
-                case 5:
-                    if (response[1] == 0x10)
-                    {
-                        length = 8;
-                    }
-                    break;
-            }
-            return length;
-        }
         #endregion
 
         #region Архивы
