@@ -163,15 +163,7 @@ namespace SelbeMex.Protocol.MDEV
         /// </summary>
         public byte[] ReadBytesMassive(ushort start, ushort registers)
         {
-            if (!Open())
-                return new byte[2 * registers];
-            byte[] res = ReadBytesMassive_not_reopen(start, registers);
-            bool haserror = HasError;
-            int errno = ERRNO;
-            Close();
-            HasError = haserror;
-            ERRNO = errno;
-            return res;
+            return Opened(() => ReadBytesMassive_not_reopen(start, registers), new byte[2 * registers]);
         }
 
         /// <summary>
@@ -202,9 +194,18 @@ namespace SelbeMex.Protocol.MDEV
         /// </summary>
         public bool WriteMassive(ushort start, byte[] value, bool NeedTransposition)
         {
+            return Opened(() => WriteMassiveNotReopen(start, value, NeedTransposition), false);
+        }
+
+        /// <summary>
+        /// Открывает порт, выполняет запрос и закрывает; HasError и ERRNO остаются от запроса, не
+        /// от закрытия. Порт не открылся - fail.
+        /// </summary>
+        private T Opened<T>(Func<T> request, T fail)
+        {
             if (!Open())
-                return false;
-            bool res = WriteMassiveNotReopen(start, value, NeedTransposition);
+                return fail;
+            T res = request();
             bool haserror = HasError;
             int errno = ERRNO;
             Close();
@@ -304,15 +305,7 @@ namespace SelbeMex.Protocol.MDEV
         /// </summary>
         public byte[] ReadSheetOffset(ushort i)
         {
-            if (!Open())
-                return null;
-            byte[] res = GetSheetNOC(i);
-            bool haserror = HasError;
-            int errno = ERRNO;
-            Close();
-            HasError = haserror;
-            ERRNO = errno;
-            return res;
+            return Opened(() => GetSheetNOC(i), null);
         }
 
         /// <summary>
@@ -425,15 +418,7 @@ namespace SelbeMex.Protocol.MDEV
 
         private bool SendCommand(uint operation, byte[] param)
         {
-            if (!Open())
-                return false;
-            bool res = WriteCommand(operation, param);
-            bool haserror = HasError;
-            int errno = ERRNO;
-            Close();
-            HasError = haserror;
-            ERRNO = errno;
-            return res;
+            return Opened(() => WriteCommand(operation, param), false);
         }
 
         /// <summary>
@@ -484,14 +469,7 @@ namespace SelbeMex.Protocol.MDEV
         /// </summary>
         public bool StatusFlagValue(int FlagNum)
         {
-            if (!Open())
-                return false;
-            byte[] res = UserCommand(UC_StatusFlag, 0, (byte)FlagNum, new byte[0]);
-            bool haserror = HasError;
-            int errno = ERRNO;
-            Close();
-            HasError = haserror;
-            ERRNO = errno;
+            byte[] res = Opened(() => UserCommand(UC_StatusFlag, 0, (byte)FlagNum, new byte[0]), null);
             if (res == null || res.Length < 4)
                 return false;
             return BitConverter.ToUInt32(res, 0) != 0;
