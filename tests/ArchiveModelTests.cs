@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using SelbeMex.Common.Shem_TREE;
 using SelbeMex.Drivers;
+using SelbeMex.Protocol.MDEV;
 using SelbeMex.Model;
 using Termostat.Common.Interfaces;
 using Termostat.Drivers.FDEV;
@@ -30,15 +31,6 @@ namespace DalriLin.Tests
             public bool ReportMsg(string text, string header, MsgType type, string dest) { return ReportMsg(text, header, type); }
         }
 
-        private static byte[] Time(DateTime t)
-        {
-            byte[] b = new byte[8];
-            BitConverter.GetBytes((ushort)t.Year).CopyTo(b, 0);
-            b[2] = (byte)t.Month; b[3] = (byte)t.Day; b[4] = (byte)t.Hour; b[5] = (byte)t.Minute;
-            BitConverter.GetBytes((ushort)t.Second).CopyTo(b, 6);
-            return b;
-        }
-
         /// <summary>Образ памяти (заголовок + 4096 страниц, стертых в FF); page -> данные страниц.</summary>
         private static DriverBase FileDriver(Dictionary<int, byte[]> pages)
         {
@@ -57,7 +49,7 @@ namespace DalriLin.Tests
             for (int i = size * recs.Length; i < 256; i++) p[i] = 0xFF;
             for (int i = 0; i < recs.Length; i++)
             {
-                Time(recs[i].t).CopyTo(p, size * i);
+                MDevProtocol.DateToBytes(recs[i].t).CopyTo(p, size * i);
                 BitConverter.GetBytes(recs[i].a).CopyTo(p, size * i + 8);
                 BitConverter.GetBytes(recs[i].b).CopyTo(p, size * i + 10);
             }
@@ -137,7 +129,7 @@ namespace DalriLin.Tests
             for (int i = 0; i < 4; i++)
             {
                 byte[] r = new byte[256];
-                Time(t0.AddHours(i)).CopyTo(r, 0);
+                MDevProtocol.DateToBytes(t0.AddHours(i)).CopyTo(r, 0);
                 BitConverter.GetBytes(1u).CopyTo(r, 8);
                 for (int k = 0; k < 3; k++) BitConverter.GetBytes(sh).CopyTo(r, 12 + 2 * k);
                 BitConverter.GetBytes(1f + i).CopyTo(r, 124);

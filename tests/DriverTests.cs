@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using SelbeMex.Common.Shem_TREE;
 using SelbeMex.Drivers;
+using SelbeMex.Protocol.MDEV;
 using Termostat.Common.Interfaces;
 using Termostat.Drivers.FDEV;
 using Termostat.TreeBuilder;
@@ -58,42 +59,14 @@ namespace DalriLin.Tests
             Array.Copy(data, 0, dump, 8 + page * 256, data.Length);
         }
 
-        private static byte[] Time(DateTime t)
-        {
-            byte[] b = new byte[8];
-            BitConverter.GetBytes((ushort)t.Year).CopyTo(b, 0);
-            b[2] = (byte)t.Month; b[3] = (byte)t.Day; b[4] = (byte)t.Hour; b[5] = (byte)t.Minute;
-            BitConverter.GetBytes((ushort)t.Second).CopyTo(b, 6);
-            return b;
-        }
-
-        private static ushort Shema()
-        {
-            var sh = AppContext.Instance.TF.basearray.OrderBy(it => it.count).First();
-            return Convert.ToUInt16(sh.num);
-        }
-
-        /// <summary>
-        /// Запись интервального архива: время 0, БД 8, схемы 12/14/16, Q ТВ1 124.
-        /// </summary>
-        private static byte[] HourRecord(DateTime t, float q)
-        {
-            byte[] r = new byte[256];
-            Time(t).CopyTo(r, 0);
-            BitConverter.GetBytes(1u).CopyTo(r, 8);
-            for (int i = 0; i < 3; i++) BitConverter.GetBytes(Shema()).CopyTo(r, 12 + 2 * i);
-            BitConverter.GetBytes(q).CopyTo(r, 124);
-            return r;
-        }
-
         /// <summary>
         /// Итоговая запись: Q ТВ1 - целая часть в 120, дробная (float) в 124.
         /// </summary>
         private static byte[] ResultRecord(DateTime t, int q)
         {
             byte[] r = new byte[256];
-            Time(t).CopyTo(r, 0);
-            for (int i = 0; i < 3; i++) BitConverter.GetBytes(Shema()).CopyTo(r, 12 + 2 * i);
+            MDevProtocol.DateToBytes(t).CopyTo(r, 0);
+            for (int i = 0; i < 3; i++) BitConverter.GetBytes(DriverMeterTests.Shema()).CopyTo(r, 12 + 2 * i);
             BitConverter.GetBytes(q).CopyTo(r, 120);
             BitConverter.GetBytes(0.5f).CopyTo(r, 124);
             return r;
@@ -293,7 +266,7 @@ namespace DalriLin.Tests
             byte[] dump = NewDump();
             DriverBase d = FileDriver(WriteDump(dump));
             DateTime t0 = new DateTime(2020, 3, 1, 10, 0, 0);
-            for (int i = 0; i < 3; i++) Page(dump, 64 + i, HourRecord(t0.AddHours(i), 1.5f + i));
+            for (int i = 0; i < 3; i++) Page(dump, 64 + i, DriverMeterTests.Record(t0.AddHours(i), 1.5f + i));
             File.WriteAllBytes(((FileDev)d.InOutProtocol.Device).Filename, dump);
 
             Run(d, d.ReadHourArciv, WorkProc_Type.ReadHourArhiv);
@@ -310,8 +283,8 @@ namespace DalriLin.Tests
             byte[] dump = NewDump();
             DriverBase d = FileDriver(WriteDump(dump));
             DateTime t0 = new DateTime(2020, 3, 1);
-            Page(dump, 1520, HourRecord(t0, 2f));
-            Page(dump, 1521, HourRecord(t0.AddDays(3), 4f));
+            Page(dump, 1520, DriverMeterTests.Record(t0, 2f));
+            Page(dump, 1521, DriverMeterTests.Record(t0.AddDays(3), 4f));
             File.WriteAllBytes(((FileDev)d.InOutProtocol.Device).Filename, dump);
 
             Run(d, d.ReadDayArciv, WorkProc_Type.ReadDayArhiv);
@@ -327,9 +300,9 @@ namespace DalriLin.Tests
             byte[] dump = NewDump();
             DriverBase d = FileDriver(WriteDump(dump));
             // кольцо: новая запись в начале области, стертый остаток блока, затем старые записи
-            Page(dump, 2608, HourRecord(new DateTime(2021, 1, 1), 3f));
-            Page(dump, 2608 + 16, HourRecord(new DateTime(2020, 11, 1), 1f));
-            Page(dump, 2608 + 17, HourRecord(new DateTime(2020, 12, 1), 2f));
+            Page(dump, 2608, DriverMeterTests.Record(new DateTime(2021, 1, 1), 3f));
+            Page(dump, 2608 + 16, DriverMeterTests.Record(new DateTime(2020, 11, 1), 1f));
+            Page(dump, 2608 + 17, DriverMeterTests.Record(new DateTime(2020, 12, 1), 2f));
             File.WriteAllBytes(((FileDev)d.InOutProtocol.Device).Filename, dump);
 
             Run(d, d.ReadMonthArciv, WorkProc_Type.ReadMonthArhiv);
@@ -363,7 +336,7 @@ namespace DalriLin.Tests
             for (int i = 16 * 2; i < 256; i++) page[i] = 0xFF;
             for (int i = 0; i < 2; i++)
             {
-                Time(t0.AddMinutes(i)).CopyTo(page, 16 * i);
+                MDevProtocol.DateToBytes(t0.AddMinutes(i)).CopyTo(page, 16 * i);
                 BitConverter.GetBytes((ushort)1).CopyTo(page, 16 * i + 8);
                 BitConverter.GetBytes((ushort)(3 + i)).CopyTo(page, 16 * i + 10);
             }
@@ -385,7 +358,7 @@ namespace DalriLin.Tests
             DateTime t0 = new DateTime(2020, 6, 1, 12, 0, 0);
             byte[] page = new byte[256];
             for (int i = 32; i < 256; i++) page[i] = 0xFF;
-            Time(t0).CopyTo(page, 0);
+            MDevProtocol.DateToBytes(t0).CopyTo(page, 0);
             BitConverter.GetBytes((ushort)6).CopyTo(page, 8);
             BitConverter.GetBytes((ushort)5).CopyTo(page, 10);
             Page(dump, 3888, page);
