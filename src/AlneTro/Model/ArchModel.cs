@@ -557,9 +557,11 @@ namespace AlneTro.Model
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 step = 0;
+                LoadArhiveNow = false;
+                AppContext.Instance.ErrorReportMSG(ex.Message, "", MsgType.Error);
             }
         }
 
@@ -1280,14 +1282,14 @@ namespace AlneTro.Model
                         driver.GetMonthRange();
                     else
                     {
-                        driver.IsARangeUse = IsRangeUse;
-                        // The month path uses the begin and end dates of the hour page.
+                        driver.IsARangeUse = false;
+                        // The month path uses the begin and end dates of the month page.
                         driver.StartA = new DateTime(
-                                Hour.Begin.Value.Year, Hour.Begin.Value.Month, Hour.Begin.Value.Day,
+                                Month.Begin.Value.Year, Month.Begin.Value.Month, Month.Begin.Value.Day,
                                 0, 0, 0
                                 );
                         driver.StopA = new DateTime(
-                            Hour.End.Value.Year, Hour.End.Value.Month, Hour.End.Value.Day,
+                            Month.End.Value.Year, Month.End.Value.Month, Month.End.Value.Day,
                             23, 59, 59
                             );
                         driver.ReadMonthArciv();
@@ -1631,6 +1633,12 @@ namespace AlneTro.Model
 
                     var dayselected = Day.StandartArh;
 
+                    if (dayselected == null || dayselected.Count == 0)
+                    {
+                        AppContext.Instance.ErrorReportMSG("Нет данных суточного архива.", "", MsgType.Warning);
+                        return;
+                    }
+
                     int firstDBnum = dayselected[0].TV1.db;
                     SelbeMex.units.Ranges one_value_dict = new SelbeMex.units.Ranges();   //задаём диапазон
                     SelbeMex.units.DTRanges one_valuedt_dict = new SelbeMex.units.DTRanges();
@@ -1668,8 +1676,7 @@ namespace AlneTro.Model
                         }
                     }
 
-                    // The last run closes at the final record; an empty day list fails earlier at
-                    // dayselected[0].
+                    // The last run closes at the final record; an empty day list returns earlier.
                     one_value_dict.End = dayselected.Count - 1;
 
                     sumdict.Add(dbValue, one_value_dict);
