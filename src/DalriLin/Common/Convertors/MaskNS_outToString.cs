@@ -19,8 +19,12 @@ namespace DalriLin.Common.Convertors
         {
             string stringvalue = (string)value;
             uint temp = 0;
-            // The text is parsed as a decimal number; text that does not parse gives 0.
-            uint.TryParse(stringvalue, out temp);
+            // The text is parsed as binary digits; text that does not parse gives 0.
+            foreach (char c in stringvalue ?? string.Empty)
+            {
+                if (c != '0' && c != '1') { temp = 0; break; }
+                temp = (temp << 1) | (uint)(c - '0');
+            }
             return ((uint)(temp));
         }
     }
