@@ -143,6 +143,7 @@ namespace DalriLin.Drivers.MDEV
                 if (portcollection.Count > 0)
                 {
                     SerialPort c;
+                    SerialPort old = Port;
                     // Names are compared after trimming. With no match the first available port is
                     // used. With no ports at all, Port keeps its current instance.
                     c = portcollection.FirstOrDefault(it => it.PortName.Trim() == __portname.Trim());
@@ -150,6 +151,14 @@ namespace DalriLin.Drivers.MDEV
                         Port = c;
                     else
                         Port = portcollection.FirstOrDefault();
+                    if (old != null && old != Port)
+                    {
+                        old.Close();
+                        old.Dispose();
+                    }
+                    foreach (SerialPort p in portcollection)
+                        if (p != Port)
+                            p.Dispose();
                 }
             // A path (a pty on Linux, e.g. /tmp/ttyA) is not listed by GetPortNames; it is used as given.
             if (!string.IsNullOrEmpty(__portname) && __portname.Trim().StartsWith("/") && Port.PortName != __portname.Trim())
