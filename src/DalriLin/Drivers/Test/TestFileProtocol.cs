@@ -263,7 +263,7 @@ namespace DalriLin.Drivers.Test
         }
 
         /// <summary>
-        /// Result is always false; the range test leaves res unchanged.
+        /// Result is true when the version at offset1 passes the range test, otherwise false.
         /// </summary>
         public bool ValidateDev(byte[] bres, int offset1)
         {
@@ -273,7 +273,7 @@ namespace DalriLin.Drivers.Test
             {
                 uint offset = BitConverter.ToUInt32(bres, offset1);
                 if (BConverter.isEquals( curentversion1 , offset) >=0  && BConverter.isEquals(curentversion901_1, offset)<=0  )
-                    res = res;
+                    res = true;
 
 
             }
