@@ -61,6 +61,13 @@ namespace DalriLin.Tests
             ves.StrValue = "0";
             Assert.True(ves.HasError);
             Assert.NotEqual("", ((System.ComponentModel.IDataErrorInfo)ves)["StrValue"]);
+
+            // Pmax ИК во второй единице: введенное остается, МПа - с 4 знаками
+            var ik = new DalriLin.Unit.IkParams();
+            ik.Subscribe();
+            ik.Pmax_2.StrValue = "3";
+            Assert.Equal(3f, ik.Pmax_2.Value);
+            Assert.Equal(0.2942f, ik.Pmax.Value);
         }
 
         /// <summary>

@@ -858,7 +858,7 @@ namespace DalriLin.Unit
                             if (((float)Math.Round(_Pmax_base, 4)).Equals(v) == false)
                             {
                                 _Pmax_base = value;
-                                (Contens[13] as FloatContent).SetValue_n((float)Math.Round(_Pmax_base, 3));
+                                (Contens[13] as FloatContent).SetValue_n((float)Math.Round(_Pmax_base, 4));
                                 OnPropertyChanged(() => Pmax);
                                 (Contens[13] as FloatContent).Upload();
                             }
@@ -874,7 +874,7 @@ namespace DalriLin.Unit
                             if (((float)Math.Round(_Pdog_base, 4)).Equals(v) == false)
                             {
                                 _Pdog_base = value;
-                                (Contens[11] as FloatContent).SetValue_n((float)Math.Round(_Pdog_base, 3));
+                                (Contens[11] as FloatContent).SetValue_n((float)Math.Round(_Pdog_base, 4));
                                 OnPropertyChanged(() => Pdog);
                             }
                             OnPropertyChanged(() => Pdog);
