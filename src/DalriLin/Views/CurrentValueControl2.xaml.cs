@@ -20,8 +20,11 @@ namespace DalriLin.Views
     {
         /// <summary>
         /// Code-behind for the current values screen; handlers cast DataContext to CurrentModel. It
-        /// subscribes on every construction without unsubscribing first.
+        /// subscribes once and forwards the event to the most recently constructed view.
         /// </summary>
+        private static CurrentValueControl2 activeView;
+        private static bool subscribed;
+
         public CurrentValueControl2()
         {
           this.InitializeComponent();
@@ -31,7 +34,12 @@ namespace DalriLin.Views
              IxneTra.Wpf.Common.GridContextHelper.DataGridContextHelper DataGridContext = new IxneTra.Wpf.Common.GridContextHelper.DataGridContextHelper();
           }
           catch{}
-          Singleton<AppContext>.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.CurrentValueValidate.ToString(), onCurrentValueValidate);
+          activeView = this;
+          if (!subscribed)
+          {
+             Singleton<AppContext>.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.CurrentValueValidate.ToString(), (s, ev) => { if (activeView != null) activeView.onCurrentValueValidate(s, ev); });
+             subscribed = true;
+          }
         }
 
         private void onCurrentValueValidate(object sender, EventArgs e)
