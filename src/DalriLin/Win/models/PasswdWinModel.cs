@@ -10,6 +10,7 @@ namespace DalriLin.Win.models
     {
         private bool _isEqu;
         private uint _text;
+        private bool _textValid = true;
         private string _Password;
         private bool _canshow;
 
@@ -47,6 +48,7 @@ namespace DalriLin.Win.models
             set
             {
                 _text = value;
+                _textValid = true;
                 OnPropertyChanged(() => text);
             }
         }
@@ -65,7 +67,7 @@ namespace DalriLin.Win.models
                 {
                     text = uint.Parse(_Password);
                 }
-                catch { }
+                catch { _textValid = false; }
                 OnPropertyChanged(() => Password);
             }
         }
@@ -89,7 +91,7 @@ namespace DalriLin.Win.models
 
         internal void isitequ()
         {
-            isEqu = (text == passwd);
+            isEqu = _textValid && (text == passwd);
         }
     }
 }
