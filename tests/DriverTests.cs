@@ -97,7 +97,7 @@ namespace DalriLin.Tests
         /// <summary>
         /// Запускает задачу и ждет завершения задачи until (задачи *Copy_To сами переходят к чтению).
         /// </summary>
-        private static void Run(DriverBase d, Action start, WorkProc_Type until)
+        private static void Run(DriverBase d, Action start, WorkProc_Type until, bool fails = false)
         {
             ManualResetEventSlim done = new ManualResetEventSlim();
             Exception error = null;
@@ -112,7 +112,7 @@ namespace DalriLin.Tests
             bool ok = done.Wait(60000);
             d.WorkProc.RunWorkerCompleted -= h;
             Assert.True(ok, until + " не завершилась");
-            Assert.Null(error);
+            Assert.True(fails == (error != null), error?.ToString());
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace DalriLin.Tests
             string path = Path.Combine(TestEnv.Home, "v1_" + Guid.NewGuid().ToString("N"));
             File.WriteAllBytes(path, other);
 
-            Run(d, () => d.ReadSystemSettings_tmp(path), WorkProc_Type.SysSettigs_tmp);
+            Run(d, () => d.ReadSystemSettings_tmp(path), WorkProc_Type.SysSettigs_tmp, fails: true);
 
             Assert.Equal(1, d.DevSystembuf.Address);
         }

@@ -390,9 +390,8 @@ namespace SelbeMex.Drivers
        
         }
         /// <summary>
-        /// Loads the system and DB buffers from a settings file. All exceptions are swallowed by
-        /// the outer catch, so the buffers keep their old values on failure and the caller sees no
-        /// error.
+        /// Loads the system and DB buffers from a settings file. Exceptions are passed on by the
+        /// outer catch, so the worker reports the error to the caller.
         /// </summary>
         protected void ReadSystemSettings_tmp(object sender, DoWorkEventArgs e)
         {
@@ -450,6 +449,7 @@ namespace SelbeMex.Drivers
             }
             catch
             {
+                throw;
             }
             
         }
