@@ -160,6 +160,17 @@ namespace DalriLin.Tests
                 Run(d, d.GetHourArchivRange);
                 Assert.Empty(d.ArhBuffer);
                 Assert.False(d.work_haserro);
+
+                // после последней записи (конец периода) прибор отвечает исключением: первая запись
+                // периода не читается, чтение кончается с ошибкой, а не повторяется без конца
+                d.StartA = t0;
+                d.StopA = t0.AddHours(3);
+                var fault = new UEventPools.MulticastDelegate((s, e) => m.Fault("exception"));
+                AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnMaxCh.ToString(), fault);
+                try { Run(d, d.GetHourArchivRange, 60000); }
+                finally { AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OnMaxCh.ToString(), fault); }
+                Assert.True(d.work_haserro);
+                Assert.Empty(d.ArhBuffer);
             }
         }
 

@@ -146,6 +146,10 @@ namespace SelbeMex.Drivers
 
 									flgg = false;
 								}
+								else
+								{
+									throw new Exception();
+								}
 
 							}
 
@@ -200,6 +204,10 @@ namespace SelbeMex.Drivers
 								if (InOutProtocol.ERRNO == -4)
 								{
 									flgg = false;
+								}
+								else
+								{
+									throw new Exception();
 								}
 
 							}
@@ -388,6 +396,10 @@ namespace SelbeMex.Drivers
 								{
 									Singleton<AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", Termostat.Common.Interfaces.MsgType.Info);
 									flgg = false;
+								}
+								else
+								{
+									throw new Exception();
 								}
 
 							}
