@@ -275,6 +275,15 @@ namespace DalriLin.Tests
             Assert.Equal(3, d.ArhBuffer.Count);
             Assert.Equal(t0, d.ArhBuffer[0].TV1.DT);
             Assert.Equal(3.5f, d.ArhBuffer[2].TV1.Q);
+
+            // по одной стертой странице в первом и во втором блоке из 16 страниц: копируются оба блока
+            dump = NewDump();
+            foreach (int i in Enumerable.Range(0, 18).Where(i => i != 1 && i != 16))
+                Page(dump, 64 + i, DriverMeterTests.Record(t0.AddHours(i), i));
+            File.WriteAllBytes(((FileDev)d.InOutProtocol.Device).Filename, dump);
+            Run(d, d.ReadHourArciv, WorkProc_Type.ReadHourArhiv);
+            byte[] hours = File.ReadAllBytes(WorkDoc(d) + "0");
+            Assert.Equal(DriverMeterTests.Record(t0.AddHours(17), 17), hours.Skip(17 * 256).Take(256));
         }
 
         [Fact]

@@ -374,6 +374,7 @@ namespace SelbeMex.Drivers
             // Pages are handled in steps of 8, which is half of the 16-page unit. The header and
             // settings area takes the first 8 pages, end = 8.
             ushort hstep = (ushort)(ready / 2);
+            work_haserro = false;
             ushort current = 0;
             ushort end = hstep;
 
@@ -435,7 +436,7 @@ namespace SelbeMex.Drivers
                 {
                     if (WorkProc.CancellationPending)
                     {
-                        return;
+                        throw new Exception("Чтение прервано");
                     }
                     try
                     {
@@ -452,7 +453,7 @@ namespace SelbeMex.Drivers
                 current += hstep; end += hstep;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                
@@ -460,7 +461,7 @@ namespace SelbeMex.Drivers
                 current += hstep; end += hstep;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
 
                 // Pages 16 to 24 are copied page by page only for other connection types. DevV2
@@ -472,7 +473,7 @@ namespace SelbeMex.Drivers
                     {
                         if (WorkProc.CancellationPending)
                         {
-                            return;
+                            throw new Exception("Чтение прервано");
                         }
                         try
                         {
@@ -489,7 +490,7 @@ namespace SelbeMex.Drivers
                 current += hstep; end += hstep;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                 Current = end;
@@ -500,7 +501,7 @@ namespace SelbeMex.Drivers
                 ushort offset = current;
                 if (WorkProc.CancellationPending) 
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 if (InOutProtocol.Device.CT == ConnectionType.DevV2 || InOutProtocol.Device.CT == ConnectionType.DevV2)
                     WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
@@ -511,7 +512,7 @@ namespace SelbeMex.Drivers
                     {
                         if (WorkProc.CancellationPending)
                         {
-                            return;
+                            throw new Exception("Чтение прервано");
                         }
                         try
                         {
@@ -530,7 +531,7 @@ namespace SelbeMex.Drivers
 
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 Current = end;
 
@@ -545,7 +546,7 @@ namespace SelbeMex.Drivers
                     {
                         if (WorkProc.CancellationPending)
                         {
-                            return;
+                            throw new Exception("Чтение прервано");
                         }
                         try
                         {
@@ -568,6 +569,7 @@ namespace SelbeMex.Drivers
             }
             catch
             {
+                work_haserro = true;
                 try
                 {
                     InOutProtocol.Close(0);
@@ -862,6 +864,7 @@ namespace SelbeMex.Drivers
         {
             e.Result = (Termostat.Common.Interfaces.WorkProc_Type)e.Argument;
             Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new ElementEventArgs("Формирование bin файла (настройки)..."));
+            work_haserro = false;
             try // контроль не открыт ли порт
             {
                 if (!InOutProtocol.IsActive())
@@ -876,6 +879,7 @@ namespace SelbeMex.Drivers
             }
             catch // проблема с прибором, статус бар ничего страшного
             {
+                work_haserro = true;
                 try
                 {
                     InOutProtocol.Close(0);
@@ -911,6 +915,7 @@ namespace SelbeMex.Drivers
                 WorkProtocol.Open(1);
 
 
+                work_haserro = false;
                     // dCopy_To always takes the settings-buffer path without checking the
                     // connection type. All page ranges after the settings area are written as
                     // filler.
@@ -918,7 +923,7 @@ namespace SelbeMex.Drivers
                     maxlen = BitConverter.ToUInt32(b, 0);
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 try
                 {
@@ -944,7 +949,7 @@ namespace SelbeMex.Drivers
                 localoffset = this.readpartofsetting(ref sheet, localoffset, 580, 4);
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
 
                 WorkProtocol.AddSheet(sheet);
@@ -953,7 +958,7 @@ namespace SelbeMex.Drivers
                 current += hstep; end += hstep;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
 
@@ -962,14 +967,14 @@ namespace SelbeMex.Drivers
                 current += hstep; end += hstep;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
 
                     WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                 current += hstep; end += hstep;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
                 WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
                 Current = end;
@@ -978,7 +983,7 @@ namespace SelbeMex.Drivers
                 ushort offset = current;
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
 
                     WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(current, end));
@@ -986,7 +991,7 @@ namespace SelbeMex.Drivers
 
                 if (WorkProc.CancellationPending)
                 {
-                    return;
+                    throw new Exception("Чтение прервано");
                 }
 
                 current += ready; end += ready;
@@ -999,6 +1004,7 @@ namespace SelbeMex.Drivers
             }
             catch
             {
+                work_haserro = true;
                 try
                 {
                     InOutProtocol.Close(0);
@@ -1149,6 +1155,7 @@ namespace SelbeMex.Drivers
                         tmpCount += 1;
                         break;
                     }
+                    tmpi = 0;
                     for (ushort i = 0; i < 16; i++)
                     {
                         if (WorkProc.CancellationPending)
