@@ -315,7 +315,10 @@ namespace SelbeMex.Drivers
             byte[] getresBytes_smscnt = new byte[212];
             try
             {
+                byte[] getrescrc;
                 InOutProtocol.Open(0);
+                try
+                {
                 // There are 150 ms pauses between the open and each request. Removing them changes
                 // the timing seen by the device.
                 System.Threading.Thread.Sleep(150);
@@ -329,9 +332,10 @@ namespace SelbeMex.Drivers
                 System.Threading.Thread.Sleep(150);
                 // This reads 26 bytes at address 1376 (1090 + 286). Only the date and time are
                 // taken from it, starting at offset 0.
-                byte[] getrescrc = InOutProtocol.ReadBytesMassive_not_reopen(1090 + 286, 26);
+                getrescrc = InOutProtocol.ReadBytesMassive_not_reopen(1090 + 286, 26);
                 if (InOutProtocol.HasError) throw new Exception();
-                InOutProtocol.Close(0);
+                }
+                finally { InOutProtocol.Close(0); }
                 // Parsing happens after Close, so the port is released before the data is
                 // converted.
                 CurResultBuffer = WorkProtocol.convertarraytoArhive_(getresBytes, getresBytes_smscnt);
