@@ -447,8 +447,15 @@ namespace SelbeMex.Model
                         break;
                 }
             }
-            catch 
+            catch (Exception ex)
             {
+                AppContext.Instance.ErrorReportMSG(ex.Message, "", MsgType.Error);
+                IsPeriod = false;
+                LoadArhiveNow = false;
+                isreadingnow = false;
+                isnblock = true;
+                isnblockbutton = false;
+                driver.WorkProc.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(WorkProc_RunWorkerCompleted);
             }
         }
 
