@@ -150,7 +150,7 @@ namespace SelbeMex.units
         {
             // The channel's reading with the highest count sets the base scheme and frt; First
             // throws on an empty channel, and GetMostBoldArchive swallows that so the channel gets
-            // no column record.
+            // a null column record.
             curRecord rec0 = TV[i].OrderByDescending(it => it.count).First();
             List<int> list = TV[i].Select(it => it.shema).Distinct().ToList();
             int Mrco = list.Count();
@@ -255,9 +255,8 @@ namespace SelbeMex.units
             }
         }
         /// <summary>
-        /// Each channel is tried on its own, so a failing channel is left out and the list can hold
-        /// fewer than three records. Positions then shift, and SetSelected's VColumns[selected] can
-        /// pick another channel's columns or throw.
+        /// Each channel is tried on its own. A failing channel keeps its position with a null
+        /// record, so positions match the channel index.
         /// </summary>
         private List<VisibilityRecord> GetMostBoldArchive(curRecord[] tV, TreeFactory TF)
         {
@@ -268,7 +267,7 @@ namespace SelbeMex.units
             }
             catch
             {
-
+                ver.Add(null);
             }
             try
             {
@@ -276,7 +275,7 @@ namespace SelbeMex.units
             }
             catch
             {
-
+                ver.Add(null);
             }
             try
             {
@@ -284,7 +283,7 @@ namespace SelbeMex.units
             }
             catch
             {
-
+                ver.Add(null);
             }
             return ver;
         }
