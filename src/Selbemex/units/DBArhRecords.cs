@@ -329,7 +329,7 @@ namespace SelbeMex.units
         /// <summary>
         /// Same as SetVal above, but records are created with the archive type and the table shown
         /// is select_tv, which must be 0 to 2 or the outer catch returns false. SelectedRecored
-        /// still takes table 0's first row, whatever select_tv is.
+        /// takes the first row of table select_tv.
         /// </summary>
         public bool SetVal(List<Archive> ArhiveList, int select_tv, ArchType AT)
         {
@@ -349,7 +349,7 @@ namespace SelbeMex.units
                 selectedrecoreds.Clear();
                 for (int i = 0; i < 3; i++)
                     selectedrecoreds.Add(TV[i].FirstOrDefault());
-                SelectedRecored = selectedrecoreds.First();
+                SelectedRecored = selectedrecoreds[select_tv];
                 try
                 {
                     VColumns.Clear();
