@@ -236,9 +236,8 @@ namespace SelbeMex.units
             return sgetnewline1(i, ArhiveList);
         }
         /// <summary>
-        /// Each table is built in its own try block, so a failure for one table skips only that
-        /// row. The list can then hold fewer than three entries, and the indices of later rows move
-        /// down, so VColumns[n] need not match TV[n].
+        /// Each table is built in its own try block; a failure for one table gives a null row, so
+        /// VColumns[n] matches TV[n].
         /// </summary>
         private List<VisibilityRecord> GetMostBoldArchive(List<Archive> ArhiveList)
         {
@@ -247,17 +246,17 @@ namespace SelbeMex.units
             {
                 dest2.Add(getnewline(0, ArhiveList));
             }
-            catch { }
+            catch { dest2.Add(null); }
             try
             {
                 dest2.Add(getnewline(1, ArhiveList));
             }
-            catch { }
+            catch { dest2.Add(null); }
             try
             {
                 dest2.Add(getnewline(2, ArhiveList));
             }
-            catch { }
+            catch { dest2.Add(null); }
             return dest2;
         }
         public bool SetVal(List<Archive> ArhiveList)
@@ -354,8 +353,8 @@ namespace SelbeMex.units
                 {
                     VColumns.Clear();
                     VColumns = BConverter.ToObservableCollection(GetMostBoldArchive(ArhiveList));
-                    // This throws when fewer rows were built than select_tv + 1. The inner catch
-                    // then leaves Selectedvr unchanged, and the method still returns true.
+                    // A table whose row failed gives a null Selectedvr; the method still returns
+                    // true.
                     Selectedvr = VColumns[select_tv];
                 }
                 catch

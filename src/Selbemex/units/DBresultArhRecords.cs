@@ -159,8 +159,8 @@ namespace SelbeMex.units
                 {
                     VColumns.Clear();
                     VColumns = GetMostBoldArchive(ArhiveList).ToObservableCollection();
-                    // VColumns is indexed by pipeline number, which only matches while
-                    // GetMostBoldArchive skipped no pipeline.
+                    // VColumns is indexed by pipeline number; a pipeline whose lookup failed
+                    // holds null.
                     Selectedvr = VColumns[select_tv];
                 }
                 catch { }
@@ -172,8 +172,7 @@ namespace SelbeMex.units
         {
             try
             {
-                // If VColumns holds fewer entries than selected, SelectedTV changes but Selectedvr
-                // keeps its old value.
+                // A pipeline whose lookup failed gives a null Selectedvr.
                 SelectedTV = TV[selected];
                 Selectedvr = VColumns[selected];
             }
@@ -371,8 +370,8 @@ namespace SelbeMex.units
         }
 
         /// <summary>
-        /// Returns one entry per pipeline in order 0, 1, 2; a pipeline whose lookup throws is left
-        /// out, so later entries shift down and the list can hold fewer than three.
+        /// Returns one entry per pipeline in order 0, 1, 2; a pipeline whose lookup throws gets a
+        /// null entry, so positions always match pipeline numbers.
         /// </summary>
         List<VisibilityRecord> GetMostBoldArchive(List<ResultArhive> ArhiveList)
         {
@@ -381,17 +380,17 @@ namespace SelbeMex.units
             {
                 TempVRList.Add(getnewline(0, ArhiveList));
             }
-            catch { }
+            catch { TempVRList.Add(null); }
             try
             {
                 TempVRList.Add(getnewline(1, ArhiveList));
             }
-            catch { }
+            catch { TempVRList.Add(null); }
             try
             {
                 TempVRList.Add(getnewline(2, ArhiveList));
             }
-            catch { }
+            catch { TempVRList.Add(null); }
             return TempVRList;
         }
         
