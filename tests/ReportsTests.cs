@@ -224,6 +224,15 @@ namespace DalriLin.Tests
             string[] total = Read(cpath).Split('\n').First(l => l.StartsWith("Итого/Средн")).Split(';');
             Assert.StartsWith(70f.ToString("F2"), total[4]);
             Assert.Equal(70f.ToString("F2"), total[8]);
+
+            // с колонками НС (Type_Rep 0): dV в строке - под своим заголовком
+            csv.DevSystemSettingsBuffer.Type_Rep = 0;
+            csv.Visirecord.dV = true;
+            cpath = ReportPath("day_SN_" + SN + "_1_1", ".csv");
+            csv.DOC_Creator2(cpath);
+            string[] lines = Read(cpath).Split('\n');
+            int k = Array.IndexOf(lines.First(l => l.Contains(";dV;")).Split(';'), "dV");
+            Assert.Equal(days[0].sdV, lines.First(l => l.StartsWith("05.03.2024 00")).Split(';')[k]);
         }
 
         [Fact]

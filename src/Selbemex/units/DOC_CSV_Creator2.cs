@@ -1382,6 +1382,7 @@ namespace SelbeMex.units
                     if (Visirecord.dV)
                     {
                         it.sdV = it.setdV();
+                        a += ";";
                         a += CreateTablebody0_value1(it.sdV, 0, 1, 0, 1);
                         totalvalues.dV += it.dV;
                     }
@@ -1780,6 +1781,7 @@ namespace SelbeMex.units
                     if (Visirecord.dV)
                     {
                         it.sdV = it.setdV();
+                        a += ";";
                         a += CreateTablebody0_value1(it.sdV, 0, 1, 0, 1);
                         totalvalues.dV += it.dV;
                     }
@@ -2210,8 +2212,8 @@ namespace SelbeMex.units
             TimeSpan ts = new TimeSpan(1, 23, 0, 0);
             TimeSpan ts2 = new TimeSpan(0, 0, 0, 0);
             List<ResultRecordEx> CurrResultValues = new List<ResultRecordEx>();
-            // With no summary records the list stays empty, and CreateResultTablebody then fails
-            // on val[0].
+            // With no summary records the list stays empty, and only the table header is
+            // written.
             if (ResultVlues.Count() > 0)
             {
                 List<ResultRecordEx> tmp1 = ResultVlues.OrderBy(it => it.DT).ToList();
@@ -2247,7 +2249,7 @@ namespace SelbeMex.units
             string s ="";
             s += "\n;\nИтоговое потребление ТВ" + (TVNum+1).ToString() + " на начало и конец периода:;\n";
             s += CreateResultTableheader();
-            s += CreateResultTablebody(CurrResultValues);
+            if (CurrResultValues.Count > 0) s += CreateResultTablebody(CurrResultValues);
             return s;
         }
 
