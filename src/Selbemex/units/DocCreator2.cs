@@ -491,7 +491,7 @@ namespace SelbeMex.units
                     {
                         val.sdV = val.setdV();
                         docbody1 += CreateTablebody0_value1(val.sdV, 0, 1, 0, 1);
-                        rtotal.dV += val.dV;
+                        if (!val.isEmpty) rtotal.dV += val.dV;
                     }
                 }
 
@@ -506,7 +506,7 @@ namespace SelbeMex.units
                             // A value containing "---" is not summed here. The averages further
                             // down leave the same rows out of their divisor, so sum and divisor
                             // match.
-                            if (!val.st[n].Contains("---"))
+                            if (!val.st[n].Contains("---") && !val.isEmpty)
                             {
                                 rtotal.T[n] += val.T[n];
                             }
@@ -516,7 +516,7 @@ namespace SelbeMex.units
                     {
                         val.sdt = val.setdt_p();
                         docbody1 += CreateTablebody0_value1(val.sdt, 0, 1, 0, 1);
-                        if (!val.sdt.Contains("---"))
+                        if (!val.sdt.Contains("---") && !val.isEmpty)
                         {
                             rtotal.dT += val.dT;
                         }
@@ -530,7 +530,7 @@ namespace SelbeMex.units
                         {
                             val.sP[n] = val.setSPi_p(n);
                             docbody1 += CreateTablebody0_value1(val.sP[n], 0, 1, 0, 1);
-                            if (!val.sP[n].Contains("---"))
+                            if (!val.sP[n].Contains("---") && !val.isEmpty)
                             {
                                 rtotal.P[n] += val.P[n];
                             }
@@ -556,7 +556,7 @@ namespace SelbeMex.units
                     {
                         val.sdm = val.setdm_p();
                         docbody1 += CreateTablebody0_value1(val.sdm, 0, 1, 0, 1);
-                        rtotal.dM += val.dM;
+                        if (!val.isEmpty) rtotal.dM += val.dM;
                     }
                 }
                 if (QCount > 0)
@@ -2265,7 +2265,7 @@ namespace SelbeMex.units
                 }
                 if (QCount > 0)
                 {
-                    if (Visirecordr.Q)
+                    if (Visirecord.Q)
                     {
                         docbody1 += CreateTablebody0_value1(val[i].Q.ToString("F3"), 1, 0, 1, 1);
                     }
@@ -2312,9 +2312,9 @@ namespace SelbeMex.units
             }
             if (QCount > 0)
             {
-                if (Visirecordr.Q)
+                if (Visirecord.Q)
                     docbody1 += CreateTablebody0_value1(val[n1].Q.ToString("F3"), 2, 2, 1, 1);
-                if (Visirecordr.Qc)
+                if (Visirecord.Qc)
                     docbody1 += CreateTablebody0_value1(val[n1].Qc.ToString("F3"), 2, 2, 1, 1);
             }
 
@@ -2368,7 +2368,7 @@ namespace SelbeMex.units
                 }
                 if (QCount > 0)
                 {
-                    if (Visirecordr.Q)
+                    if (Visirecord.Q)
                     {
                         docbody1 += CreateTablebody0_value1(val[i].sdQ, 1, 0, 1, 1);
                     }
@@ -2419,9 +2419,9 @@ namespace SelbeMex.units
             }
             if (QCount > 0)
             {
-                if (Visirecordr.Q)
+                if (Visirecord.Q)
                     docbody1 += CreateTablebody0_value1(val[n1].sdQ, 2, 2, 1, 1);
-                if (Visirecordr.Qc)
+                if (Visirecord.Qc)
                     docbody1 += CreateTablebody0_value1(val[n1].sdQc, 2, 2, 1, 1);
             }
 
