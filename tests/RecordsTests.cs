@@ -62,10 +62,15 @@ namespace DalriLin.Tests
             a.TV1.count = 2;
             a.TV1.P[0] = 0.5f;
             a.TV1.P[1] = 0.25f;
-            a.TV1.ns = 1; // bit 0: P1
+            a.TV1.T[0] = 70f;
+            a.TV1.T[1] = 60f;
+            a.TV1.ns = 1 | 1u << 12; // bit 0: P1, bit 12: t1
             var r = new RecordEx(a.TV1, Termostat.Common.Interfaces.ArchType.DayArhiv);
             Assert.StartsWith("!", r.sP1);
             Assert.DoesNotContain("!", r.sP2);
+            // в отчете знак - после значения, у той же температуры
+            Assert.EndsWith("!", r.setsti_p(0));
+            Assert.DoesNotContain("!", r.setsti_p(1));
             Assert.Equal("!", r.SNS);
             Assert.False(r.M_ns1);
         }

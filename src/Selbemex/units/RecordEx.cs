@@ -287,7 +287,7 @@ namespace SelbeMex.units
 
         /// <summary>
         /// Print variant: the mark follows the value, as in "12.50 !". The mark is placed on the
-        /// opposite branch from setsti, so a reading without the bit gets it.
+        /// same branch as in setsti, so a reading with the bit gets it.
         /// </summary>
         public string setsti_p(int i)
         {
@@ -296,14 +296,14 @@ namespace SelbeMex.units
             if (shema == 16)
             {
                 if ((T[i] <= -50.5f) || (T[i] >= 80.5f))
-                    return NSbits[i + 12] ? " --- " : " --- !";
-                return NSbits[i + 12] ? T[i].ToString("F2") : T[i].ToString("F2") + " !";
+                    return NSbits[i + 12] ? " --- !" : " --- ";
+                return NSbits[i + 12] ? T[i].ToString("F2") + " !" : T[i].ToString("F2");
             }
             else
             {
                 if (T[i] < 0.0f)
-                    return NSbits[i + 12] ? " --- " : " --- !";
-                return NSbits[i + 12] ? T[i].ToString("F2") : T[i].ToString("F2") + " !";
+                    return NSbits[i + 12] ? " --- !" : " --- ";
+                return NSbits[i + 12] ? T[i].ToString("F2") + " !" : T[i].ToString("F2");
             }
         }
         #endregion
