@@ -160,8 +160,7 @@ namespace Termostat.ContentClasess
         }
 
         /// <summary>
-        /// The copy takes over the captions and lamp flag but no tap command, so TapCommand is null
-        /// on a copy.
+        /// The copy takes over the captions and lamp flag and gets its own tap command.
         /// </summary>
         public BoolContent(BoolContent Copy)
             : base((EXTContent<Boolean>)Copy)
@@ -170,6 +169,7 @@ namespace Termostat.ContentClasess
             Content2 = Copy.Content2;
             NeedShowLamp = Copy.NeedShowLamp;
             OnlyOneStep = true;
+            tapCommand = new RelayCommand(OnTapped, null);
       
         }
 
