@@ -92,7 +92,8 @@ namespace Utility.Tool.Controls.View
                     // IndexOutOfRangeException.
                     string[] newStr = tdean.Split(' ');
                     //这个是用于格式化的年月日时分秒
-                    if (newStr[1].Contains("mm") == true) tdean = newStr[0] + " " + newStr[1] + ":00";
+                    if (this.TimeFormat.Contains("s") == true) tdean = newStr[0] + " " + newStr[1];
+                    else if (this.TimeFormat.Contains("mm") == true) tdean = newStr[0] + " " + newStr[1] + ":00";
                     else tdean = newStr[0] + " " + newStr[1] + ":00:00";
                     // Convert.ToDateTime reads the text with the current culture and throws
                     // FormatException if it cannot, so the popup below is not closed.
@@ -105,9 +106,11 @@ namespace Utility.Tool.Controls.View
                     // The text has no year here, so "." and the current year are added, padded to
                     // four digits by "d4".
                     newStr[0] += "." + DateTime.Now.Year.ToString("d4");
-                    // Time text containing "mm" gets one ":00", otherwise ":00:00", so an
-                    // hour-only "14" becomes "14:00:00".
-                    if (newStr[1].Contains("mm") == true)
+                    // A TimeFormat with seconds needs nothing, one with "mm" gets one ":00",
+                    // otherwise ":00:00", so an hour-only "14" becomes "14:00:00".
+                    if (this.TimeFormat.Contains("s") == true)
+                        tdean = newStr[0] + " " + newStr[1];
+                    else if (this.TimeFormat.Contains("mm") == true)
                         tdean = newStr[0] + " " + newStr[1] + ":00";
                     else
                     {
