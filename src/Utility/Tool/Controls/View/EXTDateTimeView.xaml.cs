@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows;
@@ -95,9 +96,9 @@ namespace Utility.Tool.Controls.View
                     if (this.TimeFormat.Contains("s") == true) tdean = newStr[0] + " " + newStr[1];
                     else if (this.TimeFormat.Contains("mm") == true) tdean = newStr[0] + " " + newStr[1] + ":00";
                     else tdean = newStr[0] + " " + newStr[1] + ":00:00";
-                    // Convert.ToDateTime reads the text with the current culture and throws
+                    // The text is read by DataFormat, not by the culture's order, and throws
                     // FormatException if it cannot, so the popup below is not closed.
-                    TDateTime = System.Convert.ToDateTime(tdean);//将获得的年月日时分秒转换成有有效性判断的
+                    TDateTime = DateTime.ParseExact(tdean, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);//将获得的年月日时分秒转换成有有效性判断的
                 }
                 else
                 {

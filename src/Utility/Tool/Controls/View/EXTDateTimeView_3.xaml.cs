@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
+using System.Globalization;
 
 namespace Utility.Tool.Controls.View
 {
@@ -90,9 +91,9 @@ namespace Utility.Tool.Controls.View
                     string[] newStr = tdean.Split(' ');
                     //这个是用于格式化的年月日时分秒
                     if (this.TimeFormat.Contains("mm") == false) { if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00"; else if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00:00"; else tdean = newStr[0] + " " + newStr[1] + ":00"; }
-                    // Current-culture parsing throws FormatException on unreadable text, and the
+                    // Parsing by DataFormat throws FormatException on unreadable text, and the
                     // popup then stays open.
-                    TDateTime = System.Convert.ToDateTime(tdean);//将获得的年月日时分秒转换成有有效性判断的
+                    TDateTime = DateTime.ParseExact(tdean, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);//将获得的年月日时分秒转换成有有效性判断的
                 }
                 else
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
@@ -57,10 +58,10 @@ namespace Utility.Tool.Controls.View
                         if (st[1].Contains("mm")) //время с мин
                         s1 = st[0] + " " + st[1] + ":00";
                     else s1 = st[0] + " " + st[1] + ":00:00";
-                    // Convert.ToDateTime parses with the current culture and throws
+                    // ParseExact reads the text by DataFormat and throws
                     // FormatException on unreadable text. The close below is then skipped and the
                     // popup stays open.
-                    TDateTime = Convert.ToDateTime(s1);
+                    TDateTime = DateTime.ParseExact(s1, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
                 }
                 else //года на 2 цифры
                 {

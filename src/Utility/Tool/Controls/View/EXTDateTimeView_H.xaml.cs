@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
@@ -47,8 +48,8 @@ namespace Utility.Tool.Controls.View
                 {
                     try
                     {
-                        // The text is rebuilt below only if this current-culture parse fails.
-                        TDateTime = Convert.ToDateTime(dateTimeStr);
+                        // The text is rebuilt below only if this parse by DataFormat fails.
+                        TDateTime = DateTime.ParseExact(dateTimeStr, new[] { DataFormat + " H:m:s", DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
                     }
                     catch
                     {
@@ -87,7 +88,7 @@ namespace Utility.Tool.Controls.View
                         }
                         // No try surrounds this parse, so text that still cannot be read
                         // propagates out of the handler and the popup stays open.
-                        TDateTime = Convert.ToDateTime(s2);
+                        TDateTime = DateTime.ParseExact(s2, new[] { DataFormat + " H:m:s", DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
                     }
                 }
                 else //года на 2 цифры
