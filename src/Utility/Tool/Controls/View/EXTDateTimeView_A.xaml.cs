@@ -55,7 +55,9 @@ namespace Utility.Tool.Controls.View
                     if (string.IsNullOrEmpty(TimeFormat))
                         s1 = st[0] + " 00:00:00";
                     else
-                        if (st[1].Contains("mm")) //время с мин
+                        if (st[1].Split(':').Length >= 3) //время с сек
+                        s1 = st[0] + " " + st[1];
+                    else if (st[1].Split(':').Length == 2) //время с мин
                         s1 = st[0] + " " + st[1] + ":00";
                     else s1 = st[0] + " " + st[1] + ":00:00";
                     // ParseExact reads the text by DataFormat and throws
@@ -71,7 +73,9 @@ namespace Utility.Tool.Controls.View
                     string[] st = s1.Split(' '); //отделение даты
                     // The date always gets the current year, padded to four digits by "d4".
                     st[0] += "." + System.DateTime.Now.Year.ToString("d4");
-                    if (st[1].Contains("mm")) //время с мин
+                    if (st[1].Split(':').Length >= 3) //время с сек
+                        s1 = st[0] + " " + st[1];
+                    else if (st[1].Split(':').Length == 2) //время с мин
                         s1 = st[0] + " " + st[1] + ":00";
                     else s1 = st[0] + " " + st[1] + ":00:00";
                     TDateTime = Convert.ToDateTime(s1);
