@@ -105,7 +105,9 @@ namespace Utility.Tool.Controls.View
                     // The current year is appended with four digits, so the stored value always
                     // falls in the present year.
                     st[0] += "." + System.DateTime.Now.Year.ToString("d4");
-                    if (st[1].Contains("mm"))
+                    if (TimeFormat.Contains("ss"))
+                        s1 = st[0] + " " + st[1];
+                    else if (TimeFormat.Contains("mm"))
                         s1 = st[0] + " " + st[1] + ":00";
                     else
                     {
