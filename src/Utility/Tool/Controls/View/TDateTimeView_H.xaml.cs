@@ -63,25 +63,29 @@ namespace Utility.Tool.Controls.View
                 catch
                 {
                     // Falls back for text that carries only an hour: "12.05.2024 14" becomes
-                    // "12.05.2024 14:00:00". A second failure throws out of Loaded.
+                    // "12.05.2024 14:00:00". A second failure falls back to the current time.
                     sdateTime = sdateTime + ":00:00";
-                    dt = Convert.ToDateTime(sdateTime);
+                    if (!DateTime.TryParse(sdateTime, out dt)) dt = DateTime.Now;
                 }
             }
             else
             {
                 // With no year in the date format, the text is taken as "date time" split on one
                 // space. The current year is appended to the date part, so "12.05 14" becomes
-                // "12.05.<current year> 14:00:00". Text without a space throws on ss[1].
+                // "12.05.<current year> 14:00:00". Text that cannot be parsed falls back to the current time.
                 string str = sdateTime;
                 string[] ss = str.Split(new char[] { ' ' });
                 ss[0] += "." + DateTime.Now.Year.ToString("d4");
-                if (ss[1].Contains("mm"))
+                if (ss.Length < 2)
+                    str = ss[0];
+                else if (ss[1].Split(':').Length >= 3)
+                    str = ss[0] + " " + ss[1];
+                else if (ss[1].Contains(":"))
                     str = ss[0] + " " + ss[1] + ":00";
                 else
                     str = ss[0] + " " + ss[1] + ":00:00";
 
-                dt = Convert.ToDateTime(str);
+                if (!DateTime.TryParse(str, out dt)) dt = DateTime.Now;
             }
 
 
