@@ -1136,9 +1136,9 @@ namespace SelbeMex.Drivers
                 // failure.
                 DevType = (int)ArhType - 3;
                 WorkProtocol.Open(DevType);
-                ushort tmp7 = offset;
-                int tmpi = 0;
-                int tmpCount = 0;
+                ushort lastpage = offset;
+                int erasedpages = 0;
+                int shortblocks = 0;
                 // The archive is walked in blocks of 16 pages. For example, Len 1455 gives (1455 +
                 // 1) / 16 = 91 blocks, and Len 79 gives 80 / 16 = 5 blocks.
                 for (ushort j = 0; j < (((Len + 1)) / 16); j++)
@@ -1146,16 +1146,16 @@ namespace SelbeMex.Drivers
                     // After two blocks have ended early on erased pages, the rest of the archive
                     // from page j * 16 up to Len + 1 is written as one filler run and reading
                     // stops.
-                    if (tmpCount >= 2)
+                    if (shortblocks >= 2)
                     {
                         WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(j * 16, (Len + 1)));
                         Current = Len + offset;
-                        tmp7 = Len;
-                        tmpi = 0;
-                        tmpCount += 1;
+                        lastpage = Len;
+                        erasedpages = 0;
+                        shortblocks += 1;
                         break;
                     }
-                    tmpi = 0;
+                    erasedpages = 0;
                     for (ushort i = 0; i < 16; i++)
                     {
                         if (WorkProc.CancellationPending)
@@ -1163,13 +1163,13 @@ namespace SelbeMex.Drivers
                         byte[] sheet = InOutProtocol.GetSheetNOC((ushort)(((j * 16) + i + offset)));
 
                         Current = (ushort)(((j * 16) + i + offset));
-                        tmp7 = (ushort)(((j * 16) + i));
+                        lastpage = (ushort)(((j * 16) + i));
                         // A single fully erased page is still copied as is. Only the second erased
                         // page in the same block ends the block.
                         if (BConverter.HasFF(sheet))
                         {
-                            tmpi += 1;
-                            if (tmpi >= 2)
+                            erasedpages += 1;
+                            if (erasedpages >= 2)
                             {
                                 // The remainder of the current block, from the second erased page
                                 // to the block boundary, is replaced by filler instead of being
@@ -1177,9 +1177,9 @@ namespace SelbeMex.Drivers
                                 // read data.
                                 WorkProtocol.AddSheet(WorkProtocol.SetFFSheet(j * 16 + i, (j + 1) * 16));
                                 Current = ((j + 1) * 16) + offset;
-                                tmp7 = (ushort)((j + 1) * 16);
-                                tmpi = 0;
-                                tmpCount += 1;
+                                lastpage = (ushort)((j + 1) * 16);
+                                erasedpages = 0;
+                                shortblocks += 1;
                                 break;
                             }
                         }
@@ -1188,7 +1188,7 @@ namespace SelbeMex.Drivers
                 }
                 // The return value is the device page after the last one handled, counted from the
                 // archive start.
-                return (ushort)((tmp7 + offset + 1));
+                return (ushort)((lastpage + offset + 1));
             }
             catch (Exception ex)
             {
