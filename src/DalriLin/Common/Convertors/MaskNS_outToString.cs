@@ -10,9 +10,7 @@ namespace DalriLin.Common.Convertors
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Shows the low 10 bits, most significant first, e.g. 5 → "0000000101".
-            uint aa = (uint)value;
-
-            return BConverter.GetbitList(aa, 10);
+            return BConverter.GetbitList((uint)value, 10);
 
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -25,7 +23,7 @@ namespace DalriLin.Common.Convertors
                 if (c != '0' && c != '1') { temp = 0; break; }
                 temp = (temp << 1) | (uint)(c - '0');
             }
-            return ((uint)(temp));
+            return temp;
         }
     }
 }
