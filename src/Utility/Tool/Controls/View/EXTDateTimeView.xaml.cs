@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows;
@@ -98,7 +97,7 @@ namespace Utility.Tool.Controls.View
                     else tdean = newStr[0] + " " + newStr[1] + ":00:00";
                     // The text is read by DataFormat, not by the culture's order, and throws
                     // FormatException if it cannot, so the popup below is not closed.
-                    TDateTime = DateTime.ParseExact(tdean, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);//将获得的年月日时分秒转换成有有效性判断的
+                    TDateTime = TDateTimeView_H.ParseText(tdean, this.DataFormat);//将获得的年月日时分秒转换成有有效性判断的
                 }
                 else
                 {

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows;
@@ -93,7 +92,7 @@ namespace Utility.Tool.Controls.View
                     if (this.TimeFormat.Contains("mm") == false) { if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00"; else if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00:00"; else tdean = newStr[0] + " " + newStr[1] + ":00"; }
                     // Parsing follows DataFormat, and unreadable text throws FormatException
                     // before the popup closes.
-                    TDateTime = DateTime.ParseExact(tdean, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);//将获得的年月日时分秒转换成有有效性判断的
+                    TDateTime = TDateTimeView_H.ParseText(tdean, this.DataFormat);//将获得的年月日时分秒转换成有有效性判断的
                 }
                 else
                 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
-using System.Globalization;
 
 namespace Utility.Tool.Controls.View
 {
@@ -93,7 +92,7 @@ namespace Utility.Tool.Controls.View
                     if (this.TimeFormat.Contains("mm") == false) { if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00"; else if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00:00"; else tdean = newStr[0] + " " + newStr[1] + ":00"; }
                     // Parsing by DataFormat throws FormatException on unreadable text, and the
                     // popup then stays open.
-                    TDateTime = DateTime.ParseExact(tdean, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);//将获得的年月日时分秒转换成有有效性判断的
+                    TDateTime = TDateTimeView_H.ParseText(tdean, this.DataFormat);//将获得的年月日时分秒转换成有有效性判断的
                 }
                 else
                 {

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
@@ -60,10 +59,10 @@ namespace Utility.Tool.Controls.View
                     else if (st[1].Split(':').Length == 2) //время с мин
                         s1 = st[0] + " " + st[1] + ":00";
                     else s1 = st[0] + " " + st[1] + ":00:00";
-                    // ParseExact reads the text by DataFormat and throws
+                    // ParseText reads the text by DataFormat and throws
                     // FormatException on unreadable text. The close below is then skipped and the
                     // popup stays open.
-                    TDateTime = DateTime.ParseExact(s1, new[] { this.DataFormat + " H:m:s", this.DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
+                    TDateTime = TDateTimeView_H.ParseText(s1, this.DataFormat);
                 }
                 else //года на 2 цифры
                 {

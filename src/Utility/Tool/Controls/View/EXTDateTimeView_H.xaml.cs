@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
@@ -49,7 +48,7 @@ namespace Utility.Tool.Controls.View
                     try
                     {
                         // The text is rebuilt below only if this parse by DataFormat fails.
-                        TDateTime = DateTime.ParseExact(dateTimeStr, new[] { DataFormat + " H:m:s", DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
+                        TDateTime = TDateTimeView_H.ParseText(dateTimeStr, DataFormat);
                     }
                     catch
                     {
@@ -88,7 +87,7 @@ namespace Utility.Tool.Controls.View
                         }
                         // No try surrounds this parse, so text that still cannot be read
                         // propagates out of the handler and the popup stays open.
-                        TDateTime = DateTime.ParseExact(s2, new[] { DataFormat + " H:m:s", DataFormat + " H:m" }, CultureInfo.CurrentCulture, DateTimeStyles.None);
+                        TDateTime = TDateTimeView_H.ParseText(s2, DataFormat);
                     }
                 }
                 else //года на 2 цифры

@@ -141,6 +141,15 @@ namespace Utility.Tool.Controls.View
             #endregion
         }
 
+        /// <summary>
+        /// Текст выбора (дата по datef, время "ч:м:с" или "ч:м", как его пишет cteatestrtime) -
+        /// в дату по формату, а не по порядку дня и месяца культуры.
+        /// </summary>
+        internal static DateTime ParseText(string text, string datef)
+        {
+            return DateTime.ParseExact(text, new[] { datef + " H:m:s", datef + " H:m" }, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None);
+        }
+
         private string cteatestrtime(DateTime dtCal)
         {
             string tmstr = timef;
