@@ -79,9 +79,9 @@ namespace DalriLin.Tests
             return r;
         }
 
-        internal static string HourImage(DateTime t0, int n)
+        internal static string HourImage(DateTime t0, int n, params (int at, byte[] data)[] more)
         {
-            return Image(Enumerable.Range(0, n).Select(k => ((64 + k) * 256, Record(t0.AddHours(k), 1.5f + k))).ToArray());
+            return Image(Enumerable.Range(0, n).Select(k => ((64 + k) * 256, Record(t0.AddHours(k), 1.5f + k))).Concat(more).ToArray());
         }
 
         [Fact]
@@ -145,7 +145,7 @@ namespace DalriLin.Tests
         public void HourArchiveByRangeFromTheMeter()
         {
             DateTime t0 = new DateTime(2024, 3, 1, 10, 0, 0);
-            using (var m = new MeterStandIn(150619, HourImage(t0, 4)))
+            using (var m = new MeterStandIn(150619, HourImage(t0, 4, (3776 * 256, Record(t0, 0).Take(16).ToArray()))))
             {
                 DriverBase d = Driver(m, ConnectionType.DevV1);
                 d.StartA = t0.AddHours(1);
@@ -171,6 +171,16 @@ namespace DalriLin.Tests
                 finally { AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OnMaxCh.ToString(), fault); }
                 Assert.True(d.work_haserro);
                 Assert.Empty(d.ArhBuffer);
+
+                // так же часы без диапазона и НС (в образе одна запись НС)
+                foreach (Action read in new Action[] { d.GetHourArchiv, d.GetNSArchiv })
+                {
+                    m.Fault("");
+                    AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnMaxCh.ToString(), fault);
+                    try { Run(d, read, 60000); }
+                    finally { AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OnMaxCh.ToString(), fault); }
+                    Assert.True(d.work_haserro);
+                }
             }
         }
 

@@ -141,6 +141,10 @@ namespace SelbeMex.Drivers
                                         Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", MsgType.Info);
                                         needreading = false;
                                     }
+                                    else
+                                    {
+                                        throw new Exception();
+                                    }
                                 }
                             }
 

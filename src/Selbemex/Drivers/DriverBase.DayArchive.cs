@@ -436,6 +436,10 @@ namespace SelbeMex.Drivers
 								{
 									flgg = false;
 								}
+								else
+								{
+									throw new Exception();
+								}
 
 							}
 						}
@@ -563,6 +567,10 @@ namespace SelbeMex.Drivers
 
 									flgg = false;
 								}
+								else
+								{
+									throw new Exception();
+								}
 
 							}
 
@@ -611,6 +619,10 @@ namespace SelbeMex.Drivers
 								if (InOutProtocol.ERRNO == -4)
 								{
 									flgg = false;
+								}
+								else
+								{
+									throw new Exception();
 								}
 
 							}
@@ -828,6 +840,10 @@ namespace SelbeMex.Drivers
 									Singleton<AppContext>.Instance.ErrorReportMSG("Архив Итоговых пуст", "Работа с архивами", Termostat.Common.Interfaces.MsgType.Info);
 									flgg = false;
 								}
+								else
+								{
+									throw new Exception();
+								}
 
 							}
 
@@ -859,6 +875,10 @@ namespace SelbeMex.Drivers
 								if (InOutProtocol.ERRNO == -4)
 								{
 									flgg = false;
+								}
+								else
+								{
+									throw new Exception();
 								}
 
 							}

@@ -675,6 +675,10 @@ namespace SelbeMex.Drivers
                                     Singleton<AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", MsgType.Info);
                                     todo = false;
                                 }
+                                else
+                                {
+                                    throw new Exception();
+                                }
                             }
                         }
                     }

@@ -125,6 +125,10 @@ namespace SelbeMex.Drivers
                                       Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", Termostat.Common.Interfaces.MsgType.Info);
                                       ok = false;
                                   }
+                                  else
+                                  {
+                                      throw new Exception();
+                                  }
                               }
                           }
 
@@ -167,13 +171,18 @@ namespace SelbeMex.Drivers
                           }
                           else
                           {
-                              // A null record without ERRNO -4 does not end the loop, so the next
-                              // request is simply repeated.
+                              // A null record with no protocol error does not end the loop, so the
+                              // next request is simply repeated; any error other than -4 ends the
+                              // read with work_haserro.
                               if (InOutProtocol.HasError)
                               {
                                   if (InOutProtocol.ERRNO == -4)
                                   {
                                       ok = false;
+                                  }
+                                  else
+                                  {
+                                      throw new Exception();
                                   }
                               }
                           }
@@ -502,6 +511,10 @@ namespace SelbeMex.Drivers
                                         Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", Termostat.Common.Interfaces.MsgType.Info);
                                         ok = false;
                                     }
+                                    else
+                                    {
+                                        throw new Exception();
+                                    }
                                 }
                             }
 
@@ -528,13 +541,17 @@ namespace SelbeMex.Drivers
                             }
                             else
                             {
-                                // Only ERRNO -4, the end of the archive, stops the loop. Other
-                                // null replies are retried.
+                                // ERRNO -4, the end of the archive, stops the loop; any other error
+                                // ends the read with work_haserro.
                                 if (InOutProtocol.HasError)
                                 {
                                     if (InOutProtocol.ERRNO == -4)
                                     {
                                         ok = false;
+                                    }
+                                    else
+                                    {
+                                        throw new Exception();
                                     }
                                 }
                             }
@@ -653,6 +670,10 @@ namespace SelbeMex.Drivers
                                         Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", Termostat.Common.Interfaces.MsgType.Info);
                                         ok = false;
                                     }
+                                    else
+                                    {
+                                        throw new Exception();
+                                    }
                                 }
                             }
 
@@ -695,6 +716,10 @@ namespace SelbeMex.Drivers
                                     if (InOutProtocol.ERRNO == -4)
                                     {
                                         ok = false;
+                                    }
+                                    else
+                                    {
+                                        throw new Exception();
                                     }
                                 }
                             }

@@ -293,14 +293,19 @@ namespace SelbeMex.Drivers
                         }
                         else
                         {
-                            // If the oldest record cannot be read without error -4, flag stays
-                            // true and the same read is tried again on the next pass.
+                            // A null oldest record with no protocol error leaves flag true and the
+                            // same read is tried again; any error other than -4 ends the read with
+                            // work_haserro.
                             if (InOutProtocol.HasError)
                             {
                                 if (InOutProtocol.ERRNO == -4)
                                 {
                                     Singleton<AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", MsgType.Info);
                                     flag2 = false;
+                                }
+                                else
+                                {
+                                    throw new Exception();
                                 }
                             }
                             
@@ -468,6 +473,10 @@ namespace SelbeMex.Drivers
                                 {
                                     Singleton<AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", MsgType.Info);
                                     flag2 = false;
+                                }
+                                else
+                                {
+                                    throw new Exception();
                                 }
                             }
                         }
@@ -859,6 +868,10 @@ namespace SelbeMex.Drivers
                                 {
                                     Singleton<AppContext>.Instance.ErrorReportMSG("Архив пуст", "Работа с архивами", MsgType.Info);
                                     flag2 = false;
+                                }
+                                else
+                                {
+                                    throw new Exception();
                                 }
                             }
                         }
