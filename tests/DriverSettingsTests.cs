@@ -74,6 +74,12 @@ namespace DalriLin.Tests
                 d.GetCRC(regs, ref crc, 164, 1160);
                 Assert.Equal(crc, regs.Skip(1160).Take(2));
                 Assert.Equal(d.CRCCur, regs.Skip(1164).Take(2));
+
+                // в режиме 3 настройки пишутся, как в режиме 2
+                AppContext.Instance.WorkMode = 3;
+                d.DB1Buffer.lTVs[1].t_dogh = 8.5f;
+                DriverMeterTests.Run(d, d.SetSetting);
+                Assert.Equal(8.5f, BitConverter.ToSingle(Regs(d), 260));
             }
         }
 

@@ -510,15 +510,16 @@ namespace SelbeMex.Drivers
             }
             else
             {
-                // Only work modes 1 and 2 write anything here. Any other value, including
-                // uint.MaxValue set when the mode read fails, skips the write, yet the "settings
-                // written" message below is still posted.
+                // Work mode 1 writes its own fields, modes 2 and 3 the same block. Any other
+                // value, including uint.MaxValue set when the mode read fails, skips the write,
+                // yet the "settings written" message below is still posted.
                 switch (Singleton<AppContext>.Instance.WorkMode)
                 {
                     case 1:
                         writeworkmod(massive);
                         break;
                     case 2:
+                    case 3:
                         write2_3mode(massive);
                         break;
                 }
@@ -591,6 +592,7 @@ namespace SelbeMex.Drivers
                         writeworkmod(massive);
                         break;
                     case 2:
+                    case 3:
                         write2_3mode(massive);
                         break;
                 }
