@@ -86,6 +86,12 @@ namespace DalriLin.Tests
                 new byte[] { 1, 2, 3, 4 }.CopyTo(pages, 400);
                 d.InOutProtocol.ReadBytesMassive(580, 4).CopyTo(pages, 1160); // CRC настроек считает прибор
                 dump();
+
+                // прибор молчит: дамп кончается ошибкой, порт закрыт
+                m.Fault("silent");
+                DriverMeterTests.Run(d, d.DCreateBIN);
+                Assert.True(d.work_haserro);
+                Assert.False(d.InOutProtocol.IsActive());
             }
         }
 

@@ -772,10 +772,10 @@ namespace SelbeMex.Drivers
                 long stopwatchFrequenc = Stopwatch.Frequency;
                 double cpu = ((double)stopwatch.ElapsedTicks / (double)stopwatchFrequenc);
                 Console.WriteLine(ex.Message);
-                // On a read failure CopyMemBreak is set and the file is not written. The caller
-                // keeps the port open unless it fails itself.
+                // On a read failure CopyMemBreak is set, so no later part starts and the file is
+                // not written; the caller's catch sets work_haserro and closes the port.
                 CopyMemBreak = true;
-                return;
+                throw;
             }
             finally
             {
