@@ -50,9 +50,7 @@ namespace SelbeMex.Drivers
 							if (InOutProtocol.ERRNO == -4) //Архив Пуст
 							{
 								Singleton<AppContext>.Instance.ErrorReportMSG("Чтение НС завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
-								// On an empty archive the count reported comes from NSArhivBuffer,
-								// not from the buffer this method fills.
-								Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+								Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhBuffer.Count().ToString() + " записей...."));
 								// Returning from inside the try still reaches the finally, so the
 								// port opened above is closed on every exit path.
 								return;
@@ -83,7 +81,7 @@ namespace SelbeMex.Drivers
 						if (exception.Message == "0xFF Исключение")
 						{
 							Singleton<AppContext>.Instance.ErrorReportMSG("Чтение Архивов завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
-							Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+							Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhBuffer.Count().ToString() + " записей...."));
 							return;
 						}
 						else
@@ -491,7 +489,7 @@ namespace SelbeMex.Drivers
 							if (InOutProtocol.ERRNO == -4) //Архив Пуст
 							{
 								Singleton<AppContext>.Instance.ErrorReportMSG("Чтение НС завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
-								Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+								Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhDayBuffer.Count().ToString() + " записей...."));
 								return;
 							}
 							else
@@ -510,7 +508,7 @@ namespace SelbeMex.Drivers
 						if (exception.Message == "0xFF Исключение")
 						{
 							Singleton<AppContext>.Instance.ErrorReportMSG("Чтение Архивов завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
-							Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+							Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhDayBuffer.Count().ToString() + " записей...."));
 							return;
 						}
 						else

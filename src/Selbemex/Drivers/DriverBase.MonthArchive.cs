@@ -48,7 +48,7 @@ namespace SelbeMex.Drivers
                               {
                                   Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Чтение НС завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
                                   Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(),
-                                                                           new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+                                                                           new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhResultBuffer.Count().ToString() + " записей...."));
                                   return;
                               }
                               else
@@ -71,7 +71,7 @@ namespace SelbeMex.Drivers
                           {
                               Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Чтение Архивов завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
                               Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(),
-                                                                        new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+                                                                        new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhResultBuffer.Count().ToString() + " записей...."));
                               return;
                           }
                           else
@@ -602,7 +602,7 @@ namespace SelbeMex.Drivers
                                 {
                                     Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Чтение НС завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
                                     Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(),
-                                                                              new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+                                                                              new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhMonthBuffer.Count().ToString() + " записей...."));
                                     return;
                                 }
                                 else
@@ -622,7 +622,7 @@ namespace SelbeMex.Drivers
                             {
                                 Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.ErrorReportMSG("Чтение Архивов завершено \nЗаписей нет.", "", Termostat.Common.Interfaces.MsgType.Info);
                                 Unversal.Interfaces.Singleton<Termostat.units.AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(),
-                                                                          new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+                                                                          new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + ArhMonthBuffer.Count().ToString() + " записей...."));
                                 return;
                             }
                             else
