@@ -1510,6 +1510,12 @@ namespace AlneTro.Model
                         archivelist.Add(oneres);
                     }
 
+                    if (archivelist.Count == 0)
+                    {
+                        AppContext.Instance.ErrorReportMSG("Нет данных суточного архива.", "", MsgType.Warning);
+                        return;
+                    }
+
                     foreach (var archresitem in ArhiveResult.SelectBD.SelectedTV)
                     {
                         SelbeMex.units.ResultRecordEx res1 = new SelbeMex.units.ResultRecordEx((SelbeMex.units.ResultRecord)archresitem) { isMKS = isMKS };
@@ -1813,6 +1819,11 @@ namespace AlneTro.Model
                     rec.OnisMKSUpdate();
                     values.Add(rec);
 
+                }
+                if (values.Count == 0)
+                {
+                    AppContext.Instance.ErrorReportMSG("Нет данных архива.", "", MsgType.Warning);
+                    return;
                 }
                 valueVR = SelbeMex.units.DBArhRecords.getnewline(curenttv, values);
                 CreateReport(values, ResultValues, valueVR, ResultValuesVR);
