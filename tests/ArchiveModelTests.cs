@@ -17,9 +17,10 @@ namespace DalriLin.Tests
 {
     /// <summary>
     /// Модели экранов архивов (НС, журнал событий) так, как их вызывают экраны, над рабочим файлом
-    /// (образ памяти, открытый как FileV1) с записями теста. ArchModel (часовой архив) создает
-    /// GridLength (WPF) в конструкторе: его диапазон проверяется на слое ниже - DriverBase.ReadHourArciv
-    /// с IsARangeUse/StartA/StopA, как их задает ArchModel.GetArhives.
+    /// (образ памяти, открытый как FileV1) или заменителем прибора (MeterStandIn) с записями теста.
+    /// ArchModel (часовой архив) создает GridLength (WPF) в конструкторе: его диапазон проверяется
+    /// на слое ниже - DriverBase.ReadHourArciv с IsARangeUse/StartA/StopA, как их задает
+    /// ArchModel.GetArhives.
     /// </summary>
     public class ArchiveModelTests
     {
@@ -117,6 +118,24 @@ namespace DalriLin.Tests
             m.GetArhives();
             WaitLoaded(() => m.LoadArhiveNow);
             Assert.Equal(new[] { T0.AddDays(1) }, m.Result.Select(r => r.DateAndTime));
+        }
+
+        [Fact]
+        public void PeriodPress_OnTheMeterV2()
+        {
+            // НС 08:30, 08:35
+            byte[] ns = Journal(3776, 16, (T0, 1, 3), (T0.AddMinutes(5), 4, 13))[3776];
+            using (var meter = new MeterStandIn(151022, DriverMeterTests.Image((3776 * 256, ns))))
+            {
+                DriverMeterTests.Driver(meter, ConnectionType.DevV2);
+
+                // "Период" во время чтения НС отбрасывается, чтение кончается своими строками
+                NsArchModel m = new NsArchModel();
+                m.GetArhives();
+                m.GetArhivesRange();
+                WaitLoaded(() => m.LoadArhiveNow);
+                Assert.Equal(new[] { T0, T0.AddMinutes(5) }, m.Result.Select(r => r.DateAndTime));
+            }
         }
 
         [Fact]

@@ -1246,6 +1246,8 @@ namespace AlneTro.Model
         {
             driver = (SelbeMex.Drivers.DriverBase)AppContext.Instance.Driver;
 
+            if (driver.WorkProc.IsBusy) return;
+
             try
             {
                 driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;

@@ -227,6 +227,7 @@ namespace SelbeMex.Model
         public void GetArhivesRange()
         {
             driver = (DriverBase)Singleton<AppContext>.Instance.Driver;
+            if (driver.WorkProc.IsBusy) return;
             try
             {
                 // Removing first keeps the handler attached only once however often the range is

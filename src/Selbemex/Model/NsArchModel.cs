@@ -245,6 +245,7 @@ namespace SelbeMex.Model
         public void GetArhivesRange()
         {
             driver = (DriverBase)Singleton<AppContext>.Instance.Driver;
+            if (driver.WorkProc.IsBusy) return;
 
 
             try { driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted; }
