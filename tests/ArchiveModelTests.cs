@@ -123,9 +123,10 @@ namespace DalriLin.Tests
         [Fact]
         public void PeriodPress_OnTheMeterV2()
         {
-            // НС 08:30, 08:35
+            // НС 08:30, 08:35; события 08:30, 09:30, 10:30
             byte[] ns = Journal(3776, 16, (T0, 1, 3), (T0.AddMinutes(5), 4, 13))[3776];
-            using (var meter = new MeterStandIn(151022, DriverMeterTests.Image((3776 * 256, ns))))
+            byte[] ev = Journal(3888, 32, (T0, 6, 5), (T0.AddHours(1), 7, 1), (T0.AddHours(2), 6, 9))[3888];
+            using (var meter = new MeterStandIn(151022, DriverMeterTests.Image((3776 * 256, ns), (3888 * 256, ev))))
             {
                 DriverMeterTests.Driver(meter, ConnectionType.DevV2);
 
@@ -135,6 +136,22 @@ namespace DalriLin.Tests
                 m.GetArhivesRange();
                 WaitLoaded(() => m.LoadArhiveNow);
                 Assert.Equal(new[] { T0, T0.AddMinutes(5) }, m.Result.Select(r => r.DateAndTime));
+
+                // журнал: чтение по диапазону 09:20-09:40, затем "Период" - первое и последнее событие
+                ArchAdmEventsModel j = new ArchAdmEventsModel();
+                j.IsRangeUse = true;
+                j.Begin.SetValue_n(T0.AddMinutes(50));
+                j.End.SetValue_n(T0.AddMinutes(70));
+                j.GetArhives();
+                WaitLoaded(() => j.LoadArhiveNow);
+                Assert.Equal(new[] { T0.AddHours(1) }, j.Result.Select(r => r.DateAndTime));
+                ManualResetEventSlim period = new ManualResetEventSlim();
+                UEventPools.MulticastDelegate onPeriod = (s, e) => period.Set();
+                AppContext.Instance.Eventpool.Subscribe("Arch_J_PeriodGets", onPeriod);
+                try { j.GetArhivesRange(); Assert.True(period.Wait(20000)); }
+                finally { AppContext.Instance.Eventpool.UnSubscribe("Arch_J_PeriodGets", onPeriod); }
+                Assert.Equal(T0, j.Begin.Value);
+                Assert.Equal(T0.AddHours(2), j.End.Value);
             }
         }
 

@@ -240,9 +240,10 @@ namespace SelbeMex.Model
             driver.WorkProc.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkProc_RunWorkerCompleted);
 
             comand = 1;
-            // DevV1 devices report their archive period directly; other devices read the whole
-            // archive and SetRange derives the period from the first and last records.
-            if (driver.InOutProtocol.Device.CT == ConnectionType.DevV1)
+            // DevV1 and DevV2 devices report their archive period directly; a work file is read
+            // whole and SetRange derives the period from the first and last records.
+            if (driver.InOutProtocol.Device.CT == ConnectionType.DevV1 ||
+              driver.InOutProtocol.Device.CT == ConnectionType.DevV2)
                 driver.GetJNSRange();
             else
                 driver.GetAdmEventsArchiv();
