@@ -460,6 +460,9 @@ namespace AlneTro.Model
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadDayArhiv:
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadDayArhivFromDev:
                             driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;
+
+                            if(driver.work_haserro) AppContext.Instance.ErrorReportMSG("В процессе чтения возникли ошибки.\nВозможно, данные будут не полные.", "", MsgType.Error);
+
                             // Step 6 marks that the day archive is read and the totals may follow.
                             step = 6;
                             if (command == 0)
@@ -496,6 +499,8 @@ namespace AlneTro.Model
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadResultArhiv:
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadResultArhivFromDev:
                             driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;
+
+                            if(driver.work_haserro) AppContext.Instance.ErrorReportMSG("В процессе чтения возникли ошибки.\nВозможно, данные будут не полные.", "", MsgType.Error);
 
                             if (hasEnd)
                             {
