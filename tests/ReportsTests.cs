@@ -225,6 +225,10 @@ namespace DalriLin.Tests
             Assert.StartsWith(70f.ToString("F2"), total[4]);
             Assert.Equal(70f.ToString("F2"), total[8]);
 
+            // без колонок НС (Type_Rep 1): "Время" над тремя колонками времени, "НС" - за ними
+            string[] head = Read(cpath).Split('\n').SkipWhile(l => !l.StartsWith("Дата и время;")).ToArray();
+            Assert.Equal(Array.IndexOf(head[1].Split(';'), "Tос") + 1, Array.IndexOf(head[0].Split(';'), "НС"));
+
             // с колонками НС (Type_Rep 0): dV в строке - под своим заголовком
             csv.DevSystemSettingsBuffer.Type_Rep = 0;
             csv.Visirecord.dV = true;

@@ -250,7 +250,7 @@ namespace SelbeMex.units
             }
             if (true)
             {
-                a += "Время;";
+                a += "Время;;;";
                 a += "НС;";
             }
             a += "\n";
