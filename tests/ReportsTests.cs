@@ -179,6 +179,12 @@ namespace DalriLin.Tests
             Assert.Contains(20.5f.ToString("F3"), html);
             Assert.Contains(30.5.ToString("F3"), html);
 
+            // без итоговых записей: таблица итогов - только заголовок, отчет дописан до конца
+            c.ResultVlues = new List<ResultRecordEx>();
+            path = ReportPath("day_SN_" + SN + "_1_1", ".html");
+            c.DocCreator_2(path);
+            Assert.EndsWith("</html>", Read(path).TrimEnd());
+
             var csv = new DOC_CSV_Creator2();
             csv.DevSystemSettingsBuffer = Sys();
             csv.DB1Buffer = Db(1, si);

@@ -2491,7 +2491,7 @@ namespace SelbeMex.units
         /// <summary>
         /// Builds the start, end and difference table of the daily report. Records are ordered by
         /// DT first, so the earliest and latest readings are used whatever the input order.
-        /// ResultVlues must not be empty, because CreateResultTablebody reads three entries.
+        /// With no summary records only the table header is written.
         /// </summary>
         private string tableresult1Create()
         {
@@ -2560,7 +2560,7 @@ namespace SelbeMex.units
             socbody1 += CreateResultTableheader();
             socbody1 += @"         <tr>
 ";
-            socbody1 += CreateResultTablebody(str);
+            if (str.Count > 0) socbody1 += CreateResultTablebody(str);
             socbody1 += table1_Bottom;
 
 
