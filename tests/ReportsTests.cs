@@ -179,6 +179,12 @@ namespace DalriLin.Tests
             Assert.Contains(20.5f.ToString("F3"), html);
             Assert.Contains(30.5.ToString("F3"), html);
 
+            // без итоговых записей: таблица итогов - только заголовок, отчет дописан до конца
+            c.ResultVlues = new List<ResultRecordEx>();
+            path = ReportPath("day_SN_" + SN + "_1_1", ".html");
+            c.DocCreator_2(path);
+            Assert.EndsWith("</html>", Read(path).TrimEnd());
+
             var csv = new DOC_CSV_Creator2();
             csv.DevSystemSettingsBuffer = Sys();
             csv.DB1Buffer = Db(1, si);
@@ -224,6 +230,10 @@ namespace DalriLin.Tests
             string[] total = Read(cpath).Split('\n').First(l => l.StartsWith("Итого/Средн")).Split(';');
             Assert.StartsWith(70f.ToString("F2"), total[4]);
             Assert.Equal(70f.ToString("F2"), total[8]);
+
+            // без колонок НС (Type_Rep 1): "Время" над тремя колонками времени, "НС" - за ними
+            string[] head = Read(cpath).Split('\n').SkipWhile(l => !l.StartsWith("Дата и время;")).ToArray();
+            Assert.Equal(Array.IndexOf(head[1].Split(';'), "Tос") + 1, Array.IndexOf(head[0].Split(';'), "НС"));
 
             // с колонками НС (Type_Rep 0): dV в строке - под своим заголовком
             csv.DevSystemSettingsBuffer.Type_Rep = 0;

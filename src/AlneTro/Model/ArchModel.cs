@@ -460,6 +460,9 @@ namespace AlneTro.Model
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadDayArhiv:
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadDayArhivFromDev:
                             driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;
+
+                            if(driver.work_haserro) AppContext.Instance.ErrorReportMSG("В процессе чтения возникли ошибки.\nВозможно, данные будут не полные.", "", MsgType.Error);
+
                             // Step 6 marks that the day archive is read and the totals may follow.
                             step = 6;
                             if (command == 0)
@@ -496,6 +499,8 @@ namespace AlneTro.Model
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadResultArhiv:
                         case Termostat.Common.Interfaces.WorkProc_Type.ReadResultArhivFromDev:
                             driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;
+
+                            if(driver.work_haserro) AppContext.Instance.ErrorReportMSG("В процессе чтения возникли ошибки.\nВозможно, данные будут не полные.", "", MsgType.Error);
 
                             if (hasEnd)
                             {
@@ -1246,6 +1251,8 @@ namespace AlneTro.Model
         {
             driver = (SelbeMex.Drivers.DriverBase)AppContext.Instance.Driver;
 
+            if (driver.WorkProc.IsBusy) return;
+
             try
             {
                 driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;
@@ -1508,6 +1515,12 @@ namespace AlneTro.Model
                         var oneres = new SelbeMex.units.RecordEx((SelbeMex.units.Record)item) { isMKS = isMKS };
                         oneres.OnisMKSUpdate();
                         archivelist.Add(oneres);
+                    }
+
+                    if (archivelist.Count == 0)
+                    {
+                        AppContext.Instance.ErrorReportMSG("Нет данных суточного архива.", "", MsgType.Warning);
+                        return;
                     }
 
                     foreach (var archresitem in ArhiveResult.SelectBD.SelectedTV)
@@ -1813,6 +1826,11 @@ namespace AlneTro.Model
                     rec.OnisMKSUpdate();
                     values.Add(rec);
 
+                }
+                if (values.Count == 0)
+                {
+                    AppContext.Instance.ErrorReportMSG("Нет данных архива.", "", MsgType.Warning);
+                    return;
                 }
                 valueVR = SelbeMex.units.DBArhRecords.getnewline(curenttv, values);
                 CreateReport(values, ResultValues, valueVR, ResultValuesVR);

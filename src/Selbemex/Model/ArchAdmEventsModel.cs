@@ -227,6 +227,7 @@ namespace SelbeMex.Model
         public void GetArhivesRange()
         {
             driver = (DriverBase)Singleton<AppContext>.Instance.Driver;
+            if (driver.WorkProc.IsBusy) return;
             try
             {
                 // Removing first keeps the handler attached only once however often the range is
@@ -239,9 +240,10 @@ namespace SelbeMex.Model
             driver.WorkProc.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkProc_RunWorkerCompleted);
 
             comand = 1;
-            // DevV1 devices report their archive period directly; other devices read the whole
-            // archive and SetRange derives the period from the first and last records.
-            if (driver.InOutProtocol.Device.CT == ConnectionType.DevV1)
+            // DevV1 and DevV2 devices report their archive period directly; a work file is read
+            // whole and SetRange derives the period from the first and last records.
+            if (driver.InOutProtocol.Device.CT == ConnectionType.DevV1 ||
+              driver.InOutProtocol.Device.CT == ConnectionType.DevV2)
                 driver.GetJNSRange();
             else
                 driver.GetAdmEventsArchiv();
