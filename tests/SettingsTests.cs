@@ -19,12 +19,16 @@ namespace DalriLin.Tests
 
         /// <summary>
         /// Системный блок образа настроек (как его читает драйвер: ConvertToSysSettings) попадает в
-        /// разделы настроек через SetValueBase; блок БД помнит свой номер (ConvertTolDBsettings).
+        /// разделы настроек через SetValueBase; блок БД помнит свой номер (ConvertTolDBsettings) и
+        /// попадает в раздел БД, который знает единицы из системного блока.
         /// </summary>
         [Fact]
         public void SettingsImageLandsInSettingsScreens()
         {
             AppContext.Instance.TreeCode = 0;   // прибор v1
+            AppContext.Instance.TF = new SelbeMex.Common.Shem_TREE.TreeFactory(0);
+            AppContext.Instance.TF.CreateTree();
+            var dbm = new DBModel(1);   // раздел БД2 сеанса: единицы узнает из раздела "Общие"
             byte[] sys = new byte[124];
             Put(sys, 0, 4321);                                   // пароль
             Encoding.UTF8.GetBytes("12345678").CopyTo(sys, 32);  // заводской номер
@@ -77,10 +81,16 @@ namespace DalriLin.Tests
             byte[] dbimg = new byte[484];
             Put(dbimg, 40, 9);     // СИ ТВ2
             Put(dbimg, 124, 1);    // тип ПР ИК2
+            BitConverter.GetBytes(1.6f).CopyTo(dbimg, 380);   // Pmax ИК1 (МПа)
             lDBSettings l = ConvertToSettings.ConvertTolDBsettings(dbimg, 1);
             Assert.Equal(1, l.num);
             Assert.Equal(9u, l.lTVs[1].SI);
             Assert.Equal(1u, l.lIKs[1].type_pp);
+
+            // БД - в раздел: Pmax 1.6 МПа в отчете - в кгс/см²
+            dbm.SetValueBase(l);
+            dbm.UnSubscribe();
+            Assert.Equal(16.315f, ConvertToSettings.ConvertBack((lDBSettings_print)null, dbm).lTVs[1].TVIKs[0].Pmax);
         }
 
         /// <summary>

@@ -170,6 +170,7 @@ namespace DalriLin.ViewModel.Sections
             try
             {
                 AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OnShemCH.ToString(), OnShemCH);
+                AppContext.Instance.Eventpool.UnSubscribe(EventPoolEnum.EventPoolAllowedEvents.OnIsItMks.ToString(), OnIsItMksChanged);
             }
             catch
             {
@@ -190,6 +191,7 @@ namespace DalriLin.ViewModel.Sections
             {
             }
             AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnShemCH.ToString(), OnShemCH);
+            AppContext.Instance.Eventpool.Subscribe(EventPoolEnum.EventPoolAllowedEvents.OnIsItMks.ToString(), OnIsItMksChanged);
             num = _num;
             setIKArray();
             for (int i = 0; i < count + 3; i++)
@@ -647,6 +649,11 @@ namespace DalriLin.ViewModel.Sections
                 TVs[2] = value;
                 OnPropertyChanged(() => TV3);
             }
+        }
+
+        private void OnIsItMksChanged(object sender, EventArgs e)
+        {
+            SetISmks(ElementEventArgs.GetBoolValueFromEventArg(e));
         }
 
         /// <summary>
