@@ -87,9 +87,12 @@ namespace DalriLin.Tests
             Assert.Equal(9u, l.lTVs[1].SI);
             Assert.Equal(1u, l.lIKs[1].type_pp);
 
-            // БД - в раздел: Pmax 1.6 МПа в отчете - в кгс/см²
+            // БД - в раздел: канал ТВ2 сообщает экрану о новом значении; Pmax 1.6 МПа в отчете - в кгс/см²
+            var props = new List<string>();
+            dbm.TV2.TV_IKs[0].PropertyChanged += (s, e) => props.Add(e.PropertyName);
             dbm.SetValueBase(l);
             dbm.UnSubscribe();
+            Assert.Contains("Type_pp", props);
             Assert.Equal(16.315f, ConvertToSettings.ConvertBack((lDBSettings_print)null, dbm).lTVs[1].TVIKs[0].Pmax);
         }
 

@@ -712,6 +712,7 @@ namespace DalriLin.Unit
             // IK numbering and activation are rebuilt only after all IK values are set, and before
             // the flags are cleared below.
             for (int i = 0; i < 3; i++) Value.setIKnumandActivate(i);
+            for (int i = 0; i < 3; i++) Value.TVs[i].Update();
             for (int i = 0; i < 3; i++)
             {
                 Value.TVs[i].HasChanged = false;

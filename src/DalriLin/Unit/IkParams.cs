@@ -457,7 +457,8 @@ namespace DalriLin.Unit
             _ismks = _copy._ismks;
             IsActive = _copy.IsActive;
             // Wrapping the source's contents in new objects gives this instance its own content
-            // objects for these slots. Subscribe at the end attaches handlers to them.
+            // objects for these slots. Subscribe at the end attaches handlers to them; no property
+            // change is raised here, the caller raises it (tvparams.Update).
             Contens[0] = new UIntContent(_copy.Type_pp);
             Contens[1] = new UIntContent(_copy.Class_pp);
             Contens[5] = new UIntContent(_copy.Cnt_V);
