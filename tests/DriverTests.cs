@@ -258,6 +258,14 @@ namespace DalriLin.Tests
             Run(d, () => d.ReadSystemSettings_tmp(path), WorkProc_Type.SysSettigs_tmp, fails: true);
 
             Assert.Equal(1, d.DevSystembuf.Address);
+
+            // "Открыть" с текстовым файлом: отказ - в сообщении программы
+            File.WriteAllText(path, "Это не файл настроек.");
+            var msgs = new ArchiveModelTests.Msgs();
+            AppContext.Instance._sysMsg = msgs;
+            try { AfterSession(d, () => AppContext.Instance.TBuilder.LoadSettings(path)); }
+            finally { AppContext.Instance._sysMsg = null; }
+            Assert.Equal("Невозможно разобрать файл.", msgs.Texts.Single());
         }
 
         [Fact]

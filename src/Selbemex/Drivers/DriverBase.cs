@@ -248,7 +248,8 @@ namespace SelbeMex.Drivers
 
         /// <summary>
         /// Один раз, по окончании следующей задачи: act - только если это одна из jobs и она
-        /// кончилась без ошибки (занятый драйвер запрос отбрасывает, и кончается чужая задача).
+        /// кончилась без ошибки (занятый драйвер запрос отбрасывает, и кончается чужая задача);
+        /// ошибка задачи - в сообщение.
         /// </summary>
         public void AfterJob(Action act, params WorkProc_Type[] jobs)
         {
@@ -258,6 +259,8 @@ namespace SelbeMex.Drivers
                 WorkProc.RunWorkerCompleted -= done;
                 if (e.Error == null && !e.Cancelled && Array.IndexOf(jobs, e.Result) >= 0)
                     act();
+                else if (e.Error != null)
+                    Singleton<AppContext>.Instance.ErrorReportMSG(e.Error.Message, "", MsgType.Error);
             };
             WorkProc.RunWorkerCompleted += done;
         }
