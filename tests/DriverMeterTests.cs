@@ -122,6 +122,14 @@ namespace DalriLin.Tests
                 Thread.Sleep((model.PeriodValue.Value + 3) * 1000);
                 Assert.Equal(1, reads);
                 Assert.False(model.LoadArhiveNow);
+
+                // новый заход на экран итогов, чтение прервано: одно сообщение - от его модели
+                var msgs = new ArchiveModelTests.Msgs();
+                AppContext.Instance._sysMsg = msgs;
+                var again = new DalriLin.ViewModel.CurrentResult_Model();
+                try { DriverTests.AfterSession(d, () => { again.GetCurValue(); d.WorkProc.CancelAsync(); }); }
+                finally { AppContext.Instance._sysMsg = null; }
+                Assert.Equal("Чтение прервано", msgs.Texts.Single());
             }
         }
 

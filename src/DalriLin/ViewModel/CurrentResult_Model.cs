@@ -217,8 +217,8 @@ namespace DalriLin.ViewModel
         }
         /// <summary>
         /// Any failure or interruption detaches this handler and clears the loading flag so the
-        /// next GetCurValue starts a fresh read. Exceptions raised while handling the result are
-        /// swallowed.
+        /// next GetCurValue starts a fresh read; its own read detaches it too (the next read
+        /// attaches it again). Exceptions raised while handling the result are swallowed.
         /// </summary>
         private void WorkProc_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -243,7 +243,7 @@ namespace DalriLin.ViewModel
                 switch (proc_type)
                 {
                     case WorkProc_Type.GetCurrentResValue:
-
+                        driver.WorkProc.RunWorkerCompleted -= WorkProc_RunWorkerCompleted;
                         this.ArhiveResult.SetVal(driver.CurResultBuffer,curenttv,isMKS);                         
                         setcurtv(curenttv);
                         // In periodic mode the flag stays set so the wait-and-repeat cycle keeps
