@@ -101,6 +101,7 @@ namespace Utility.Tool.Controls.View
                     // The current year, kept at four digits by "d4", is added after a "." to the
                     // date part.
                     newStr[0] += "." + DateTime.Now.Year.ToString("d4");
+                    tdean = string.Join(" ", newStr);
                     if (this.TimeFormat.Contains("mm") == false) { if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00"; else if (this.TimeFormat.Contains("ss") == false) tdean = newStr[0] + " " + newStr[1] + ":00:00"; else tdean = newStr[0] + " " + newStr[1] + ":00"; }
                     TDateTime = System.Convert.ToDateTime(tdean);//将获得的年月日时分秒转换成有有效性判断的
                 }
