@@ -390,8 +390,8 @@ namespace SelbeMex.Drivers
        
         }
         /// <summary>
-        /// Loads the system and DB buffers from a settings file. Exceptions are passed on by the
-        /// outer catch, so the worker reports the error to the caller.
+        /// Loads the system and DB buffers from a settings file. The outer catch shows the error
+        /// through the message reporter and passes it on to the caller.
         /// </summary>
         protected void ReadSystemSettings_tmp(object sender, DoWorkEventArgs e)
         {
@@ -447,8 +447,9 @@ namespace SelbeMex.Drivers
                 finally
                 { file.Close(0); }
             }
-            catch
+            catch (Exception ex)
             {
+                Singleton<AppContext>.Instance.ErrorReportMSG(ex.Message, "", MsgType.Error);
                 throw;
             }
             

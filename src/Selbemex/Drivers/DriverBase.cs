@@ -248,8 +248,7 @@ namespace SelbeMex.Drivers
 
         /// <summary>
         /// Один раз, по окончании следующей задачи: act - только если это одна из jobs и она
-        /// кончилась без ошибки (занятый драйвер запрос отбрасывает, и кончается чужая задача);
-        /// ошибка задачи - в сообщение.
+        /// кончилась без ошибки (занятый драйвер запрос отбрасывает, и кончается чужая задача).
         /// </summary>
         public void AfterJob(Action act, params WorkProc_Type[] jobs)
         {
@@ -259,8 +258,6 @@ namespace SelbeMex.Drivers
                 WorkProc.RunWorkerCompleted -= done;
                 if (e.Error == null && !e.Cancelled && Array.IndexOf(jobs, e.Result) >= 0)
                     act();
-                else if (e.Error != null)
-                    Singleton<AppContext>.Instance.ErrorReportMSG(e.Error.Message, "", MsgType.Error);
             };
             WorkProc.RunWorkerCompleted += done;
         }
