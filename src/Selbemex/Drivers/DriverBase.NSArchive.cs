@@ -799,9 +799,7 @@ namespace SelbeMex.Drivers
                             if (InOutProtocol.ERRNO == -4)
                             {
                                 Singleton<AppContext>.Instance.ErrorReportMSG("Чтение событий завершено \nЗаписей нет.", "", MsgType.Info);
-                                // Status messages in this method show NSArhivBuffer.Count, not the
-                                // number of events read.
-                                Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+                                Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + AdmEventsArhivBuffer.Count().ToString() + " записей...."));
                                 return;
                             }
 
@@ -820,7 +818,7 @@ namespace SelbeMex.Drivers
                         if (E.Message == "0xFF Исключение")
                         {
                             Singleton<AppContext>.Instance.ErrorReportMSG("Чтение Архивов завершено \nЗаписей нет.", "", MsgType.Info);
-                            Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + NSArhivBuffer.Count().ToString() + " записей...."));
+                            Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Чтение Архивов завершено считано " + AdmEventsArhivBuffer.Count().ToString() + " записей...."));
                             return;
                         }
                         throw new Exception(E.Message);
