@@ -254,7 +254,7 @@ namespace SelbeMex.Model
 
             driver.WorkProc.RunWorkerCompleted += WorkProc_RunWorkerCompleted;
             comand = 1;
-            // DevV0 and DevV2 connections can report the range directly; other connection types
+            // DevV1 and DevV2 connections can report the range directly; other connection types
             // read the whole archive and SetRange takes the first and last record.
             if (driver.InOutProtocol.Device.CT == ConnectionType.DevV1 ||
               driver.InOutProtocol.Device.CT == ConnectionType.DevV2)
