@@ -115,6 +115,22 @@ namespace DalriLin.Tests
             }
         }
 
+        [Fact]
+        public void FailedReadsOfTheDetectionProtocolGiveNull()
+        {
+            using (var m = new MeterStandIn(FwV1))
+            {
+                var protocol = new TestDevProtocol(new MechanismDev(m.Settings()));
+                // страницы 4096 нет: прибор подтверждает команду, но страницу не шлёт
+                protocol.Open();
+                Assert.Null(protocol.GetSheetNOC(4096));
+                protocol.Close();
+                // прибор отвечает исключением: повтор, затем null, а не нули
+                m.Fault("exception");
+                Assert.Null(protocol.ReadBytesMassiveNO(1606, 2));
+            }
+        }
+
         [Theory]
         [InlineData(1u, 200120u, ConnectionType.FileV1)]
         [InlineData(0x65u, 50522u, ConnectionType.FileV2)]

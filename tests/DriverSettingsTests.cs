@@ -128,6 +128,22 @@ namespace DalriLin.Tests
                 Assert.True(d.InOutProtocol.HasError);
                 Assert.Equal("Невозможно включить датчик давления на 5 канале.", msgs.Texts.Single());
                 Assert.Equal(before, Regs(d));
+
+                // режим работы не прочитан: ни настройки, ни параметры связи не пишутся, ошибка
+                d.DB2Buffer.lIKs[4].activ_p = 0;
+                d.DevSystembuf.Address = 5;
+                AppContext.Instance.WorkMode = uint.MaxValue;
+                AppContext.Instance._sysMsg = msgs;
+                try
+                {
+                    DriverMeterTests.Run(d, d.SetSetting);
+                    Assert.True(d.InOutProtocol.HasError);
+                    DriverMeterTests.Run(d, d.SetConnectParamToDev);
+                    Assert.True(d.InOutProtocol.HasError);
+                }
+                finally { AppContext.Instance._sysMsg = null; }
+                Assert.Equal(2, msgs.Texts.Count(t => t.StartsWith("Режим работы прибора не определён")));
+                Assert.Equal(before, Regs(d));
             }
         }
     }

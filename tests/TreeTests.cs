@@ -113,6 +113,12 @@ namespace DalriLin.Tests
 
             Assert.Equal(TF.basearray.First(it => it.num == 7).count, tb.DB1.TV3.TV_IKs.Count(it => it.IsActive == true));
             Assert.Equal("7", ((Sheet1)Find(tb.DTm.Devices.Cast<TreeNode>(), 0xA0B0C1D2)).Shema);
+
+            // режим работы - прибору и всем листам под ним, не только первой ветви
+            tb.DTm.SETWorkMode(2);
+            Assert.Equal(2u, tb.DTm.Devices[0].WorkMode);
+            foreach (long id in new long[] { 0xA0B0C1D0, 0xA0B0C1D2, 0xA0B0C2D0 })
+                Assert.Equal(2u, ((Sheet1)Find(tb.DTm.Devices.Cast<TreeNode>(), id)).WorkMode);
         }
 
         [Fact]

@@ -594,9 +594,7 @@ namespace DalriLin.Tree
         }
 
         /// <summary>
-        /// Sets the work mode on the device with ID 160 and then on sheets below it. The recursion
-        /// returns after the first child that has a child list, so later siblings of that child are
-        /// skipped.
+        /// Sets the work mode on the device with ID 160 and then on every sheet below it.
         /// </summary>
         public object SETWorkMode(uint value)
         {
@@ -622,7 +620,6 @@ namespace DalriLin.Tree
                 if (child.Childrens != null)
                 {
                     SETWorkMode(value, child);
-                    return;
                 }
 
             }

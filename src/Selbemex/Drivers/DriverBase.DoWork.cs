@@ -511,8 +511,8 @@ namespace SelbeMex.Drivers
             else
             {
                 // Work mode 1 writes its own fields, modes 2 and 3 the same block. Any other
-                // value, including uint.MaxValue set when the mode read fails, skips the write,
-                // yet the "settings written" message below is still posted.
+                // value, including uint.MaxValue set when the mode read fails, refuses the job
+                // with an error, as the pressure-sensor check does.
                 switch (Singleton<AppContext>.Instance.WorkMode)
                 {
                     case 1:
@@ -522,6 +522,10 @@ namespace SelbeMex.Drivers
                     case 3:
                         write2_3mode(massive);
                         break;
+                    default:
+                        Singleton<AppContext>.Instance.ErrorReportMSG("Режим работы прибора не определён, настройки не записаны.", "Запись настроек", Termostat.Common.Interfaces.MsgType.Error);
+                        InOutProtocol.HasError = true;
+                        return;
                 }
                 Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Настройки записаны"));
                 var arr_Ans = new byte[8];
@@ -595,6 +599,10 @@ namespace SelbeMex.Drivers
                     case 3:
                         write2_3mode(massive);
                         break;
+                    default:
+                        Singleton<AppContext>.Instance.ErrorReportMSG("Режим работы прибора не определён, настройки не записаны.", "Запись настроек", Termostat.Common.Interfaces.MsgType.Error);
+                        InOutProtocol.HasError = true;
+                        return;
                 }
                 Singleton<AppContext>.Instance.Eventpool.FireEvent(EventPoolEnum.EventPoolAllowedEvents.OnStatusBarMsgCame.ToString(), new UEventPools.ElementEventArgs("Настройки записаны"));
             }

@@ -305,8 +305,8 @@ namespace Termostat.ContentClasess
         }
         
         /// <summary>
-        /// The __HASError and __HASChanged arrays are accepted but not used. _Min and _Max are not
-        /// set here, so both stay at default(DateTime) and any later date fails the Max check.
+        /// The __HASError and __HASChanged arrays are accepted but not used. _Min and _Max take the
+        /// widest range, as in the default constructor.
         /// </summary>
         public DateTContent(DateTime Val, DateTime Prev, string name, ref bool[] __HASError, ref bool[] __HASChanged, int __indexarray)
         {

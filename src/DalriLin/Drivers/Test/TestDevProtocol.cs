@@ -271,8 +271,8 @@ namespace DalriLin.Drivers.Test
             Open();
             // Size covers the raw frame: 5 bytes of header and CRC plus 2 bytes per register.
             byte[] res = new byte[5 + 2 * registers];
-            if (this.ReadNoConvBytes( (byte)((MechanismDev)this.Device).Address, start, registers, ref res))
-            {  }
+            if (!this.ReadNoConvBytes( (byte)((MechanismDev)this.Device).Address, start, registers, ref res))
+                res = null;
                   
             Close();
             return res;
@@ -721,8 +721,8 @@ namespace DalriLin.Drivers.Test
                 return res;
         }
         /// <summary>
-        /// Gives up after 11 partial reads roughly 10 ms apart and returns 0, which getsheet treats
-        /// as failure.
+        /// Gives up after 11 partial reads roughly 10 ms apart, or on no reply within the read
+        /// timeout (ERRNO -1), and returns 0, which getsheet treats as failure.
         /// </summary>
         protected int GetSheetResponse(ref byte[] response)
         {
@@ -731,15 +731,24 @@ namespace DalriLin.Drivers.Test
             ERRNO =0;
             long length = response.Length;
             long cr = 0;
-            while (bytes < length)
+            try
             {
-                bytes += Port.Read(response, bytes, (int)length - bytes);
-                cr++;
-                System.Threading.Thread.Sleep(10);
-                if (cr > 10)
+                while (bytes < length)
                 {
-                    return 0;
+                    bytes += Port.Read(response, bytes, (int)length - bytes);
+                    cr++;
+                    System.Threading.Thread.Sleep(10);
+                    if (cr > 10)
+                    {
+                        return 0;
+                    }
                 }
+            }
+            catch (TimeoutException)
+            {
+                HasError = true;
+                ERRNO = -1;
+                return 0;
             }
             BusStatus = "Считано <==  " + System.BitConverter.ToString(response);
             return bytes;
